@@ -1,0 +1,9 @@
+namespace DalsaLix.Services.AideEcran;
+
+/// <summary>
+/// Capturer returns two integers and a byte array.
+/// </summary>
+public interface ISourceImage
+{
+    (int, int, byte[]) Capturer();
+}

@@ -1,0 +1,5 @@
+namespace DalsaLix.Services;
+
+public static partial class Donnees
+{
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+
+namespace DalsaLix.Services;
+
+/// <summary>Un contact du sujet, pour le bloc « Informations Générales ».</summary>
+public sealed record ContactEmail(string Nom, string? Role, string? Telephone, string? Email);
+
+/// <summary>Genre du sujet d’un message.</summary>
+public enum GenreSujet
+{
+    /// <summary>
+    /// Affaire is the default genre of a SujetEmail when none is given.
+    /// </summary>
+    Affaire,
+    Suivi,
+    ProjetLongTerme,
+    ProjetOperationnel,
+    /// <summary>
+    /// This is the last member of the enum.
+    /// </summary>
+    Phantasme,
+}
+
+/// <summary>
+/// Les données d’un message (GUIDE.md §5.4, §5.4.6, §12) : le sujet avec ses contacts et son
+/// genre.
+/// </summary>
+public sealed record SujetEmail(
+    string Libelle,
+    string? Etape,
+    string? Telephone,
+    string? Email,
+    List<ContactEmail> Contacts,
+    GenreSujet Genre = GenreSujet.Affaire);
+
+/// <summary>Un responsable à notifier ; sans email, non notifiable (GUIDE.md §12).
+/// <c>Langue</c> choisit le modèle de son jeu ; « fr » par défaut.</summary>
+public sealed record ResponsableEmail(string Nom, string? Email, string Langue = "fr");
+
+/// <summary>Une action candidate avec son sujet (GUIDE.md §5.2, §5.4.6) : le jeu d’un bloc, le
+/// sujet d’un message. <c>Responsables</c> : les responsables de fiche du sujet, part du jeu
+/// fixe de ses envois (GUIDE.md §7.3).</summary>
+public sealed record ActionCandidate(
+    int Id,
+    int Version,
+    int SocieteId,
+    System.DateTime DateAction,
+    int JoursAvertissement,
+    System.DateTime? AvertiLe,
+    string? Texte,
+    SujetEmail Sujet,
+    List<string> Destinataires,
+    List<ResponsableEmail>? Responsables = null);

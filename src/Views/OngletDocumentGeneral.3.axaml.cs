@@ -1,0 +1,5 @@
+namespace DalsaLix.Views;
+
+public partial class OngletDocumentGeneral : OngletFiche
+{
+}

@@ -1,0 +1,9 @@
+namespace DalsaLix.Views;
+
+public partial class OngletInterlocuteurs : OngletFiche
+{
+    public OngletInterlocuteurs()
+    {
+        this.InitializeComponent();
+    }
+}

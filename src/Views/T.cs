@@ -1,0 +1,25 @@
+using System;
+using Avalonia.Markup.Xaml;
+using DalsaLix.Services;
+
+namespace DalsaLix.Views;
+
+public class T : MarkupExtension
+{
+    public T(string nom) => Nom = nom;
+
+    public string Nom { get; set; }
+
+    public override object ProvideValue(IServiceProvider serviceProvider)
+    {
+        var r = DalsaLix.T.ResourceManager;
+        // On Windows a key suffixed "Windows" is tried first; other platforms skip straight to the
+        // plain key.
+        var brut = OperatingSystem.IsWindows()
+            ? r.GetString(Nom + "Windows", System.Globalization.CultureInfo.CurrentUICulture)
+            : null;
+        // Falls back to the plain key, then to the key text itself, so the result is never null.
+        brut ??= r.GetString(Nom, System.Globalization.CultureInfo.CurrentUICulture) ?? Nom;
+        return Plateforme.AvecCmd(brut);
+    }
+}
