@@ -20,7 +20,7 @@ public static class Base
     /// <summary>Versions de schéma acceptées par l'appli.</summary>
     private static readonly int[] VersionsSchemaAcceptees = [1, 2, 3];
 
-    public static string Serveur { get; }
+    public static string Serveur { get; set; }
 
     /// <summary>
     /// Any server other than this host name, compared without regard to case, counts as

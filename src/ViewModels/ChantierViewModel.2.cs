@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DalsaLix.Models;
-using DalsaLix.Services.Depenses;
+using static DalsaLix.Services.Depenses;
 
 namespace DalsaLix.ViewModels
 {

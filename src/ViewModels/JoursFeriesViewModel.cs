@@ -7,7 +7,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Avalonia.Controls;
 using DalsaLix.Services;
-using DalsaLix.Services.Feries;
+using static DalsaLix.Services.Feries;
 
 namespace DalsaLix.ViewModels;
 

@@ -4,7 +4,7 @@ using Avalonia.Media;
 using Avalonia.Threading;
 using DalsaLix.Models;
 using DalsaLix.Services;
-using DalsaLix.Services.CalculsPlanning;
+using static DalsaLix.Services.CalculsPlanning;
 using System.Collections.Generic;
 
 namespace DalsaLix.ViewModels;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Avalonia.Data.Converters;
 using DalsaLix.Models;
-using DalsaLix.Services.CompteCourant;
+using static DalsaLix.Services.CompteCourant;
 using DalsaLix.ViewModels;
 
 namespace DalsaLix.Views;

@@ -12,7 +12,7 @@ using Avalonia.Media;
 using Avalonia.Styling;
 using DalsaLix.Services;
 using DalsaLix.Services.CalculsBulletin;
-using DalsaLix.Services.CalculsHeures;
+using static DalsaLix.Services.CalculsHeures;
 using DalsaLix.ViewModels;
 using CommunityToolkit.Mvvm.Input;
 

@@ -2,7 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Media;
 using DalsaLix.Services;
-using DalsaLix.Services.ExportGestor;
+using static DalsaLix.Services.ExportGestor;
 using Avalonia.Markup.Xaml;
 
 namespace DalsaLix.Views;

@@ -16,7 +16,7 @@ using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
 using DalsaLix.Models;
 using DalsaLix.Services;
-using DalsaLix.Services.Tresorerie;
+using static DalsaLix.Services.Tresorerie;
 using DalsaLix.ViewModels;
 using CommunityToolkit.Mvvm.Input;
 

@@ -3,7 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using DalsaLix.Models;
-using DalsaLix.Services.Depenses;
+using static DalsaLix.Services.Depenses;
 using DalsaLix.ViewModels;
 
 namespace DalsaLix.Views;

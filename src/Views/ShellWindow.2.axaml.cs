@@ -8,7 +8,7 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.VisualTree;
 using DalsaLix.Services;
-using DalsaLix.Services.Donnees;
+using static DalsaLix.Services.Donnees;
 
 namespace DalsaLix.Views;
 

@@ -8,7 +8,7 @@ using Avalonia.Input;
 using Avalonia.Media;
 using Avalonia.Styling;
 using DalsaLix.ViewModels;
-using DalsaLix.Services.TableauDeBord;
+using static DalsaLix.Services.TableauDeBord;
 
 namespace DalsaLix.Views;
 

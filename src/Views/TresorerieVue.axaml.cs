@@ -5,7 +5,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
-using DalsaLix.Services.Tresorerie;
+using static DalsaLix.Services.Tresorerie;
 using DalsaLix.ViewModels;
 
 namespace DalsaLix.Views;
