@@ -75,7 +75,7 @@ public static class Valeurs
         DateTime d when d.Kind == DateTimeKind.Utc => JsonValue.Create(d.ToString("O", CultureInfo.InvariantCulture)),
         DateTime d => JsonValue.Create(d.ToString("yyyy-MM-dd'T'HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture)),
         DateOnly d => JsonValue.Create(d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "T00:00:00"),
-        TimeSpan t => JsonValue.Create(t.ToString("c", CultureInfo.InvariantCulture)),
+        TimeOnly t => JsonValue.Create(t.ToTimeSpan().ToString("c", CultureInfo.InvariantCulture)),
         byte[] o => JsonValue.Create(Convert.ToBase64String(o)),
         _ => throw new NotSupportedException("Valeur de colonne : " + v.GetType()),
     };
