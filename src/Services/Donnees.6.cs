@@ -4,8 +4,6 @@ using System.Globalization;
 using System.Linq;
 using DalsaLix.Models;
 using DalsaLix.ViewModels;
-using static DalsaLix.ViewModels.Affaires;
-using static DalsaLix.Services.Calcul;
 
 namespace DalsaLix.Services;
 

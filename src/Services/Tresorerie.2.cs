@@ -325,9 +325,4 @@ public static partial class Tresorerie
     public static DateTime? DebutTravaux(Affaire a, Sources s) =>
         s.Plannings.Where(p => p.AffaireId == a.Id).Select(p => (DateTime?)p.Jour).Min()
             ?? a.DateDebutPrevue;
-
-    private static readonly Tresorerie.Rubrique[] RubriquesRecettes =
-    [
-        Rubrique.FacturesClients, Rubrique.DevisAcceptes, Rubrique.DevisEnCours
-    ];
 }

@@ -89,6 +89,8 @@ public partial class ImpotViewModel : ViewModelBase, IAccepteLesPdf
     public partial PdfJoint? PieceSelectionnee { get; set; }
     private bool PdfChoisi => PieceSelectionnee != null;
 
+    private bool PeutVoirReleve => ReleveChoisi != null;
+
     [RelayCommand]
     private async Task AjouterPdf(string? depose = null)
     {

@@ -78,6 +78,8 @@ public partial class LigneCompteCourantViewModel : ViewModelBase, IAccepteLesPdf
 
     private bool PdfChoisi => PieceSelectionnee is not null;
 
+    private bool PeutVoirReleve => ReleveChoisi is not null;
+
     [RelayCommand]
     private async Task AjouterPdf(string? depose = null)
     {

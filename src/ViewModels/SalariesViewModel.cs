@@ -17,7 +17,7 @@ public partial class SalariesViewModel : ViewModelBase
     /// <summary><b>Recherche</b> pure : <see cref="OnRechercheChanged"/> ne recompte pas les listes.</summary>
     private bool seulementLaRecherche;
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(Titre))][property: ExcludeFromCodeCoverage]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(Titre))]
     private ListeSalaries liste;
 
     /// <summary>
@@ -33,17 +33,17 @@ public partial class SalariesViewModel : ViewModelBase
 
     public override IEnumerable<string> Filtres => ["Liste"];
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(EstVide))][property: ExcludeFromCodeCoverage]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(EstVide))]
     private List<Salarie> salaries = [];
 
     public bool EstVide => Salaries.Count == 0;
 
-    [ObservableProperty][property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private object selection;
 
     protected override object ASupprimer => Selection;
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(EstVoletOuvert)), NotifyPropertyChangedFor(nameof(Titre))][property: ExcludeFromCodeCoverage]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(EstVoletOuvert)), NotifyPropertyChangedFor(nameof(Titre))]
     private Salarie salarieFiltre;
 
     public bool EstVoletOuvert => SalarieFiltre != null;
@@ -52,7 +52,7 @@ public partial class SalariesViewModel : ViewModelBase
 
     public override bool AvecFicheIntegree => true;
 
-    [ObservableProperty][property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private SalarieViewModel fiche;
 
     /// <summary>Limite aux éléments du salarié du volet, s'il y en a un.</summary>
@@ -116,7 +116,7 @@ public partial class SalariesViewModel : ViewModelBase
     }
 
     /// <summary>Le texte de recherche appliqué à la liste.</summary>
-    [ObservableProperty][property: ExcludeFromCodeCoverage]
+    [ObservableProperty]
     private string recherche = "";
 
     /// <summary>

@@ -11,7 +11,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Styling;
 using DalsaLix.Services;
-using DalsaLix.Services.CalculsBulletin;
 using static DalsaLix.Services.CalculsHeures;
 using DalsaLix.ViewModels;
 using CommunityToolkit.Mvvm.Input;

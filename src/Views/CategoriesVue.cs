@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using DalsaLix.Helpers;
 using DalsaLix.Models;
 using DalsaLix.ViewModels;
 

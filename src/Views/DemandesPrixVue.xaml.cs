@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using DalsaLix.Controles;
 using DalsaLix.Models;
 using DalsaLix.ViewModels;
 

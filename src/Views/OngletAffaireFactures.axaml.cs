@@ -1,7 +1,6 @@
 using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Input;
-using DalsaLix.Infrastructure;
 using DalsaLix.Models;
 using DalsaLix.ViewModels;
 

@@ -5,7 +5,6 @@ using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Markup.Xaml.Templates;
 using Avalonia.Media;
-using DalsaLix.Helpers;
 using DalsaLix.Models;
 using DalsaLix.ViewModels;
 
@@ -15,23 +14,11 @@ namespace DalsaLix.Views;
 /// Sous-onglet Réclamations — paiements présents en banque sans facture,
 /// et commandes dont le montant facturé s'écarte du montant commandé.
 /// </summary>
-public class OngletTiersReclamations : OngletFiche
+public partial class OngletTiersReclamations : OngletFiche
 {
     public OngletTiersReclamations()
     {
         // Loads the markup at construction so both grids exist before the tab is shown.
         InitializeComponent();
-    }
-
-    /// <summary>
-    /// Passing false skips loading the markup, leaving the tab without its two grids and their
-    /// bindings.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

@@ -4,7 +4,6 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Media;
 using Avalonia.Threading;
-using DalsaLix.Controls;
 using DalsaLix.ViewModels;
 
 

@@ -4,7 +4,6 @@ using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
 using DalsaLix.ViewModels;
-using DalsaLix.ViewModels.Commandes;
 
 namespace DalsaLix.Views;
 
