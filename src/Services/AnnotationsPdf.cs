@@ -6,6 +6,7 @@ using PdfSharp.Pdf.IO;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Writer;
+using Page = UglyToad.PdfPig.Content.Page;
 
 namespace DalsaLix.Services;
 

@@ -5,22 +5,6 @@ namespace DalsaLix.Services;
 /// <summary>Un contact du sujet, pour le bloc « Informations Générales ».</summary>
 public sealed record ContactEmail(string Nom, string? Role, string? Telephone, string? Email);
 
-/// <summary>Genre du sujet d’un message.</summary>
-public enum GenreSujet
-{
-    /// <summary>
-    /// Affaire is the default genre of a SujetEmail when none is given.
-    /// </summary>
-    Affaire,
-    Suivi,
-    ProjetLongTerme,
-    ProjetOperationnel,
-    /// <summary>
-    /// This is the last member of the enum.
-    /// </summary>
-    Phantasme,
-}
-
 /// <summary>
 /// Les données d’un message (GUIDE.md §5.4, §5.4.6, §12) : le sujet avec ses contacts et son
 /// genre.

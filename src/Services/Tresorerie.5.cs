@@ -208,18 +208,4 @@ public static partial class Tresorerie
         EvenementPaiement? Evenement = null,
         MouvementPrevu? AvantRetard = null,
         decimal PayeNonRapproche = 0m);
-
-    public partial record Sources(
-        List<Document> Documents,
-        List<Reglement> Reglements,
-        List<Commande> Commandes,
-        List<BulletinSalaire> Bulletins,
-        List<Salarie> Salaries,
-        List<Tiers> Tiers,
-        List<Planning> Plannings,
-        List<SoldeBancaire> Soldes,
-        List<EtapePaiement> EcheancierDefaut,
-        List<Chantier>? Chantiers,
-        List<Affaire>? Affaires,
-        List<Impot>? Impots);
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DalsaLix.Models;
 using DalsaLix.Services;
-using DalsaLix.Services.RapprochementManuel;
+using static DalsaLix.Services.RapprochementManuel;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.ViewModels

@@ -5,7 +5,6 @@ using DalsaLix.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Npgsql;
-using T = DalsaLix.Fr.T;
 
 namespace DalsaLix.ViewModels;
 

@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.Input;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using static DalsaLix.Services.TableauDeBord;
+using Ligne = DalsaLix.Services.TableauDeBord.Ligne;
 
 namespace DalsaLix.ViewModels;
 

@@ -9,6 +9,7 @@ using Avalonia.Input.Platform;
 using Avalonia.Input.Raw;
 using Avalonia.Platform;
 using Avalonia.Threading;
+using Pointer = Avalonia.Input.Pointer;
 
 namespace DalsaLix.Services.AideEcran;
 

@@ -5,5 +5,5 @@ namespace DalsaLix.Services.AideEcran;
 /// </summary>
 public interface ISourceImage
 {
-    (int, int, byte[]) Capturer();
+    (int largeur, int hauteur, byte[] octets) Capturer();
 }
