@@ -264,6 +264,9 @@ public static class Base
 /// <summary>Schéma de la base différent des versions acceptées par l'appli.</summary>
 public sealed partial class SchemaIncompatibleException : InvalidOperationException
 {
+    public SchemaIncompatibleException(int attendue, int? trouvee)
+        : base(trouvee > attendue ? T.Err_MiseAJourRequise : T.Err_BaseNonAJour) => (Attendue, Trouvee) = (attendue, trouvee);
+
     /// <summary>Version la plus haute acceptée par l'appli.</summary>
     public int Attendue { get; }
 

@@ -133,9 +133,9 @@ public static partial class Donnees
             .Where(d => d.Type == TypeDocument.Facture && d.CommandeIds.Count > 0).ToList();
         // The first argument lists the deposits involved, and the delegate builds the carried-over
         // payments from them.
-        var passes = Preparer(factures.SelectMany(jjg).ToList(), () => factures.SelectMany((Document f) =>
+        var passes = Preparer(factures.SelectMany(ReglementsDesCommandes).ToList(), () => factures.SelectMany((Document f) =>
         {
-            var acomptes = jjg(f);
+            var acomptes = ReglementsDesCommandes(f);
             // An invoice whose orders have no deposit yields nothing.
             if (acomptes == null || acomptes.Count <= 0) return new List<Reglement>();
             return RapprochementManuel.PasserAcomptes(f, f.Reste, acomptes, r =>
@@ -155,15 +155,16 @@ public static partial class Donnees
         return [.. fiches, .. passes.Except<object>(fiches)];
     }
 
+    private static bool horsConnexion;
     public static bool HorsConnexion
     {
-        get => jjd;
+        get => horsConnexion;
         internal set
         {
             // The event fires only on an actual change, so listeners never see two notifications
             // in a row for the same state.
-            if (jjd == value) return;
-            jjd = value;
+            if (horsConnexion == value) return;
+            horsConnexion = value;
             ConnexionChangee?.Invoke();
         }
     }

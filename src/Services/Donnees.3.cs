@@ -240,10 +240,10 @@ public static partial class Donnees
     /// le signal en attente.</summary>
     public static TimeSpan DelaiRafale
     {
-        get => jje;
+        get => delaiRafale;
         set
         {
-            jje = value;
+            delaiRafale = value;
             // Stopping here means a window already open is not finished with the old delay.
             rafale?.Stop();
             // A signal still pending is dropped, not delivered.

@@ -84,7 +84,7 @@ public static partial class Donnees
             : (null, 1, null);
     }
 
-    public static Document NouveauDocument(TypeDocument type, Sens sens, int tiersId)
+    public static Document NouveauDocument(TypeDocument type, Sens sens, int tiersId = 0)
     {
         var d = new Document
         {

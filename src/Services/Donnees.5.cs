@@ -31,7 +31,7 @@ public static partial class Donnees
     }
 
     /// <summary>Encaissement ou paiement, pré-rempli pour solder une facture (montant restant, échéance)</summary>
-    public static Reglement NouveauReglement(Sens sens, int tiersId, Document? facture)
+    public static Reglement NouveauReglement(Sens sens, int tiersId = 0, Document? facture = null)
     {
         var r = new Reglement
         {
@@ -117,7 +117,7 @@ public static partial class Donnees
         ?? Reglements.FirstOrDefault(r => r.PiecesJointes.Any(x => x.Nom == nom))
         ?? Salaries.FirstOrDefault(s => s.PiecesJointes.Any(x => x.Nom == nom))
         ?? DemandesPrix.FirstOrDefault(d => d.PiecesJointes.Any(x => x.Nom == nom))
-        ?? ComptesCourants.FirstOrDefault(l => l.PiecesJointes.Any(x => x.Nom == nom))
+        ?? (object?)ComptesCourants.FirstOrDefault(l => l.PiecesJointes.Any(x => x.Nom == nom))
         ?? Impots.FirstOrDefault(i => i.PiecesJointes.Any(x => x.Nom == nom));
 
     /// <summary>Les pièces neuves et en attente de cette fiche, avec leurs octets</summary>
@@ -162,7 +162,7 @@ public static partial class Donnees
         // un export Gestor porte dans son nom le numéro de sa facture : il est repris
         // sur la facture client qui n'en a pas encore
         if (fiche is Document { Type: TypeDocument.Facture, Sens: Sens.Client, NumeroGestor: null or "" } doc
-            && Document.NumeroGestorDuFichier(Path.GetFileName(source)) is { } numeroGestor)
+            && Models.Document.NumeroGestorDuFichier(Path.GetFileName(source)) is { } numeroGestor)
             doc.NumeroGestor = numeroGestor;
 
         var piece = new PdfJoint(nom, designation ?? PdfJoint.DesignationParDefaut(Path.GetFileName(source)))

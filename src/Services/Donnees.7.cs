@@ -41,7 +41,7 @@ public static partial class Donnees
             List<object> fiches = FichesDu(t);
             // The last count groups affairs, follow-up notes, price requests and bank movements
             // under one figure.
-            return Langues.F(T.Fus_Contenu, fiches.Count(x => x is Document d && d.Type == TypeDocument.Facture), fiches.Count(x => x is Document d && d.Type == TypeDocument.Devis), fiches.Count(x => x is Commande), fiches.Count(x => x is Reglement), fiches.Count(x => x is Affaire or NoteSuivi or DemandePrix or MouvementBancaire));
+            return Langues.F(T.Fus_Contenu, fiches.Count(x => x is Document d && d.Type == TypeDocument.Facture), fiches.Count(x => x is Document d && d.Type == TypeDocument.Devis), fiches.Count(x => x is Commande), fiches.Count(x => x is Reglement), fiches.Count(x => x is Models.Affaire or NoteSuivi or DemandePrix or MouvementBancaire));
         }
 
         // Numéros communs en facture/devis, signalés avant fusion (risque de fiches jumelles).
@@ -221,7 +221,7 @@ public static partial class Donnees
     {
         // The shared list is served from the per-invoice index; any other list is filtered by
         // invoice id.
-        List<Reglement> liste = ReferenceEquals(reglements, Reglements) ? ReglementsPar.Facture[f.Id] : reglements.Where(r => r.FactureId == f.Id).ToList();
+        List<Reglement> liste = ReferenceEquals(reglements, Reglements) ? ReglementsPar.Facture[f.Id].ToList() : reglements.Where(r => r.FactureId == f.Id).ToList();
         if (liste.Count == 0) return EtatsRapprochement[0];
         // One pending payment makes the whole invoice pending, whatever the paid total.
         if (liste.Any(r => r.EnAttente)) return EtatsRapprochement[1];

@@ -607,7 +607,7 @@ public static partial class Donnees
     /// <summary>
     /// Un paiement de salaire, rattaché au bulletin et portant son solde.
     /// </summary>
-    public static Reglement NouveauReglementSalaire(int salarieId, BulletinSalaire? bulletin)
+    public static Reglement NouveauReglementSalaire(int salarieId, BulletinSalaire? bulletin = null)
     {
         var r = NouveauReglement(Sens.Fournisseur, 0);
         (r.SalarieId, r.BulletinId) = (salarieId, bulletin?.Id);

@@ -32,12 +32,12 @@ public static partial class Donnees
 
         /// <param name="r">copie des règlements</param>
         private static IndexReglements Indexer(List<Reglement> r) => new(
-            Regrouper(r, x => x.FactureId),
-            Regrouper(r, x => x.CommandeId),
-            Regrouper(r, x => x.SalarieId),
-            Regrouper(r, x => x.ImpotId),
-            Regrouper(r, x => x.AffaireId),
-            Regrouper(r, x => x.CompteCourantId));
+            IndexerPar(r, x => x.FactureId),
+            IndexerPar(r, x => x.CommandeId),
+            IndexerPar(r, x => x.BulletinId),
+            IndexerPar(r, x => x.CompteCourantId),
+            IndexerPar(r, x => x.ImpotId),
+            IndexerPar(r, x => x.MouvementId));
 
         /// <summary>
         /// L'index se refait à la prochaine lecture
@@ -288,15 +288,15 @@ public static partial class Donnees
         private static object[] AvecFacturesSociales(object[] fiches)
         {
             // Only bulletins not yet saved trigger the recalculation.
-            var bulletins = fiches.OfType<BulletinSalaire>().Where(b => !Enregistré(b)).ToList();
+            var bulletins = fiches.OfType<BulletinSalaire>().Where(b => Stockage.Version(b) == 0).ToList();
             if (bulletins.Count == 0) return fiches;
             // Un bulletin qui déménage arrive seul : il faut recalculer les deux mois
             try
             {
                 // This filter keeps bulletins already saved, while the list above holds only
                 // unsaved ones, so here it yields no months.
-                var mois = bulletins.Where(b => Enregistré(b)).Select(b => (DateTime?)b.Date).OfType<DateTime>();
-                var touchés = bulletins.Select(b => b.Date).Concat(mois);
+                var mois = bulletins.Where(b => Stockage.Version(b) > 0).Select(b => b.Periode).OfType<DateTime>();
+                var touchés = bulletins.Select(b => b.Periode).OfType<DateTime>().Concat(mois);
                 // The saved list minus the bulletins in this batch, plus their new values, gives
                 // the payroll as it will be after the save, and that is what the amounts are
                 // computed from.

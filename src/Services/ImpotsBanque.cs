@@ -17,7 +17,7 @@ public static class ImpotsBanque
     /// <summary>
     /// L'écart toléré, en jours, entre la date du prélèvement et celle de l'impôt.
     /// </summary>
-    private const int JoursModele = 15;
+    internal const int JoursModele = 15;
 
     /// <summary>Les libellés des frais bancaires.</summary>
     private static readonly Regex ReFrais = new(
@@ -61,7 +61,7 @@ public static class ImpotsBanque
     public static List<Lien> Rapprochements(IReadOnlyList<MouvementBancaire> libres)
     {
         // Only taxes the business pays that are not yet settled can receive a debit.
-        List<Impot> aCouvrir = Donnees.Impots.Where(i => i.Sens == SensImpot.Paye && !i.Regle).ToList();
+        List<Impot> aCouvrir = Donnees.Impots.Where(i => i.Sens == Sens.Fournisseur && i.Regle == 0).ToList();
         var liens = new List<Lien>();
 
         // Un seul mouvement par impôt, et un montant qui n'appartient qu'à lui :

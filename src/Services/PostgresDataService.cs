@@ -12,6 +12,8 @@ namespace DalsaLix.Services;
 /// </summary>
 public class ConflitException : Exception
 {
+    public ConflitException(object fiche) : base(T.Err_Conflit) => Fiche = fiche;
+
     /// <summary>Version la plus récente détectée sur le serveur.</summary>
     public object? Fiche { get; }
 }
@@ -29,6 +31,8 @@ public class BulletinException : InvalidOperationException
 /// porte le code renvoyé (ex 403 fonction non autorisée, 500 opération refusée).</summary>
 public class ServeurErreurException : NpgsqlException
 {
+    public ServeurErreurException(int code) : base($"Erreur du serveur ERP ({code})") => Code = code;
+
     /// <summary>
     /// Business code returned by the server, such as 403 or 500, as opposed to a network failure.
     /// </summary>
