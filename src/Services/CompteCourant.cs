@@ -31,7 +31,7 @@ public static class CompteCourant
     /// </summary>
     public static List<Lien> Rapprochements(IReadOnlyList<MouvementBancaire> libres)
     {
-        var lignes = Donnees.ComptesCourants.Where(l => l.Report).ToList();
+        var lignes = Donnees.ComptesCourants.Where(l => !l.Report).ToList();
         var liens = new List<Lien>();
         var libresEncore = lignes.Where(l => !liens.Any(x => x.Ligne == l)).ToList();
         // Movements without a date are dropped here because Correspond reads both dates with no
