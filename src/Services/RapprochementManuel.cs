@@ -22,20 +22,20 @@ public static class RapprochementManuel
     /// à payer plus ce que les règlements en attente ont payé sans passer par le relevé.</summary>
     public static FicheARapprocher Decrire(object fiche)
     {
-        var attente = Donnees.Reglements.Where(r => r.EnAttente && LigneFiche.Paie(r, fiche))
-            .OrderBy(r => r.Date).ToList();
+        var index = Donnees.ReglementsPar;
+        var (date, reste, lies) = fiche switch
+        {
+            Document d => (d.Date, d.Reste, index.Facture[d.Id]),
+            Commande c => (c.Date, c.ResteAPayer, index.Commande[c.Id]),
+            BulletinSalaire b => (b.Periode, b.Reste, index.Bulletin[b.Id]),
+            LigneCompteCourant l => (l.Date, l.Reste, index.CompteCourant[l.Id]),
+            Impot i => (i.Date, i.Reste, index.Impot[i.Id]),
+            _ => ((DateTime?)null, 0m, Enumerable.Empty<Reglement>()),
+        };
+        var attente = lies.Where(r => r.EnAttente && LigneFiche.Paie(r, fiche)).OrderBy(r => r.Date).ToList();
         var sens = SensDe(fiche);
         // A payment in the opposite direction (a refund) lowers what it settles.
         decimal enAttente = attente.Sum(r => r.Sens == sens ? r.Montant : -r.Montant);
-        var (date, reste) = fiche switch
-        {
-            Document d => (d.Date, d.Reste),
-            Commande c => (c.Date, c.ResteAPayer),
-            BulletinSalaire b => (b.Periode, b.Reste),
-            LigneCompteCourant l => (l.Date, l.Reste),
-            Impot i => (i.Date, i.Reste),
-            _ => ((DateTime?)null, 0m),
-        };
         return new(fiche, date, attente, reste + enAttente);
     }
 
