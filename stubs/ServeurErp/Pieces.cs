@@ -31,23 +31,18 @@ public static class Pieces
         return nom;
     }
 
-    public static async Task<JsonNode?> Renommer(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
-    {
-        await Fiches.Commande(c, "UPDATE piece SET designation = @d WHERE nom = @n",
-            ("d", corps.Texte("designation")), ("n", await Piece(a, c, corps.Texte("nom")))).ExecuteNonQueryAsync();
-        return null;
-    }
+    public static Task<JsonNode?> Renommer(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
+        => Changer(a, c, corps, "UPDATE piece SET designation = @v WHERE nom = @n", corps.Texte("designation"));
 
-    public static async Task<JsonNode?> Retirer(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
-    {
-        await Fiches.Commande(c, "DELETE FROM piece WHERE nom = @n", ("n", await Piece(a, c, corps.Texte("nom")))).ExecuteNonQueryAsync();
-        return null;
-    }
+    public static Task<JsonNode?> Retirer(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
+        => Changer(a, c, corps, "DELETE FROM piece WHERE nom = @n", null);
 
-    public static async Task<JsonNode?> Modifier(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
+    public static Task<JsonNode?> Modifier(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
+        => Changer(a, c, corps, "UPDATE piece SET contenu = @v WHERE nom = @n", corps.Octets("contenu"));
+
+    static async Task<JsonNode?> Changer(Appel a, NpgsqlConnection c, JsonObject corps, string sql, object? valeur)
     {
-        await Fiches.Commande(c, "UPDATE piece SET contenu = @c WHERE nom = @n",
-            ("c", corps.Octets("contenu")), ("n", await Piece(a, c, corps.Texte("nom")))).ExecuteNonQueryAsync();
+        await Fiches.Commande(c, sql, ("n", await Piece(a, c, corps.Texte("nom"))), ("v", valeur)).ExecuteNonQueryAsync();
         return null;
     }
 

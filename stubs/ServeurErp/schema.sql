@@ -296,7 +296,7 @@ CREATE TABLE bulletin (
     net_a_payer numeric NOT NULL DEFAULT 0,
     cotisations_patronales numeric NOT NULL DEFAULT 0,
     notes text NOT NULL DEFAULT '',
-    numero_gestor text NOT NULL DEFAULT '',
+    numero_gestor text DEFAULT '',             -- NumerosGestor.Retirer may send null
     export_gestor boolean NOT NULL DEFAULT false
 );
 
@@ -335,7 +335,7 @@ CREATE TABLE compte_courant (
     montant numeric NOT NULL DEFAULT 0,
     report boolean NOT NULL DEFAULT false,
     notes text NOT NULL DEFAULT '',
-    numero_gestor text NOT NULL DEFAULT '',
+    numero_gestor text DEFAULT '',             -- NumerosGestor.Retirer may send null
     export_gestor boolean NOT NULL DEFAULT false,
     contrepartie text NOT NULL DEFAULT ''
 );
@@ -351,7 +351,7 @@ CREATE TABLE impot (
     libelle text NOT NULL DEFAULT '',
     montant numeric NOT NULL DEFAULT 0,
     notes text NOT NULL DEFAULT '',
-    numero_gestor text NOT NULL DEFAULT '',
+    numero_gestor text DEFAULT '',             -- NumerosGestor.Retirer may send null
     export_gestor boolean NOT NULL DEFAULT false,
     calcule boolean NOT NULL DEFAULT false
 );
