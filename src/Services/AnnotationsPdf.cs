@@ -6,6 +6,8 @@ using PdfSharp.Pdf.IO;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Writer;
+using Page = UglyToad.PdfPig.Content.Page;
+using PdfRectangle = UglyToad.PdfPig.Core.PdfRectangle;
 
 namespace DalsaLix.Services;
 

@@ -2,6 +2,9 @@ using DalsaLix.Models;
 using QuestPDF.Fluent;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
+using Colors = QuestPDF.Helpers.Colors;
+using Document = DalsaLix.Models.Document;
+using Image = QuestPDF.Infrastructure.Image;
 
 namespace DalsaLix.Services;
 

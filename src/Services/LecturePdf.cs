@@ -206,7 +206,7 @@ public static class LecturePdf
             ? d : null;
 }
 
-/// <summary>L'OCR d'un PDF image par le serveur, avec un cache local des rendus
+/// <summary>L'OCR d'un PDF image (OcrWindows), avec un cache local des rendus
 /// dans le dossier temporaire.</summary>
 public static class OcrLocal
 {
@@ -216,7 +216,7 @@ public static class OcrLocal
     private static readonly Dictionary<string, string> dejaLus = new();
     private static readonly Queue<string> ordre = new();
 
-    /// <summary>Nombre de passages réellement envoyés au serveur OCR.</summary>
+    /// <summary>Nombre de passages réellement lancés à l'OCR.</summary>
     public static int Lancements { get; private set; }
 
     /// <summary>Le PDF rendu par l'OCR, dans un fichier temporaire que l'appelant
@@ -246,10 +246,10 @@ public static class OcrLocal
             }
         try
         {
-            // This counts attempts sent to the server, including ones that fail; cache hits are
+            // This counts OCR runs, including ones that fail; cache hits are
             // not counted.
             Lancements++;
-            if (await LectureServeur.Convertir(cheminPdf, sortie, agrandi, epars)
+            if (await Task.Run(() => OcrWindows.Convertir(cheminPdf, sortie, agrandi, epars))
                     && File.Exists(sortie))
             {
                 Memoriser(empreinte, sortie);

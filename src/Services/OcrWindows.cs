@@ -6,6 +6,7 @@ using SkiaSharp;
 using Tesseract;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
+using RenderOptions = PDFtoImage.RenderOptions;
 
 namespace DalsaLix.Services;
 
