@@ -39,7 +39,7 @@ public static class Affectations
         // Only documents still without a site are touched; one already attached keeps its site.
         foreach (var d in factures.Where(d => d.ChantierId is null))
             d.ChantierId =
-                (d.Sens == SensFacture.Vente
+                (d.Sens == Sens.Client
                     ? d.DevisOrigineId is { } devis
                         ? Donnees.Documents.FirstOrDefault(x => x.Id == devis)
                             ?.ChantierId
@@ -47,7 +47,7 @@ public static class Affectations
                     : d.CommandeIds.Select(id =>
                             commandes.FirstOrDefault(c => c.Id == id)
                             ?? Donnees.Commande(id))
-                        .FirstOrDefault(c => c.Dependance == TypeCommande.Referencee)
+                        .FirstOrDefault(c => c?.ChantierId is not null)
                         ?.ChantierId)
                 ?? chantierId;
     }

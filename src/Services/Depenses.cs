@@ -92,8 +92,8 @@ public static class Depenses
         decimal marge = d.Lignes.Sum(l => l.MainOeuvre.Sum(m => Calculs.Arrondi((m.Vente - m.Revient) * l.Quantite)));
         return d.Lignes
             .SelectMany(l => l.PartsParCategorie(mainOeuvreId))
-            .GroupBy(p => Nom(noms, p.categorie, d.CategorieId))
-            .Select(g => new LigneBudget(g.Key, g.Sum(p => p.part),
+            .GroupBy(p => Nom(noms, p.Categorie, d.CategorieId))
+            .Select(g => new LigneBudget(g.Key, g.Sum(p => p.Montant),
                                          avecMainOeuvre && g.Key == Nom(noms, mainOeuvreId, d.CategorieId) ? marge : null))
             .Where(l => l.BudgetHT != 0)
             .OrderBy(l => l.Categorie == SansCategorie).ThenBy(l => l.Categorie)

@@ -73,7 +73,7 @@ public static class Simulation
         // remark.
         if (SansEffet(h, liste, s)) return liste;
         MouvementPrevu Marque(MouvementPrevu m) => m with { Remarque = Tresorerie.Joindre(m.Remarque, remarque) };
-        MouvementPrevu Nouveau(DateTime date, Rubrique r, decimal montant) => new(date, r, h.Libelle, scenario, montant, remarque);
+        MouvementPrevu Nouveau(DateTime date, Rubrique r, decimal montant) => new(date, r, h.Libelle, scenario, montant, remarque, h);
         List<MouvementPrevu> Change(Func<MouvementPrevu, MouvementPrevu?> f) =>
             liste.Select(m => Vise(h, m) ? f(m) is { } x ? Marque(x) : null : m).OfType<MouvementPrevu>().ToList();
 

@@ -31,7 +31,7 @@ public static partial class Tresorerie
         foreach (var b in s.Bulletins.Where(b => b.Periode is { } p
             && p.Date >= FacturesSociales.Mois(depart)))
         {
-            var verse = s.Reglements.Where(r => r.BulletinSalaireId == b.Id)
+            var verse = s.Reglements.Where(r => r.BulletinId == b.Id)
                 .Sum(r => r.MontantSalaire);
             var reste = b.NetAPayer - verse;
             // A difference under one cent counts as paid, so rounding leftovers create no
@@ -43,7 +43,7 @@ public static partial class Tresorerie
                     Joindre([T.Tre_Salaire, b.LibellePeriode]),
                     s.Salaries.FirstOrDefault(x => x.Id == b.SalarieId)?.ToString() ?? "",
                     -reste, "", b, null, null,
-                    s.Reglements.Where(r => r.BulletinSalaireId == b.Id)
+                    s.Reglements.Where(r => r.BulletinId == b.Id)
                         .Sum(r => r.MontantSalaire)));
             }
         }
@@ -58,7 +58,7 @@ public static partial class Tresorerie
                 var reelsDuMois = new List<BulletinSalaire>();
                 // Repeats the last earlier monthly payslip only when the month has none yet.
                 // Otherwise the month would be counted twice.
-                if (!s.Bulletins.Any(b => Extra(b, sal.Id, m, false)))
+                if (!s.Bulletins.Any(b => EstBulletin(b, sal.Id, m, false)))
                 {
                     var dernier = s.Bulletins
                         .Where(b => b.SalarieId == sal.Id && !b.PagaExtra
@@ -68,13 +68,13 @@ public static partial class Tresorerie
                 }
                 var sorti = sal.DateSortie is { } d && FacturesSociales.Mois(d) == m;
                 if ((m.Month is 6 or 12 || sorti)
-                    && !s.Bulletins.Any(b => Extra(b, sal.Id, m, true)))
+                    && !s.Bulletins.Any(b => EstBulletin(b, sal.Id, m, true)))
                 {
                     var semestre = ExtraEstime(sal, new DateTime(m.Year, m.Month <= 6 ? 6 : 12, 1), s.Bulletins);
                     // A leaver's extra is always the prorated estimate, never last year's amount,
                     // since presence is partial.
                     var ancien = sorti ? null
-                        : s.Bulletins.FirstOrDefault(b => Extra(b, sal.Id, m.AddYears(-1), true));
+                        : s.Bulletins.FirstOrDefault(b => EstBulletin(b, sal.Id, m.AddYears(-1), true));
                     // Last year's extra wins only while it stays within 100 of the prorated
                     // estimate, or when there is no estimate. Example: 1,480 against an estimate
                     // of 1,550 keeps 1,480. 1,300 would switch to 1,550.
@@ -132,7 +132,7 @@ public static partial class Tresorerie
         var part = PartDuSemestre(sal, mois);
         var historique = bulletins.Where(b =>
             b.SalarieId == sal.Id
-            && b.Periode is { } p && InclutPeriode(p, mois.AddYears(-1))).ToList();
+            && b.Periode is { } p && p >= mois.AddYears(-1)).ToList();
         // The model extra is rescaled by its own presence share. An extra paid for a half semester
         // is doubled before applying the current share. A model share of 0 would divide by zero,
         // so that case falls back to the last monthly payslip with share 1.
@@ -298,7 +298,7 @@ public static partial class Tresorerie
     /// </summary>
     public static DateTime? FinTravaux(Affaire a, Sources s)
     {
-        var pose = s.Plannings.Where(p => p.AffaireId == a.Id).Select(p => (DateTime?)p.Jour).Max();
+        var pose = a.ChantierId is { } c ? s.Plannings.Where(p => p.ChantierId == c).Select(p => (DateTime?)p.Au).Max() : null;
         // Duration in weeks counts the start day. Example: starts Monday and lasts 2 weeks, so it
         // ends on the Sunday 13 days later.
         return pose ?? a.DateFinPrevue ?? (a.DureeSemaines is > 0 && a.DateDebutPrevue is { } d
@@ -323,6 +323,6 @@ public static partial class Tresorerie
     /// début prévu.
     /// </summary>
     public static DateTime? DebutTravaux(Affaire a, Sources s) =>
-        s.Plannings.Where(p => p.AffaireId == a.Id).Select(p => (DateTime?)p.Jour).Min()
+        (a.ChantierId is { } c ? s.Plannings.Where(p => p.ChantierId == c).Select(p => (DateTime?)p.Du).Min() : null)
             ?? a.DateDebutPrevue;
 }

@@ -17,16 +17,16 @@ public static partial class Tresorerie
         var net = 3000; var ecrit = 12000; var nouvellesFct = 18000; var salaires = 5000;
         var hta = 50m; var ttc = 500m; var fonc = 2000m;
 
-        // A struct passed by ref, so helpers that add to affaires or set acompte update this same
-        // context.
+        // The test's shared context: its dates, the affaires list the helpers add to, and the
+        // invoices it reuses.
         ContexteTest b = default;
         b.depart = new DateTime(2026, 11, 12);
         b.fin = b.depart.AddMonths(12);
         b.affaires = [];
 
-        var devis = NouveauDevis(10, "Accepté", 10000,
-            [Etape(30, EvenementPaiement.Signature, 0), Etape(40, EvenementPaiement.DebutTravaux, 0), Etape(30, EvenementPaiement.FinTravaux, 15)], ref b);
-        (devis.ChantierId, AffaireDu(devis, ref b).ChantierId) = (5, 5);
+        var devis = Signer(10, "Accepté", 10000,
+            [Etape(30, EvenementPaiement.Signature, 0), Etape(40, EvenementPaiement.DebutTravaux, 0), Etape(30, EvenementPaiement.FinTravaux, 15)], b.affaires);
+        (devis.ChantierId, AffaireDe(devis, b.affaires).ChantierId) = (5, 5);
 
         b.acompte = new Document { Id = 11, Type = TypeDocument.Facture, Sens = Sens.Client, Statut = "Émise", DevisOrigineId = 10, AffaireId = 10,
             Lignes = [new Ligne { Quantite = 1, PrixUnitaire = net, TauxTva = 0 }] };
@@ -35,43 +35,43 @@ public static partial class Tresorerie
                                    new Planning { ChantierId = 5, Du = new DateTime(2026, 12, 10), Au = new DateTime(2027, 1, 29) }];
         List<Document> documents = [devis, b.acompte];
         List<Reglement> reglements = [new Reglement { FactureId = 11, Montant = 3000 }];
-        Verifier(SourcesDe(documents, reglements, planning, null, ref b), ref b);
+        RecettesClients(Source(b.affaires, documents, reglements, planning), b.depart, b.fin);
 
         // Sets a forced date on the third step, then clears it, so the schedule falls back to the
         // planning dates.
-        AffaireDu(devis, ref b).Echeancier[2].DatePrevue = new DateTime(2027, 3, 10);
-        AffaireDu(devis, ref b).Echeancier[2].DatePrevue = null;
+        AffaireDe(devis, b.affaires).Echeancier[2].DatePrevue = new DateTime(2027, 3, 10);
+        AffaireDe(devis, b.affaires).Echeancier[2].DatePrevue = null;
 
         b.acompte!.Lignes[0].PrixUnitaire = ecrit;                         // acompte 3 000 → 12 000
 
         // Clears the affaires from the first scenario so only quote 20 feeds the next receipts.
         b.affaires.Clear();
-        var pr = NouveauDevis(20, "Envoyé", 20000, [Etape(100, EvenementPaiement.DebutTravaux, 0)], ref b);
-        (AffaireDu(pr, ref b).PourcentageReussite, AffaireDu(pr, ref b).DateDebutPrevue) = (40, new DateTime(2027, 3, 1));
+        var pr = Signer(20, "Envoyé", 20000, [Etape(100, EvenementPaiement.DebutTravaux, 0)], b.affaires);
+        (AffaireDe(pr, b.affaires).PourcentageReussite, AffaireDe(pr, b.affaires).DateDebutPrevue) = (40, new DateTime(2027, 3, 1));
         // Single() throws unless exactly one receipt line comes out of the 40 % opportunity.
-        Recettes(SourcesDe([pr], null, null, null, ref b), b.depart, b.fin).Single();
+        Recettes(Source(b.affaires, [pr]), b.depart, b.fin).Single();
 
         var rd = new Document { Id = 21, AffaireId = 20, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Envoyé",
             Date = new DateTime(2026, 10, 15), Lignes = [new Ligne { Quantite = 1, PrixUnitaire = nouvellesFct, TauxTva = 0 }] };
         // A replaced quote alongside its replacement rd, restored to Envoyé afterwards so later
         // checks see it.
         pr.Statut = "Remplacé";
-        Recettes(SourcesDe([pr, rd], null, null, null, ref b), b.depart, b.fin);
+        Recettes(Source(b.affaires, [pr, rd]), b.depart, b.fin);
         pr.Statut = "Envoyé";
 
-        AffaireDu(pr, ref b).ClientExistant = true;
+        AffaireDe(pr, b.affaires).ClientExistant = true;
         b.affaires.Add(new Affaire { Id = 25, Etape = EtapeAffaire.Nouvelle, MontantEstime = salaires, PourcentageReussite = 20,
             DateDebutPrevue = new DateTime(2027, 3, 1) });
         // The Id 25 affaire is removed at once, so the next receipt count again covers only quote
         // 20.
         b.affaires.RemoveAll(a => a.Id == 25);
-        AffaireDu(pr, ref b).DateDebutPrevue = null;
-        Recettes(SourcesDe([pr], null, null, null, ref b), b.depart, b.fin).Single();
-        AffaireDu(pr, ref b).Etape = EtapeAffaire.Perdue;
-        Recettes(SourcesDe([NouveauDevis(30, "Accepté", 1000, [], ref b)], null, null, null, ref b), b.depart, b.fin).Single();
+        AffaireDe(pr, b.affaires).DateDebutPrevue = null;
+        Recettes(Source(b.affaires, [pr]), b.depart, b.fin).Single();
+        AffaireDe(pr, b.affaires).Etape = EtapeAffaire.Perdue;
+        Recettes(Source(b.affaires, [Signer(30, "Accepté", 1000, [], b.affaires)]), b.depart, b.fin).Single();
         // Same empty quote, but with an explicit FinTravaux step at 100 %, which must still yield
         // exactly one line.
-        Recettes(SourcesDe([NouveauDevis(30, "Accepté", 1000, [], ref b)], null, null, [Etape(100, EvenementPaiement.FinTravaux, 10)], ref b),
+        Recettes(Source(b.affaires, [Signer(30, "Accepté", 1000, [], b.affaires)], null, null, [Etape(100, EvenementPaiement.FinTravaux, 10)]),
                  b.depart, b.fin).Single();
 
         // charges : facture fournisseur reçue
@@ -99,5 +99,13 @@ public static partial class Tresorerie
 
         Calculer(new Sources([f1, f2], [], [], [], [], [], [], [new SoldeBancaire("A", b.depart, 1000m)],
                              [], null, null, null), b.depart.AddDays(3), null, true);
+    }
+
+    /// <summary>Le contexte du test de non-régression.</summary>
+    private struct ContexteTest
+    {
+        public DateTime depart, fin;
+        public List<Affaire> affaires;
+        public Document? acompte, f20;
     }
 }

@@ -18,13 +18,13 @@ public static partial class Tresorerie
         var fournisseur = new Tiers { Id = 50, Fournisseur = true, Nom = "Électricité" };
 
         // One supplier invoice, then two invoices from the same supplier a month apart, then an
-        // invoice next to a purchase, each run through Controler.
-        Controler(Jeu([FactureAchat(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5)], [fournisseur], null, null, null, null));
-        Controler(Jeu([FactureAchat(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5), FactureAchat(2, 50, new DateTime(2026, 12, 4), 95m, 1, 5)],
-            [fournisseur], null, null, null, null));
-        Controler(Jeu([FactureAchat(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5), Achat(2, 50, new DateTime(2026, 12, 4), 500m)],
-            [fournisseur], null, null, null, null));
-        DepensesPrevues(Jeu([FactureAchat(1, 50, new DateTime(2026, 8, 5), 80m, 1, 5)], [fournisseur], null, null, null, null), depart, fin)
+        // invoice next to a purchase, each run through the expense forecast.
+        DepensesPrevues(Jeu([Recurrente(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5)], [fournisseur], null, null, null, null), depart, fin);
+        DepensesPrevues(Jeu([Recurrente(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5), Recurrente(2, 50, new DateTime(2026, 12, 4), 95m, 1, 5)],
+            [fournisseur], null, null, null, null), depart, fin);
+        DepensesPrevues(Jeu([Recurrente(1, 50, new DateTime(2026, 11, 5), 80m, 1, 5), Facture(2, 50, new DateTime(2026, 12, 4), 500m)],
+            [fournisseur], null, null, null, null), depart, fin);
+        DepensesPrevues(Jeu([Recurrente(1, 50, new DateTime(2026, 8, 5), 80m, 1, 5)], [fournisseur], null, null, null, null), depart, fin)
             .Where(m => m.Rubrique == Rubrique.ChargesRecurrentes && m.Element is Tiers).ToList();
 
         BulletinSalaire BAvec(int id, DateTime mois, bool extra, decimal nif, decimal nom, decimal non, decimal irpf) => new()
@@ -58,7 +58,7 @@ public static partial class Tresorerie
 
         // Social-security return for October, due 30 November, to check it lines up with the
         // payslip charges for that month.
-        var declSoc = Achat(5, 60, new DateTime(2026, 10, 31), 400m);
+        var declSoc = Facture(5, 60, new DateTime(2026, 10, 31), 400m);
         declSoc.PeriodeGeneree = "SS 2026-10";
         declSoc.Echeance = new DateTime(2026, 11, 30);
         DepensesPrevues(Jeu([declSoc], null, null, bssAvec, [sal], payes), depart, fin)
@@ -66,7 +66,7 @@ public static partial class Tresorerie
 
         // Fourth-quarter income tax return due 20 January; it is checked against the amounts
         // withheld on the payslips.
-        var declIrpf = Achat(6, 61, new DateTime(2026, 12, 31), 80m);
+        var declIrpf = Facture(6, 61, new DateTime(2026, 12, 31), 80m);
         declIrpf.PeriodeGeneree = "IRPF 2026-T4";
         declIrpf.Echeance = new DateTime(2027, 1, 20);
         Montants(Jeu([declIrpf], null, null, bssAvec, [sal], payes), Rubrique.Irpf)
@@ -86,12 +86,23 @@ public static partial class Tresorerie
             ] };
 
         // Site purchase on job site 7, dated on the start day.
-        var achat = Achat(62, 51, depart, 300m);
+        var achat = Facture(62, 51, depart, 300m);
         achat.ChantierId = 7;
         var devisEnCours = new Document { Id = 61, AffaireId = 61, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Envoyé",
             Lignes = [new Ligne { Quantite = 1, PrixUnitaire = matA, TauxTva = 0 }] };
         DepensesPrevues(Jeu([chantier, achat, devisEnCours], null, null, null, null, null), depart, fin)
             .Where(m => m.Rubrique == Rubrique.AchatsChantiers).ToList().Where(BonPourAchat).ToList();
+
+        // A data set with the affaires above; the lists not given are empty.
+        Sources Jeu(List<Document>? documents, List<Tiers>? tiers, List<Commande>? commandes,
+            List<BulletinSalaire>? bulletins, List<Salarie>? salaries, List<Reglement>? reglements) =>
+            new(documents ?? [], reglements ?? [], commandes ?? [], bulletins ?? [], salaries ?? [], tiers ?? [],
+                [], [], [], null, affaires, null);
+        // The dates and amounts of the expenses of one heading.
+        List<(DateTime, decimal)> Montants(Sources s, Rubrique r) =>
+            DepensesPrevues(s, depart, fin).Where(m => m.Rubrique == r).Select(m => (m.Date, m.Montant)).ToList();
+        // A site purchase drawn from an accepted quote.
+        static bool BonPourAchat(MouvementPrevu m) => m.Element is Document { EstGagne: true };
     }
 
     private const decimal EcartExtraMax = 100m;

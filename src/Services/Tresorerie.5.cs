@@ -49,7 +49,7 @@ public static partial class Tresorerie
         // other status leaves them null and the affair not started.
         var affaire = new Affaire { Id = id,
             Etape = statut == "Accepté"
-                ? EtapeAffaire.LeverageFonds : EtapeAffaire.ChantierNonDemarre,
+                ? EtapeAffaire.Signee : EtapeAffaire.DevisEnvoye,
             Echeancier = new System.Collections.ObjectModel.ObservableCollection<EtapePaiement>(etapes),
             MontantSigne = statut == "Accepté" ? ttc : null,
             DateSignature = statut == "Accepté"
@@ -92,8 +92,8 @@ public static partial class Tresorerie
     // factures clients et acomptes.
     private static List<(DateTime Date, decimal Montant)> RecettesClients(
         Sources s, DateTime depart, DateTime? fin)
-        => Recettes(s, depart, fin)
-            .Where(m => m.Rubrique is Rubrique.FacturesClients or Rubrique.Acomptes)
+        => Recettes(s, depart, fin ?? DateTime.MaxValue)
+            .Where(m => m.Rubrique is Rubrique.FacturesClients or Rubrique.DevisAcceptes)
             .Select(m => (m.Date, m.Montant)).ToList();
 
     // Les recettes de factures clients qui restent prévues quand
@@ -106,7 +106,7 @@ public static partial class Tresorerie
         var encaisse = new Reglement { FactureId = 11, Montant = 3000, Date = date };
         // Only the deposit document and this single payment feed the sources. Every other list is
         // empty.
-        return Recettes(Source(affaires, [acompte], [encaisse]), depart, fin)
+        return Recettes(Source(affaires, [acompte], [encaisse]), depart, fin ?? DateTime.MaxValue)
             .Where(m => m.Rubrique == Rubrique.FacturesClients)
             .Sum(m => m.Montant);
     }

@@ -45,6 +45,17 @@ public static partial class Tresorerie
         /// result directly. With duplicate ids the first match wins.
         /// </summary>
         public string NomTiers(int id) => Tiers.FirstOrDefault(t => t.Id == id)?.ToString() ?? "";
+        /// <summary>Ce qui est déjà déclaré pour une période de charges sociales (« SS 2026-10 »,
+        /// « IRPF 2026-T4 ») : les factures fournisseurs générées pour elle et l'impôt de sa période.</summary>
+        public decimal SommePaiements(string periode)
+        {
+            var mois = FacturesSociales.MoisDe(periode);
+            var (modele, libelle) = periode.StartsWith("SS")
+                ? ("SS", mois is { } m ? FacturesSociales.PeriodeImpotSs(m) : null)
+                : ("111", mois is { } t ? FacturesSociales.PeriodeImpotIrpf(t) : null);
+            return Documents.Where(d => d.Sens == Sens.Fournisseur && d.PeriodeGeneree == periode).Sum(d => d.TotalTTC)
+                + (Impots ?? []).Where(i => i.Modele == modele && i.Periode == libelle).Sum(i => Math.Abs(i.Montant));
+        }
     }
 
     // ── PÉRIODES (bandeau biseauté + grille) ──

@@ -29,7 +29,7 @@ public static partial class Tresorerie
                 yield return new(r.Date!.Value, rubrique, Joindre(doc.Numero, doc.Objet),
                                  NomDuTiers(doc.TiersId),
                                  sens == Sens.Client ? r.Montant : -r.Montant, "", f, null,
-                                 Soldee: r.Montant);
+                                 PayeNonRapproche: r.Montant);
             }
             else if (sens == Sens.Fournisseur && r.FactureId is null)
             {
@@ -37,7 +37,7 @@ public static partial class Tresorerie
                 if (c is null) continue;
                 yield return new(r.Date!.Value, Rubrique.CommandesEnCours, Joindre(c.Numero, c.Designation),
                                  NomDuTiers(c.TiersId),
-                                 -r.Montant, "", c, null, Soldee: r.Montant);
+                                 -r.Montant, "", c, null, PayeNonRapproche: r.Montant);
             }
         }
     }
@@ -59,7 +59,7 @@ public static partial class Tresorerie
             if (a.Gagnee && a.ChantierId is { } chantier)
             {
                 if (!reserveParIntervention.TryGetValue(chantier, out var reserve))
-                    reserve = ChiffreRestantReserve(chantier, s);
+                    reserve = Engagements(chantier, s);
                 // The reserve taken is held between zero and the amount, so a negative reserve
                 // never raises purchases and a large one never turns them negative.
                 var part = Math.Clamp(reserve, 0, montant);
@@ -82,10 +82,10 @@ public static partial class Tresorerie
             if (debut is null) note = Joindre(note, T.Tre_DatesARenseigner);
             // Spreading never starts before the start day, and a missing start date falls back to
             // the start day, with a note asking for the dates.
-            var d0 = Max(debut ?? depart, depart);
+            var d0 = PlusTard(debut ?? depart, depart);
             // A missing or earlier end date collapses to the start, so jours is at least 1 and the
             // loop always runs once.
-            var fin = Max(FinTravaux(a, s) ?? d0, d0);
+            var fin = PlusTard(FinTravaux(a, s) ?? d0, d0);
             int jours = (fin - d0).Days + 1;
             decimal verse = 0;
             for (int i = 0; i < jours; i += 7)

@@ -53,19 +53,6 @@ public static partial class Tresorerie
     /// </summary>
     internal static bool Sorti(Reglement r, DateTime depart) => r.HorsBanque || r.MouvementId is not null || r.Date is null || r.Date <= depart;
 
-    static IEnumerable<MouvementPrevu> ReglementsAVenir(Sources s, DateTime depart, Sens sens)
-    {
-        foreach (var document in s.Documents.Where(f => f.Sens == sens && f.TotalTTC != 0)
-                     .Where(f => f.ReglementPrevu != ModeReglement.Comptant))
-        {
-            // Cash-payment documents are skipped, since they have no schedule to spread.
-            foreach (var (date, montant) in DalsaLix.Models.Calculs.ReglementsPrevusMj(document, depart, s.Reglements.Where(r => r.Sens == sens)))
-                yield return new(date, document.Sens == Sens.Client ? Rubrique.FacturesClients
-                    : RubriqueFournisseur(s, document), Joindre(document.Numero, document.Objet),
-                    s.NomTiers(document.TiersId), sens == Sens.Client ? montant : -montant, "", document);
-        }
-    }
-
     static Rubrique RubriqueFournisseur(Sources s, Document f) =>
         f.PeriodeGeneree.StartsWith("SS") ? Rubrique.SecuriteSociale
         : f.PeriodeGeneree.StartsWith("IRPF") ? Rubrique.Irpf
@@ -84,7 +71,7 @@ public static partial class Tresorerie
         var res = TableauDeBord.AEncaisser(s.Documents, s.Reglements).Select(l => new MouvementPrevu(
             l.Date ?? depart, Rubrique.FacturesClients, Joindre(l.Numero, l.Libelle), l.Tiers,
             l.Montant, "", l.Element)).ToList();
-        res.AddRange(ReglementsAVenir(s, depart, Sens.Client));
+        res.AddRange(ReglementsPrevus(s, depart, Sens.Client));
         foreach (var a in AffairesPrevues(s))
             res.AddRange(EtapesDeLAffaire(a, s, depart));
         return Garder(res, depart, fin);
@@ -131,7 +118,7 @@ public static partial class Tresorerie
             var date = e.DatePrevue ?? ref_?.AddDays(e.DelaiJours);
             // Deals not yet won are weighted by their success rate. Example: 10 000 at 40 % shows
             // 4 000.
-            yield return new MouvementPrevu(date ?? depart, accepte ? Rubrique.CommandesClients : Rubrique.PrevisionnelPondere,
+            yield return new MouvementPrevu(date ?? depart, accepte ? Rubrique.DevisAcceptes : Rubrique.DevisEnCours,
                 Joindre(a.Numero, a.Intitule), s.NomTiers(a.TiersId),
                 accepte ? restant : DalsaLix.Models.Calculs.Arrondi(restant * (a.PourcentageReussite) / 100),
                 date is null ? Joindre(remarque, T.Tre_DatesARenseigner) : remarque, element, Evenement: e.Evenement);
@@ -145,17 +132,17 @@ public static partial class Tresorerie
             .Select(l => new MouvementPrevu(l.Item1.Date ?? depart, Rubrique.FacturesFournisseurs,
                 Joindre(l.Item1.Numero, l.Item1.Objet), s.NomTiers(l.Item1.TiersId), -l.Item2,
                 "", l.Item1)).ToList();
-        res.AddRange(ReglementsAVenir(s, depart, Sens.Fournisseur));
-        res.AddRange(AchatsDesDevis(s, depart));
+        res.AddRange(ReglementsPrevus(s, depart, Sens.Fournisseur));
+        res.AddRange(AchatsPrevus(s, depart));
         // Commandes citées sur les factures fournisseurs : déjà comptées, sinon double compte.
-        var citees = s.Documents.Where(f => Relations.FactureFournisseur(f)).SelectMany(f => f.CommandeIds).ToHashSet();
-        // Only received or invoiced orders count. Orders already cited on a supplier invoice are
-        // skipped, so they aren't counted twice.
-        res.AddRange(s.Commandes.Where(c => c.Statut is StatutCommande.CommandeRecue or StatutCommande.Facture && !citees.Contains(c.Id))
-            .Select(c => (Commande: c, Montant: Relations.Montant(c, s.Prix)))
+        var citees = s.Documents.Where(f => f.Type == TypeDocument.Facture && f.Sens == Sens.Fournisseur).SelectMany(f => f.CommandeIds).ToHashSet();
+        // Orders already cited on a supplier invoice are skipped, so they aren't counted twice. What
+        // is left of an order after its payments falls on its date.
+        res.AddRange(s.Commandes.Where(c => !citees.Contains(c.Id))
+            .Select(c => (Commande: c, Montant: Donnees.ResteCommande(c, s.Commandes, s.Documents, s.Reglements)))
             .Where(x => x.Montant > 0)
-            .Select(x => new MouvementPrevu(x.Commande.DateLivraison.GetValueOrDefault(depart), Rubrique.FacturesFournisseurs,
-                Joindre(x.Commande.Numero, Relations.LibelleCommande(x.Commande)), x.Commande.Fournisseur,
+            .Select(x => new MouvementPrevu(x.Commande.Date.GetValueOrDefault(depart), Rubrique.FacturesFournisseurs,
+                Joindre(x.Commande.Numero, x.Commande.Designation ?? ""), s.NomTiers(x.Commande.TiersId),
                 -x.Montant, "", x.Commande)));
         // Charges récurrentes : la dernière facture de chaque série se reconduit jusqu'à la fin de la fenêtre.
         foreach (var derniere in s.Documents.Where(d => d.Sens == Sens.Fournisseur && d.RecurrenceMois is > 0 && d.Date is not null)
@@ -165,7 +152,7 @@ public static partial class Tresorerie
             var date = derniere.Date!.Value;
             // Each projected date keeps the gap between invoice date and due date. With no due
             // date the gap is zero.
-            DateTime Echeance(DateTime periode) => periode + ((derniere.DateEcheance ?? derniere.Date) - derniere.Date).GetValueOrDefault();
+            DateTime Echeance(DateTime periode) => periode + ((derniere.Echeance ?? derniere.Date) - derniere.Date).GetValueOrDefault();
             // The series is anchored to the month start nearest the last invoice date, one month
             // either side. An invoice dated the 30th moves forward to the next 1st, so later
             // months land on the same day.
@@ -190,7 +177,7 @@ public static partial class Tresorerie
             if (i is null || i.Montant >= 0 || i.Date is not { } echeanceImpot || echeanceImpot < depart
                 || i.Reste <= 0.005m) continue;
             var rubrique = i.Modele == "SS" ? Rubrique.SecuriteSociale : i.Modele == "111" ? Rubrique.Irpf
-                : Rubrique.Tva;
+                : Rubrique.Impots;
             res.Add(new MouvementPrevu(echeanceImpot, rubrique,
                 Joindre(i.Nom, i.Libelle), i.Organisme, -i.Reste, "", i));
         }
@@ -198,27 +185,27 @@ public static partial class Tresorerie
         // Salaires ; les bulletins projetés servent aux échéances sociales ci-dessous.
         res.AddRange(Salaires(s, depart, fin, out var projetes));
         // Bulletins réels et projetés fondent les charges sociales et l'IRPF.
-        var bulletins = s.Bulletins.Concat(projetes).Where(b => b.Valide || b.Projete).ToList();
+        var bulletins = s.Bulletins.Concat(projetes).ToList();
         // Months come from both real and projected payslips. Each month gives one social security
-        // payment and one income tax payment.
-        var mois = bulletins.Select(b => b.Periode).Distinct().Order();
+        // payment, each quarter one income tax payment.
+        var mois = bulletins.Select(b => b.Periode).OfType<DateTime>().Select(FacturesSociales.Mois).Distinct().Order();
         foreach (var m in mois)
         {
             var echeance = FacturesSociales.EcheanceSs(m);
             if (echeance < depart || echeance > fin) continue;
             res.Add(new MouvementPrevu(echeance, Rubrique.SecuriteSociale,
                 Langues.F(T.Tre_ObjetSs, $"{m:yyyy-MM}"), "",
-                -Math.Max(0, FacturesSociales.MontantSs(bulletins, m) - s.SommePaiements<ChargeSociale>(FacturesSociales.PeriodeSs(m))),
-                T.Tre_Prevue));
+                -Math.Max(0, FacturesSociales.MontantSs(bulletins, m) - s.SommePaiements(FacturesSociales.PeriodeSs(m))),
+                T.Tre_Prevue, FacturesSociales.PeriodeSs(m)));
         }
-        foreach (var m in mois)
+        foreach (var m in mois.Select(FacturesSociales.Trimestre).Distinct())
         {
             var echeance = FacturesSociales.EcheanceIrpf(m);
             if (echeance < depart || echeance > fin) continue;
             res.Add(new MouvementPrevu(echeance, Rubrique.Irpf,
                 Langues.F(T.Tre_ObjetIrpf, FacturesSociales.PeriodeIrpf(m)[5..]), "",
-                -Math.Max(0, FacturesSociales.MontantIrpf(bulletins, m) - s.SommePaiements<ChargeSociale>(FacturesSociales.PeriodeIrpf(m))),
-                T.Tre_Prevue));
+                -Math.Max(0, FacturesSociales.MontantIrpf(bulletins, m) - s.SommePaiements(FacturesSociales.PeriodeIrpf(m))),
+                T.Tre_Prevue, FacturesSociales.PeriodeIrpf(m)));
         }
         // The floor at the start date, the window cut, dropping amounts under a cent and sorting
         // by date are all done last.

@@ -42,6 +42,6 @@ public static class TresoreriePdf
             t.Lignes.Select(Ligne).ToArray(), [], [], null, lignes));
         return new ContenuFiche(TexteLangue("Tre_TitrePdf", langue), resume, societe.Nom,
             Impression.LignesCoordonnees(societe, langue), "", "", [], sections, societe.Logo,
-            TexteLangue("Imp_Page", langue), "—", paysage: true);
+            TexteLangue("Imp_Page", langue), "—", Paysage: true);
     }
 }
