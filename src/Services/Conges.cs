@@ -75,7 +75,7 @@ public static class Conges
     /// <summary>Le refus d'une nouvelle absence : le salarié est déjà parti. Null quand rien ne s'y oppose.</summary>
     public static string? RefusNouvelleAbsence(Salarie? s, DateTime aujourdhui) =>
         s?.DateSortie is { } sortie && sortie.Date < aujourdhui.Date
-            ? Langues.F(T.Inc_AbsenceSalarieParti, s, Impression.Date(sortie))
+            ? T.Inc_AbsenceSalarieParti
             : null;
 
     /// <summary>Ce qu'il faut confirmer avant d'enregistrer une absence : des heures déjà saisies sur
