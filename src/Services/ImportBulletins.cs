@@ -70,6 +70,15 @@ public static class ImportBulletins
         return resultats;
     }
 
+    /// <summary>Le compte rendu d'un import : une ligne par fichier, avec le bulletin (salarié et
+    /// période) et ce qui reste à vérifier, ou ce qui a empêché l'import.</summary>
+    public static string Bilan(List<Resultat> resultats) => string.Join("\n", resultats.Select(r =>
+        $"  • {r.Fichier} : " + string.Join(" — ", new[]
+        {
+            r.Bulletin is { } b ? $"{b.NomSalarie} {b.LibellePeriode}".Trim() : "",
+            r.Probleme ?? "",
+        }.Where(x => x != ""))));
+
     /// <summary>
     /// Pré-remplit un bulletin à partir du PDF de sa pièce jointe. Renvoie un incident
     /// — PDF illisible, ou doute sur une valeur — ou une chaîne vide si tout a été relu.

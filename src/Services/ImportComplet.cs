@@ -24,7 +24,7 @@ public static partial class ImportComplet
             .Where(f =>
             {
                 string ext = Path.GetExtension(f).ToLowerInvariant();
-                return ext == ".pdf" || (Fenetres.RelevesTexteAutorises && ExtensionsReleve.Contains(ext))
+                return ext == ".pdf" || (ImportReleves.TexteAutorise && ExtensionsReleve.Contains(ext))
                                      || ImportPdf.ExtensionsImage.Contains(ext);
             })
             .Order().ToList();
@@ -55,7 +55,7 @@ public static partial class ImportComplet
             string premiere = File.ReadLines(chemin, Encoding.Latin1).FirstOrDefault() ?? "";
             // A text file is never a statement while text statements are turned off, whatever its
             // first line holds.
-            return Fenetres.RelevesTexteAutorises
+            return ImportReleves.TexteAutorise
                 && (premiere.StartsWith("11") || ReleveCarte.Reconnait(premiere));
         }
         catch { return false; }
@@ -136,7 +136,7 @@ public static partial class ImportComplet
         // Payslips are only those that the expense import set aside in bulletins.
         if (bulletins.Count > 0)
         {
-            var rb = await ImportBulletins.Importer(bulletins, null, (fait, fichier) => progression?.Invoke(fait, bulletins.Count,
+            var rb = await ImportBulletins.Importer(bulletins, (fait, fichier) => progression?.Invoke(fait, bulletins.Count,
                 fichier == "" ? T.Prog_Enregistrement : Langues.F(T.Prog_Lecture, fichier)));
             bilan.Append("\n" + Langues.F(T.Tout_TitreBulletins, bulletins.Count) + "\n" + (rb == null ? T.Fen_EnregistrementImpossible : ImportBulletins.Bilan(rb)) + "\n");
         }

@@ -92,6 +92,27 @@ public static partial class ImportPdf
         return resultats;
     }
 
+    /// <summary>Le PDF détaille une opération de compte (voir <see cref="LecturePdfLocale.DetailMouvement"/>).</summary>
+    private static bool EstDetail(string chemin)
+    {
+        try { return LecturePdfLocale.DetailMouvement(chemin) != null; }
+        catch (Exception e) when (e is InvalidOperationException or IOException) { return false; }
+    }
+
+    /// <summary>Les noms d'origine des fichiers déjà en base : pièces jointes de toutes les fiches
+    /// et relevés PDF gardés.</summary>
+    public static HashSet<string> NomsEnBase()
+    {
+        var pieces = Donnees.Documents.SelectMany(x => x.PiecesJointes)
+            .Concat(Donnees.Impots.SelectMany(x => x.PiecesJointes))
+            .Concat(Donnees.ComptesCourants.SelectMany(x => x.PiecesJointes))
+            .Concat(Donnees.Bulletins.SelectMany(x => x.PiecesJointes))
+            .Concat(Donnees.Commandes.SelectMany(x => x.PiecesJointes))
+            .Concat(Donnees.Reglements.SelectMany(x => x.PiecesJointes));
+        return pieces.Select(pj => Donnees.NomOrigine(pj.Nom))
+            .Concat(Stockage.NomsRelevesPdf(Donnees.SocieteId)).ToHashSet();
+    }
+
     /// <summary>L'opération de compte que ce PDF détaille, retrouvée par sa date et son montant.
     /// Null si le PDF ne reprend pas une opération seule.</summary>
     private static MouvementBancaire? ReleveDuDetail(string chemin)
@@ -565,7 +586,7 @@ public static partial class ImportPdf
         var lu = p with { Tiers = AvecNomFichier(p.Tiers, FournisseurDuNom(fichier)) };
         // The date read from the PDF wins; the file-name date is used only when the read date
         // cannot be parsed, and the raw text is kept as the last resort.
-        return lu with { Date = LecturePdf.Date(p.Date) ?? DateDuNom(fichier)?.ToString("yyyy-MM-dd") ?? p.Date };
+        return lu with { Date = LecturePdf.Date(p.Date)?.ToString("yyyy-MM-dd") ?? DateDuNom(fichier)?.ToString("yyyy-MM-dd") ?? p.Date };
     }
 
     /// <summary>Date en tête du nom de fichier (« 20250918_… »), au format aaaammjj ; null s'il n'y
