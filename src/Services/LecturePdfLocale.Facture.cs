@@ -75,7 +75,7 @@ public static partial class LecturePdfLocale
         var especes = Dernier(Genre.Especes);
         return new DonneesPdf
         {
-            Tiers = TiersDe(rangees, tableau?.Entete ?? rangees.Count, societe),
+            Tiers = TiersDe(rangees, tableau?.Entete ?? rangees.Count, tableau?.Fin ?? rangees.Count, societe),
             Numero = Numero(rangees),
             Date = DateFacture(rangees),
             Echeance = DateIso(ValeurSuivante(ReLibelleEcheance(), rangees).valeur),
@@ -227,7 +227,7 @@ public static partial class LecturePdfLocale
     // ---------------------------------------------------------------- en-tête
 
     /// <summary>Le numéro du document : la première valeur qui porte un chiffre après un libellé
-    /// de facture, puis de numéro, puis de référence ; ni date ni montant.</summary>
+    /// de facture, puis de numéro, puis de référence ; ni numéro fiscal, ni date, ni montant.</summary>
     private static string Numero(List<Rangee> rangees)
     {
         foreach (var libelle in new[] { ReLibelleFacture(), ReLibelleNumero(), ReLibelleReference() })
@@ -237,7 +237,7 @@ public static partial class LecturePdfLocale
                 if (i < 0) break;
                 var numero = valeur.Split(' ', StringSplitOptions.RemoveEmptyEntries)
                     .Select(m => m.Trim('.', ',', ':', ';', '#', '(', ')'))
-                    .FirstOrDefault(m => m.Any(char.IsDigit));
+                    .FirstOrDefault(m => m.Any(char.IsDigit) && !Nifs(m).Any());
                 if (numero != null && DateIso(numero) == "" && Montant(numero) == null) return numero;
                 depuis = i + 1;
             }
@@ -373,15 +373,16 @@ public static partial class LecturePdfLocale
             : new(brut, "", brut.Trim());
     }
 
-    /// <summary>Le tiers du document : parmi les blocs de l'en-tête, celui qui n'est pas la
-    /// société. Celle qui reçoit la facture laisse le bloc de l'émetteur ; celle qui l'émet, le
+    /// <summary>Le tiers du document : parmi les blocs de l'en-tête (ceux du pied de page à
+    /// défaut), celui qui n'est pas la société. Celle qui reçoit la facture laisse le bloc de l'émetteur ; celle qui l'émet, le
     /// bloc du destinataire. Sans numéro fiscal dans son bloc, le tiers prend le premier du
     /// document qui n'est pas celui de la société.</summary>
-    private static TiersPdf TiersDe(List<Rangee> rangees, int finEntete, IdentiteSociete? societe)
+    private static TiersPdf TiersDe(List<Rangee> rangees, int entete, int finTableau, IdentiteSociete? societe)
     {
-        var blocs = Blocs(rangees, finEntete);
+        var blocs = Blocs(rangees, entete, finTableau);
         bool Siens(Bloc b) => societe != null && EstLaSociete(b.Lignes, societe);
-        var parties = blocs.Where(b => !b.Champ && !b.ApresTableau && TiersDu(b).Nom is not null).ToList();
+        var nommes = blocs.Where(b => !b.Champ && TiersDu(b).Nom is not null).ToList();
+        var parties = nommes.Where(b => !b.ApresTableau).ToList() is { Count: > 0 } enTete ? enTete : nommes;
         var siens = parties.Where(Siens).ToList();
         var autres = parties.Except(siens).OrderByDescending(Complet).ToList();
         var choisi = siens.Any(b => b.Destinataire) || siens.Count == 0
@@ -406,21 +407,24 @@ public static partial class LecturePdfLocale
         return new[] { t.NumeroFiscal, t.CodePostal, t.Email, t.Telephone, t.Adresse }.Count(x => x != "");
     }
 
-    /// <summary>Les blocs de texte de la première page : une rangée se coupe aux grands écarts
-    /// entre mots, et les morceaux alignés à gauche sur des rangées proches font un bloc.</summary>
-    private static List<Bloc> Blocs(List<Rangee> rangees, int finEntete)
+    /// <summary>Les blocs de texte de la première page, hors tableau des lignes : une rangée se
+    /// coupe aux grands écarts entre mots, et les morceaux alignés à gauche sur des rangées
+    /// proches font un bloc. Ceux d'après le tableau ne prolongent pas ceux d'avant.</summary>
+    private static List<Bloc> Blocs(List<Rangee> rangees, int entete, int finTableau)
     {
         var blocs = new List<Bloc>();
         var etendues = new Dictionary<Bloc, (double X, double Fin)>();
         for (int i = 0; i < rangees.Count && rangees[i].Page == rangees[0].Page; i++)
         {
+            if (i >= entete && i < finTableau) continue;
+            var apres = i >= finTableau;
             foreach (var (x, fin, texte) in Morceaux(rangees[i]))
             {
-                var bloc = blocs.LastOrDefault(b => b.Derniere < i && i - b.Derniere <= 2
+                var bloc = blocs.LastOrDefault(b => b.Derniere < i && i - b.Derniere <= 2 && b.ApresTableau == apres
                     && (Math.Abs(b.X - x) <= 12 || (x < etendues[b].Fin && fin > etendues[b].X && i - b.Derniere == 1)));
                 if (bloc == null)
                 {
-                    bloc = new Bloc(x, i, texte) { ApresTableau = i > finEntete };
+                    bloc = new Bloc(x, i, texte) { ApresTableau = apres };
                     blocs.Add(bloc);
                 }
                 else
@@ -506,7 +510,7 @@ public static partial class LecturePdfLocale
             if (nif == "" && Nifs(l.Brut).FirstOrDefault() is { } n)
                 nif = (ReNif().Match(l.Brut) is { Success: true } lu ? lu.Groups[1].Value : ReNifSeul().Match(l.Brut).Value).Trim();
             if (email == "" && ReEmail().Match(l.Brut) is { Success: true } e) email = e.Value;
-            if (telephone == "" && !ReIban().IsMatch(l.Brut) && ReTelephone().Match(l.Brut) is { Success: true } t)
+            if (telephone == "" && !ReIban().IsMatch(l.Brut) && !ReNif().IsMatch(l.Brut) && ReTelephone().Match(l.Brut) is { Success: true } t)
                 telephone = (t.Groups[1].Success ? t.Groups[1] : t.Groups[2]).Value.Trim();
             if (RePays().IsMatch(l.Valeur)) { pays = l.Valeur.Trim().TrimEnd('.'); continue; }
             if (LigneHorsNom(l) || ReIban().IsMatch(l.Brut)) continue;
