@@ -374,9 +374,9 @@ public static partial class LecturePdfLocale
     }
 
     /// <summary>Le tiers du document : parmi les blocs de l'en-tête (ceux du pied de page à
-    /// défaut), celui qui n'est pas la société. Celle qui reçoit la facture laisse le bloc de l'émetteur ; celle qui l'émet, le
-    /// bloc du destinataire. Sans numéro fiscal dans son bloc, le tiers prend le premier du
-    /// document qui n'est pas celui de la société.</summary>
+    /// défaut), celui qui n'est pas la société. Celle qui reçoit la facture laisse le bloc de
+    /// l'émetteur ; celle qui l'émet, le bloc du destinataire. Sans numéro fiscal dans son bloc,
+    /// le tiers prend le premier du document qui n'est ni celui de la société ni d'un autre bloc.</summary>
     private static TiersPdf TiersDe(List<Rangee> rangees, int entete, int finTableau, IdentiteSociete? societe)
     {
         var blocs = Blocs(rangees, entete, finTableau);
