@@ -3,12 +3,12 @@ using DalsaLix.Models;
 namespace DalsaLix.Services;
 
 /// <summary>
-/// La lecture d'un bulletin de salaire depuis son fichier (scan compris, par l'OCR du serveur) et
+/// La lecture d'un bulletin de salaire depuis son fichier (scan compris, par l'OCR) et
 /// son contrôle face au salarié.
 /// </summary>
 public static partial class LecturePdfLocale
 {
-    /// <summary>Lit un bulletin de salaire : son texte, ou celui que l'OCR du serveur en tire
+    /// <summary>Lit un bulletin de salaire : son texte, ou celui que l'OCR en tire
     /// pour un scan. Un PDF illisible lève une <see cref="InvalidOperationException"/>.</summary>
     public static async Task<DonneesBulletin> LireBulletin(string chemin)
     {
