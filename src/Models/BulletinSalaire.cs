@@ -65,7 +65,7 @@ public partial class BulletinSalaire : ObservableObject
     /// Only payments whose bank line is reconciled count here, so this never includes unreconciled
     /// amounts.
     /// </summary>
-    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.Bulletin[Id].Where(r => r.Banque.Rapproche).Sum(r => r.MontantSalaire);
+    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.Bulletin[Id].Where(r => !r.EnAttente).Sum(r => r.MontantSalaire);
     /// <summary>
     /// A payslip with no payment, or with payments that sum to zero or less, shows as unpaid even
     /// when its net is zero.

@@ -129,7 +129,7 @@ public partial class Commande : ObservableObject
 
     /// <summary>Part des acomptes déjà rapprochée.</summary>
     [JsonIgnore] public decimal Rapproche =>
-        Donnees.ReglementsPar.Commande[Id].Where(r => r.Rapproche).Sum(r => r.Montant);
+        Donnees.ReglementsPar.Commande[Id].Where(r => !r.EnAttente).Sum(r => r.Montant);
 
     /// <summary>
     /// The remainder is computed from all orders, documents and payments, not from this order's

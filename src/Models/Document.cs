@@ -138,11 +138,11 @@ public partial class Document : ObservableObject
         TotalTtcDocument = TotalTtcDocument is { } t ? -t : null;
     }
 
-    /// <summary>Écart d'arrondi : une facture dont le reste, non nul, ne dépasse pas 5 centimes, et dont un règlement est marqué comme tel.</summary>
+    /// <summary>Écart d'arrondi : une facture dont le reste, non nul, ne dépasse pas 5 centimes, et dont un règlement n'est plus en attente du relevé.</summary>
     [JsonIgnore] public bool EcartArrondi => Type == TypeDocument.Facture && Reste != 0 && Math.Abs(Reste) <= 0.05m
-        && Donnees.ReglementsPar.Facture[Id].Any(r => r.EcartArrondi);
+        && Donnees.ReglementsPar.Facture[Id].Any(r => !r.EnAttente);
     /// <summary>Le total des règlements rapprochés, compté selon le sens du document.</summary>
-    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.Facture[Id].Where(r => r.EstRapproche).Sum(r => r.Sens == Sens ? r.Montant : -r.Montant);
+    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.Facture[Id].Where(r => !r.EnAttente).Sum(r => r.Sens == Sens ? r.Montant : -r.Montant);
 
     /// <summary>Devis récurrent : tous les combien de mois. Null, ponctuel.</summary>
     public int? RecurrenceMois { get; set; }

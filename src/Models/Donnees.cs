@@ -133,6 +133,10 @@ public partial class NoteSuivi : ObservableObject
     [ObservableProperty] private decimal? dureeRdv;          // heures : 0,5 · 1 · 1,5 · 2 · 3 · 4
     public DateTime? RappelEnvoyeLe { get; set; }
     public DateTime? ConfirmeLe { get; set; }
+    /// <summary>Un rendez-vous : la note a un horaire placé sur le calendrier.</summary>
+    [JsonIgnore] public bool EstRendezVous => HeureRdv != null;
+    /// <summary>Une action datée, pas encore clôturée.</summary>
+    [JsonIgnore] public bool EnAttente => !Cloturee && DateAction != null;
     /// <summary>
     /// A meeting closed on or after its own day still counts; closed on an earlier day it is
     /// treated as cancelled. Without both dates it counts whenever EstRendezVous holds.

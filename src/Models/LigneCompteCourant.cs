@@ -41,7 +41,7 @@ public partial class LigneCompteCourant : ObservableObject
     [JsonIgnore] public decimal Regle => Donnees.ReglementsPar.CompteCourant[Id].Sum(r => r.Montant);
     [JsonIgnore] public System.Collections.Generic.List<Reglement> Reglements => Donnees.ReglementsPar.CompteCourant[Id].OrderBy(r => r.Date).ToList();
     [JsonIgnore] public decimal TotalReglements => Regle;   // alias pour BalancesService
-    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.CompteCourant[Id].Where(r => r.Banque.Rapproche).Sum(r => r.Montant);
+    [JsonIgnore] public decimal Rapproche => Donnees.ReglementsPar.CompteCourant[Id].Where(r => !r.EnAttente).Sum(r => r.Montant);
     /// <summary>
     /// A carried-forward line is never owed, so it returns 0. Otherwise the unsigned amount minus
     /// payments is used: a line of -300 with 100 paid leaves 200.

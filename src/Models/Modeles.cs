@@ -46,7 +46,7 @@ public partial class Impot : ObservableObject
     /// </summary>
     [JsonIgnore] public Sens Sens => Montant < 0 ? Sens.Fournisseur : Sens.Client;
     /// <summary>
-    /// Sums every payment, including those marked outside the bank (non-empty Hors), so this can
+    /// Sums every payment, including those still waiting for the bank statement, so this can
     /// exceed Rapproche.
     /// </summary>
     [JsonIgnore] public decimal Regle => Donnees.ReglementsPar.Impot[Id].Sum(r => r.Montant);
@@ -54,11 +54,11 @@ public partial class Impot : ObservableObject
         Donnees.ReglementsPar.Impot[Id].OrderBy(r => r.Date).ToList();
     [JsonIgnore] public decimal TotalReglements => Regle;
     /// <summary>
-    /// Counts only payments with an empty Hors, i.e. those actually matched, so EtatRapprochement
+    /// Counts only payments no longer waiting for the bank statement, so EtatRapprochement
     /// reflects bank matching, not mere payment.
     /// </summary>
     [JsonIgnore] public decimal Rapproche =>
-        Donnees.ReglementsPar.Impot[Id].Where(r => r.Hors == "").Sum(r => r.Montant);
+        Donnees.ReglementsPar.Impot[Id].Where(r => !r.EnAttente).Sum(r => r.Montant);
     /// <summary>
     /// Uses the magnitude of Montant because payments are stored positive whatever the sign:
     /// Montant -300 with 100 paid gives Reste 200.

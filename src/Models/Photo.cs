@@ -11,11 +11,7 @@ namespace DalsaLix.Models;
 public partial class Photo : ObservableObject
 {
     public int Id { get; set; }
-    /// <summary>
-    /// Marked null-forgiving: it has to be assigned before it is read, because nothing here creates
-    /// it.
-    /// </summary>
-    public Proprietaire Proprietaire { get; set; } = null!;
+    public Proprietaire Proprietaire { get; set; }
     public int ProprietaireId { get; set; }
 
     [ObservableProperty] private string annotation = "";

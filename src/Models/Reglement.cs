@@ -21,6 +21,9 @@ public partial class Reglement
     /// <summary>Le montant vu des salaires : de signe inversé pour un règlement client.</summary>
     [JsonIgnore] public decimal MontantSalaire => Sens == Sens.Client ? -Montant : Montant;
 
+    /// <summary>Un salaire : le règlement porte un salarié.</summary>
+    [JsonIgnore] public bool EstSalaire => SalarieId != null;
+
     /// <summary>
     /// HorsBanque compares Mode against these exact strings, so a payment with either mode is never
     /// counted as waiting for a bank statement line.

@@ -47,7 +47,7 @@ public static class Affectations
                     : d.CommandeIds.Select(id =>
                             commandes.FirstOrDefault(c => c.Id == id)
                             ?? Donnees.Commande(id))
-                        .FirstOrDefault(c => c.Dependance == TypeCommande.Referencee)
+                        .FirstOrDefault(c => c is not null)
                         ?.ChantierId)
                 ?? chantierId;
     }

@@ -74,7 +74,7 @@ public static class CongesPdf
             // Leave and "Autre" reduce the balance, so they show negative; compensations add to it
             // and show positive. For example, 3 days of leave show "-3", while 2 compensation days
             // show "+2".
-            var negatif = a.Type is TypeAbsence.Conge or TypeAbsence.Autre;
+            var negatif = a.Type is TypeAbsence.Vacances or TypeAbsence.Autre;
             return Signe(negatif ? -dans : dans);
         }
 
@@ -107,5 +107,5 @@ public static class CongesPdf
     }
 
     /// <summary>Les types d'absence qui entrent dans le calcul du solde des congés.</summary>
-    internal static bool DecomptesConges(Absence a) => a.Type is TypeAbsence.Conge or TypeAbsence.Compensation or TypeAbsence.Autre;
+    internal static bool DecomptesConges(Absence a) => a.Type is TypeAbsence.Vacances or TypeAbsence.Compensation or TypeAbsence.Autre;
 }

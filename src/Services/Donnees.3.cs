@@ -288,7 +288,7 @@ public static partial class Donnees
     /// <summary>Les fiches tiers de l'autre bout d'une écriture : les fournisseurs pour un achat,
     /// tous les tiers sinon.</summary>
     public static List<Tiers> TiersDuSens(Sens sens) =>
-        sens == Sens.Achat ? Fournisseurs() : Contacts();
+        sens == Sens.Fournisseur ? Fournisseurs() : Contacts();
 
     /// <summary>Tiers marqués fournisseurs, triés par nom.</summary>
     public static List<Tiers> Fournisseurs() =>

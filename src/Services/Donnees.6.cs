@@ -184,7 +184,7 @@ public static partial class Donnees
                 TousLesTiers.Any(c => c.CategorieId == cat.Id) ||
                 Commandes.Any(x => x.CategorieId == cat.Id) ||
                 Documents.Any(d => d.CategorieId == cat.Id) ||
-                Documents.Any(d => d.Affectations.Any(x => x.CategorieId == cat.Id)) ||
+                Documents.Any(d => d.Lignes.Any(x => x.CategorieId == cat.Id || x.Detail.Any(y => y.CategorieId == cat.Id))) ||
                 Budgets.Any(b => b.CategorieId == cat.Id)
                     => Langues.F(T.Blo_Categorie, cat),
             Chantier ch when
@@ -206,20 +206,20 @@ public static partial class Donnees
                 => Langues.F(T.Blo_SalarieAbsences, sal),
             Salarie sal when Plannings.Any(p => p.SalarieId == sal.Id)
                 => Langues.F(T.Blo_SalariePlanning, sal),
-            Salarie sal when Documents.Any(d => d.SalarieId == sal.Id)
+            Salarie sal when Documents.Any(d => d.Lignes.Any(l => l.MainOeuvre.Any(m => m.SalarieId == sal.Id)))
                 => Langues.F(T.Blo_SalarieOuvrage, sal),
             Planning pl when Chantier(pl.ChantierId) is { Ouvert: false } chantierFerme
                 => Langues.F(T.Inc_PlanningChantierFerme, chantierFerme),
             BulletinSalaire b when ReglementsPar.Bulletin[b.Id].Any()
                 => Langues.F(T.Blo_Bulletin, b.LibellePeriode),
             Responsable rd when
-                Affaires.Any(a => a.ResponsableId == rd.Id) ||
+                Affaires.Any(a => a.ResponsableIds.Contains(rd.Id)) ||
                 Notes.Any(n => n.ResponsableId == rd.Id) ||
-                Chantiers.Any(c => c.ResponsableId == rd.Id)
+                Chantiers.Any(c => c.ResponsableIds.Contains(rd.Id))
                     => Langues.F(T.Blo_Responsable, rd),
-            OrigineContact og when Affaires.Any(a => a.OrigineContactId == og.Id)
+            OrigineContact og when Affaires.Any(a => a.OrigineId == og.Id)
                 => Langues.F(T.Blo_Origine, og),
-            Unite u when Documents.Any(d => d.UniteId == u.Id)
+            Unite u when Documents.Any(d => d.Lignes.Any(l => l.UniteId == u.Id))
                 => Langues.F(T.Blo_Unite, u),
             CorpsMetier cm when DemandesPrix.Any(x => x.CorpsMetierId == cm.Id)
                 => Langues.F(T.Blo_CorpsMetier, cm),

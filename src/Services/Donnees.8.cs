@@ -66,7 +66,7 @@ public static partial class Donnees
     /// <summary>Oublie le tiers ou le salarié proposé pour la pièce qu'on vient d'abandonner — à condition que plus rien n'y soit rattaché, qu'il soit encore neuf et qu'aucune fenêtre ne l'affiche.</summary>
     public static void OublierPropose(object? propose)
     {
-        bool libre = propose switch { Tiers tiers => !Documents.Any(d => d.TiersId == tiers.Id) && !Commandes.Any(c => c.TiersId == tiers.Id) && !Reglements.Any(r => r.TiersId == tiers.Id) && !Affaires.Any(a => a.DonneurId == tiers.Id) && !DemandesPrix.Any(d => d.TiersId == tiers.Id), Salarie salarie => !Bulletins.Any(b => b.SalarieId == salarie.Id) && !Reglements.Any(r => r.SalarieId == salarie.Id), _ => false };
+        bool libre = propose switch { Tiers tiers => !Documents.Any(d => d.TiersId == tiers.Id) && !Commandes.Any(c => c.TiersId == tiers.Id) && !Reglements.Any(r => r.TiersId == tiers.Id) && !Affaires.Any(a => a.TiersId == tiers.Id) && !DemandesPrix.Any(d => d.TiersId == tiers.Id), Salarie salarie => !Bulletins.Any(b => b.SalarieId == salarie.Id) && !Reglements.Any(r => r.SalarieId == salarie.Id), _ => false };
         // The contact is dropped only when nothing refers to it, it is still new and no window
         // shows it; otherwise it is kept silently.
         if (!libre || !EstNeuve(propose) || Fenetres.Affichee(propose)) return;

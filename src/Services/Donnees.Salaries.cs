@@ -412,7 +412,7 @@ public static partial class Donnees
 
             // The affaire moves from preparation to "devis envoyé" only if it is already part of
             // this save or nobody is editing it in a window.
-            if (doc.Statut == "Envoyé" && doc.Affaire is { Etape: EtapeAffaire.EnPrepa } a
+            if (doc.Statut == "Envoyé" && doc.Affaire is { Etape: EtapeAffaire.Nouvelle } a
                 && (fiches.Contains(a) || !Fenetres.EnModification(a)))
             {
                 a.Etape = EtapeAffaire.DevisEnvoye;
@@ -459,7 +459,7 @@ public static partial class Donnees
         // A version sent or refused means the client saw an offer, so the affaire reopens at
         // "devis envoyé".
         a.Etape = a.Versions.Any(d => d.Statut is "Envoyé" or "Refusé")
-            ? EtapeAffaire.DevisEnvoye : EtapeAffaire.EnPrepa;
+            ? EtapeAffaire.DevisEnvoye : EtapeAffaire.Nouvelle;
         a.MotifPerte = "";
         return [a, trace];
     }

@@ -220,7 +220,7 @@ public static partial class Donnees
             {
                 var (tiersId, règlements) = f switch
                 {
-                    Document { Sens: Sens.Achat } d when d.Type == TypeDocument.Facture =>
+                    Document { Sens: Sens.Fournisseur } d when d.Type == TypeDocument.Facture =>
                         (d.TiersId, ReglementsPar.Facture[d.Id]),
                     Commande c => (c.TiersId, ReglementsPar.Commande[c.Id].Where(r => r.FactureId == null)),
                     _ => (0, Array.Empty<Reglement>()),
@@ -267,7 +267,7 @@ public static partial class Donnees
             confirmes = fiches.Select(f => f switch
                 {
                     Commande c => Tiers(c.TiersId),
-                    Document { Sens: Sens.Achat } d => Tiers(d.TiersId),
+                    Document { Sens: Sens.Fournisseur } d => Tiers(d.TiersId),
                     _ => null,
                 })
                 .OfType<Tiers>().Where(t => t.Potentiel).Distinct().ToList();

@@ -31,7 +31,7 @@ public static partial class Tresorerie
         foreach (var b in s.Bulletins.Where(b => b.Periode is { } p
             && p.Date >= FacturesSociales.Mois(depart)))
         {
-            var verse = s.Reglements.Where(r => r.BulletinSalaireId == b.Id)
+            var verse = s.Reglements.Where(r => r.BulletinId == b.Id)
                 .Sum(r => r.MontantSalaire);
             var reste = b.NetAPayer - verse;
             // A difference under one cent counts as paid, so rounding leftovers create no
@@ -43,7 +43,7 @@ public static partial class Tresorerie
                     Joindre([T.Tre_Salaire, b.LibellePeriode]),
                     s.Salaries.FirstOrDefault(x => x.Id == b.SalarieId)?.ToString() ?? "",
                     -reste, "", b, null, null,
-                    s.Reglements.Where(r => r.BulletinSalaireId == b.Id)
+                    s.Reglements.Where(r => r.BulletinId == b.Id)
                         .Sum(r => r.MontantSalaire)));
             }
         }

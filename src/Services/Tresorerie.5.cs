@@ -49,7 +49,7 @@ public static partial class Tresorerie
         // other status leaves them null and the affair not started.
         var affaire = new Affaire { Id = id,
             Etape = statut == "Accepté"
-                ? EtapeAffaire.LeverageFonds : EtapeAffaire.ChantierNonDemarre,
+                ? EtapeAffaire.Signee : EtapeAffaire.DevisEnvoye,
             Echeancier = new System.Collections.ObjectModel.ObservableCollection<EtapePaiement>(etapes),
             MontantSigne = statut == "Accepté" ? ttc : null,
             DateSignature = statut == "Accepté"

@@ -55,10 +55,8 @@ public static partial class Tresorerie
 
     static IEnumerable<MouvementPrevu> ReglementsAVenir(Sources s, DateTime depart, Sens sens)
     {
-        foreach (var document in s.Documents.Where(f => f.Sens == sens && f.TotalTTC != 0)
-                     .Where(f => f.ReglementPrevu != ModeReglement.Comptant))
+        foreach (var document in s.Documents.Where(f => f.Sens == sens && f.TotalTTC != 0))
         {
-            // Cash-payment documents are skipped, since they have no schedule to spread.
             foreach (var (date, montant) in DalsaLix.Models.Calculs.ReglementsPrevusMj(document, depart, s.Reglements.Where(r => r.Sens == sens)))
                 yield return new(date, document.Sens == Sens.Client ? Rubrique.FacturesClients
                     : RubriqueFournisseur(s, document), Joindre(document.Numero, document.Objet),
@@ -165,7 +163,7 @@ public static partial class Tresorerie
             var date = derniere.Date!.Value;
             // Each projected date keeps the gap between invoice date and due date. With no due
             // date the gap is zero.
-            DateTime Echeance(DateTime periode) => periode + ((derniere.DateEcheance ?? derniere.Date) - derniere.Date).GetValueOrDefault();
+            DateTime Echeance(DateTime periode) => periode + ((derniere.Echeance ?? derniere.Date) - derniere.Date).GetValueOrDefault();
             // The series is anchored to the month start nearest the last invoice date, one month
             // either side. An invoice dated the 30th moves forward to the next 1st, so later
             // months land on the same day.

@@ -26,7 +26,7 @@ public partial class AjoutHypotheseViewModel : ObservableObject
     {
         // Outcomes of a whole deal attach to the deal; every other type attaches to the document
         // itself.
-        bool surAffaire = type is TypeHypothese.Gagnee or TypeHypothese.Perdue or TypeHypothese.Abandonnee;
+        bool surAffaire = type is TypeHypothese.DevisGagne or TypeHypothese.DevisPerdu or TypeHypothese.AutreDebut;
 
         // A document leads to its deal through its AffaireId. An unknown id, or any other element,
         // gives no deal.

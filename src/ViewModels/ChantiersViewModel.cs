@@ -234,7 +234,7 @@ public partial class ChantiersViewModel : ViewModelBase
         // client mission, false an internal job.
         if (await ChoisirType() is not { } client) return;
         Fenetres.Ouvrir(Donnees.NouveauChantier(client
-            ? TypeChantier.ClientMissions : TypeChantier.ClientChantiers));
+            ? TypeChantier.Client : TypeChantier.Interne));
     }
 
     protected override string HtmlImpression() =>

@@ -69,7 +69,7 @@ public partial class HypotheseEdition : ObservableObject
     public bool VoitFrequence => Type is TypeHypothese.Recurrente;
     public bool VoitJours => Type is TypeHypothese.Recurrente or TypeHypothese.Decaler;
     public bool VoitTaux => Type is TypeHypothese.Embauche;
-    public bool VoitPiece => Type is TypeHypothese.Vente or TypeHypothese.Caler or TypeHypothese.Decaler or TypeHypothese.Terminer;
+    public bool VoitPiece => Type is TypeHypothese.DevisGagne or TypeHypothese.AutreDebut or TypeHypothese.Decaler or TypeHypothese.DevisPerdu;
 
     /// <summary>Libellés des champs, qui varient avec le type.</summary>
     public string LibelleMontant => Type is TypeHypothese.Embauche ? T.Sim_Brut : T.Sim_Montant;

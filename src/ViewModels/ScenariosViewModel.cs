@@ -179,5 +179,5 @@ public class ScenarioViewModel : ViewModelBase
     protected override string HtmlImpression() =>
         $"<h1>{Impression.E(Titre)}</h1><p class=discret>{Impression.Date(DateTime.Today)}</p><p>{Impression.E(Scenario.Notes)}</p>"
         + Impression.Tableau([T.Commun_Type, T.Sim_Libelle, T.Sim_Resume],
-            Scenario.Hypotheses.Select(h => new[] { Impression.E(h.NomType), Impression.E(h.Libelle), Impression.E(h.Resume) }));
+            Scenario.Hypotheses.Select(h => new[] { Impression.E(Simulation.NomType(h.Type)), Impression.E(h.Libelle), Impression.E(Simulation.Resume(h)) }));
 }

@@ -93,7 +93,7 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
     }
 
     /// <summary>Les factures se saisissent depuis « Clients » (travaux) ou « Fournisseurs » (achats).</summary>
-    public bool FacturesOuvertes => Modules.Ouvert(EstFournisseur ? Module.FacturesAchat : Module.Factures);
+    public bool FacturesOuvertes => Modules.Ouvert(EstFournisseur ? Module.Fournisseurs : Module.Clients);
 
     public bool EstApporteur
     {

@@ -202,9 +202,9 @@ public abstract class MenuContextuel
                 Reglement r => [Fenetres.ReleveDe(r)],
                 _ => RelevesDe(fiche)
             };
-            // A line with ReleveId 0 has no statement PDF to show. Distinct drops the same
+            // A line without RelevePdfId has no statement PDF to show. Distinct drops the same
             // movement when two payments point to it.
-            var surPdf = releves.OfType<MouvementBancaire>().Where(m => m.ReleveId != 0).Distinct().ToList();
+            var surPdf = releves.OfType<MouvementBancaire>().Where(m => m.RelevePdfId != null).Distinct().ToList();
             if (surPdf.Count > 0)
                 items.Add(Entree(T.Ban_VoirSurReleve, Icone("IconeOuvrir"),
                     () => surPdf.ForEach(m => Fenetres.VoirSurReleve(m))));

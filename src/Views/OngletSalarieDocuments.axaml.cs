@@ -14,16 +14,13 @@ public partial class OngletSalarieDocuments : OngletFiche
     }
 
     // Double-clic sur la DataGrid → ouvre le PDF (raccourci rapide)
-    private async void OuvrirPdf(object? sender, TappedEventArgs e)
+    private void OuvrirPdf(object? sender, TappedEventArgs e)
     {
-        // Opening needs a selected row with non-empty bytes; double-clicking a header or empty
-        // area, or a PDF without content, does nothing.
+        // Opening needs a selected row; double-clicking a header or empty area does nothing.
         if (DataContext is SalarieViewModel vm
-            && vm.SelectedPdf is PdfJoint pdf
-            && pdf.Donnees.Length > 0)
+            && vm.PieceSelectionnee is PdfJoint pdf)
         {
-            // async void handler: an exception thrown here is not caught by any caller.
-            await BrowserHelper.OuvrirPdfAsync(pdf.Donnees);
+            Fenetres.OuvrirPiece(pdf.Nom);
         }
     }
 }
