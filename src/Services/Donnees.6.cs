@@ -182,7 +182,7 @@ public static partial class Donnees
                 TousLesTiers.Any(c => c.CategorieId == cat.Id) ||
                 Commandes.Any(x => x.CategorieId == cat.Id) ||
                 Documents.Any(d => d.CategorieId == cat.Id) ||
-                Documents.Any(d => d.Lignes.Any(x => x.CategorieId == cat.Id)) ||
+                Documents.Any(d => d.Lignes.Any(x => x.CategorieId == cat.Id || x.Detail.Any(y => y.CategorieId == cat.Id))) ||
                 Budgets.Any(b => b.CategorieId == cat.Id)
                     => Langues.F(T.Blo_Categorie, cat),
             Chantier ch when

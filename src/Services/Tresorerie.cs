@@ -53,6 +53,17 @@ public static partial class Tresorerie
     /// </summary>
     internal static bool Sorti(Reglement r, DateTime depart) => r.HorsBanque || r.MouvementId is not null || r.Date is null || r.Date <= depart;
 
+    static IEnumerable<MouvementPrevu> ReglementsAVenir(Sources s, DateTime depart, Sens sens)
+    {
+        foreach (var document in s.Documents.Where(f => f.Sens == sens && f.TotalTTC != 0))
+        {
+            foreach (var (date, montant) in DalsaLix.Models.Calculs.ReglementsPrevusMj(document, depart, s.Reglements.Where(r => r.Sens == sens)))
+                yield return new(date, document.Sens == Sens.Client ? Rubrique.FacturesClients
+                    : RubriqueFournisseur(s, document), Joindre(document.Numero, document.Objet),
+                    s.NomTiers(document.TiersId), sens == Sens.Client ? montant : -montant, "", document);
+        }
+    }
+
     static Rubrique RubriqueFournisseur(Sources s, Document f) =>
         f.PeriodeGeneree.StartsWith("SS") ? Rubrique.SecuriteSociale
         : f.PeriodeGeneree.StartsWith("IRPF") ? Rubrique.Irpf
