@@ -1324,11 +1324,74 @@ namespace DalsaLix
                 return ResourceManager.GetString("Tit_Unites", resourceCulture);
             }
         }
+        internal static string Tout_Debut
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_Debut", resourceCulture);
+            }
+        }
+        internal static string Tout_PaquetRefuse
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_PaquetRefuse", resourceCulture);
+            }
+        }
+        internal static string Tout_Rapprochement
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_Rapprochement", resourceCulture);
+            }
+        }
         internal static string Tout_Rapproches
         {
             get
             {
                 return ResourceManager.GetString("Tout_Rapproches", resourceCulture);
+            }
+        }
+        internal static string Tout_Releves
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_Releves", resourceCulture);
+            }
+        }
+        internal static string Tout_TitreBulletins
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_TitreBulletins", resourceCulture);
+            }
+        }
+        internal static string Tout_TitreDepenses
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_TitreDepenses", resourceCulture);
+            }
+        }
+        internal static string Tout_TitreRapprochement
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_TitreRapprochement", resourceCulture);
+            }
+        }
+        internal static string Tout_TitreReleves
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_TitreReleves", resourceCulture);
+            }
+        }
+        internal static string Tout_Tri
+        {
+            get
+            {
+                return ResourceManager.GetString("Tout_Tri", resourceCulture);
             }
         }
         internal static string Trad_CleRefusee

@@ -1534,6 +1534,24 @@ namespace DalsaLix {
             }
         }
         
+        internal static string Pdf_DejaNom {
+            get {
+                return ResourceManager.GetString("Pdf_DejaNom", resourceCulture);
+            }
+        }
+        
+        internal static string Pdf_DejaNomCompte {
+            get {
+                return ResourceManager.GetString("Pdf_DejaNomCompte", resourceCulture);
+            }
+        }
+        
+        internal static string Pdf_DejaPref {
+            get {
+                return ResourceManager.GetString("Pdf_DejaPref", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Recherche une chaîne localisée semblable à Désignations des lignes, en plus du montant global..
         /// </summary>

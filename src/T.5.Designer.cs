@@ -7,6 +7,12 @@ namespace DalsaLix {
             }
         }
         
+        internal static string Photo_TotalExportees {
+            get {
+                return ResourceManager.GetString("Photo_TotalExportees", resourceCulture);
+            }
+        }
+        
         internal static string Photo_Toutes {
             get {
                 return ResourceManager.GetString("Photo_Toutes", resourceCulture);
@@ -238,6 +244,18 @@ namespace DalsaLix {
         internal static string Plan_WeekEnd {
             get {
                 return ResourceManager.GetString("Plan_WeekEnd", resourceCulture);
+            }
+        }
+        
+        internal static string Prog_Enregistrement {
+            get {
+                return ResourceManager.GetString("Prog_Enregistrement", resourceCulture);
+            }
+        }
+        
+        internal static string Prog_Lecture {
+            get {
+                return ResourceManager.GetString("Prog_Lecture", resourceCulture);
             }
         }
         

@@ -423,6 +423,12 @@ internal partial class T {
         }
     }
     
+    internal static string Fen_EnregistrementImpossible {
+        get {
+            return ResourceManager.GetString("Fen_EnregistrementImpossible", resourceCulture);
+        }
+    }
+    
     internal static string Fen_ImportImpossible {
         get {
             return ResourceManager.GetString("Fen_ImportImpossible", resourceCulture);
