@@ -5,7 +5,7 @@ using DalsaLix.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Npgsql;
-using T = DalsaLix.Fr.T;
+using T = DalsaLix.T;
 
 namespace DalsaLix.ViewModels;
 

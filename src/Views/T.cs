@@ -2,15 +2,17 @@ using System;
 using Avalonia.Markup.Xaml;
 using DalsaLix.Services;
 
+[assembly: Avalonia.Metadata.XmlnsDefinition("https://github.com/avaloniaui", "DalsaLix.Views")]
+
 namespace DalsaLix.Views;
 
-public class T : MarkupExtension
+internal class T : DalsaLix.T
 {
     public T(string nom) => Nom = nom;
 
     public string Nom { get; set; }
 
-    public override object ProvideValue(IServiceProvider serviceProvider)
+    public object ProvideValue(IServiceProvider serviceProvider)
     {
         var r = DalsaLix.T.ResourceManager;
         // On Windows a key suffixed "Windows" is tried first; other platforms skip straight to the
