@@ -14,7 +14,7 @@ public static class CleApi
         var stockee = Plateforme.LireCompte(Service);
         // A stored value that is empty or only whitespace counts as absent, so the environment
         // variable is used instead.
-        var valeur = stockee is { } c ? c.valeur.Trim() : null;
+        var valeur = stockee is { } c ? c.secret.Trim() : null;
         if (!string.IsNullOrEmpty(valeur)) return valeur;
         return Environment.GetEnvironmentVariable("ANTHROPIC_API_KEY");
     }

@@ -187,8 +187,8 @@ public static class EtatGrilles
         if (!choisies.SequenceEqual(g.SelectedItems.Cast<object>(), ReferenceEqualityComparer.Instance))
         {
             g.SelectedItems.Clear();
-            foreach (var ligne in choisies)
-                g.SelectedItems.Add(ligne);
+            foreach (var choisie in choisies)
+                g.SelectedItems.Add(choisie);
         }
 
         foreach (var parent in e.Depliees.Select(o => liste.IndexOf(o) is >= 0 and var i ? (object)liste[i] : null).OfType<object>())

@@ -145,13 +145,13 @@ public static class MiseAJour
 
 
     /// <summary>La langue des fiches attendue sur le site, à deux lettres.</summary>
-    static string Langue => System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+    internal static string Langue => System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
 
     /// <summary>
     /// Les fiches publiées en ligne : <c>nouveautes.json</c>.
     /// Dix secondes puis silence, comme le reste.
     /// </summary>
-    static async Task<string?> NouveautesEnLigne()
+    internal static async Task<string?> NouveautesEnLigne()
     {
         try
         {
@@ -201,7 +201,7 @@ public static class MiseAJour
     }
 
     /// <summary>Télécharge dans ~/Téléchargements, montre un avancement, puis installe.</summary>
-    static async Task Telecharger(Version version)
+    internal static async Task Telecharger(Version version)
     {
         var (_, lien, nom) = Ici(version);
         var destination = Path.Combine(Plateforme.DossierTelechargements, nom);

@@ -70,6 +70,16 @@ public static partial class PhotoLigne
         finally { File.Delete(chemin); }
     }
 
+    /// Une photo réduite à coteMax sur son plus grand côté, tournée selon son
+    /// orientation EXIF, en JPEG ; null pour un fichier que SkiaSharp ne sait pas lire.
+    public static byte[]? Reduire(string chemin, int coteMax)
+    {
+        using var codec = SKCodec.Create(chemin);
+        if (codec is null) return null;
+        using var image = SKBitmap.Decode(codec);
+        return image is null ? null : Encoder(image, codec.EncodedOrigin, coteMax);
+    }
+
     private static byte[] Encoder(SKBitmap image, SKEncodedOrigin origine, int coteMax)
     {
         // Les pixels sont bruts : on tourne selon l'orientation EXIF

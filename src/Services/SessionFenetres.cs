@@ -140,7 +140,7 @@ namespace DalsaLix.Services
         {
             "ListesViewModel" => Enum.TryParse(e.Parametre, out Sens s) ? new ListesViewModel(s) : null,
             "AffairesViewModel" => Enum.TryParse(e.Parametre, out ListeAffaires l) ? new AffairesViewModel(l) : null,
-            "ChantiersViewModel" => new ChantiersViewModel(Enum.TryParse(e.Parametre, out ListeChantiers c) ? c : ListeChantiers.TousLesChantiers),
+            "ChantiersViewModel" => new ChantiersViewModel(Enum.TryParse(e.Parametre, out ListeChantiers c) ? c : ListeChantiers.Tous),
             "ContactsViewModel" => Enum.TryParse(e.Parametre, out ListeContacts l) && l != ListeContacts.Fournisseurs ? new ContactsViewModel(l) : null,
             "ActionsEnAttenteViewModel" => new ActionsEnAttenteViewModel(e.Parametre == bool.TrueString),
             "FacturesFournisseursViewModel" => e.Parametre is { } et ? new FacturesFournisseursViewModel(et) : new FacturesFournisseursViewModel("Toutes"),
