@@ -11,7 +11,8 @@ builder.Services.AddSingleton(sp => NpgsqlDataSource.Create(sp.GetRequiredServic
 builder.Services.AddSingleton(sp => Fiches.Lire(sp.GetRequiredService<NpgsqlDataSource>()).GetAwaiter().GetResult());
 builder.Services.AddSingleton<Evenements>();
 builder.Services.AddHostedService(sp => sp.GetRequiredService<Evenements>());
-Programme.Services(builder.Services);
+builder.Services.AddHostedService<Relais>();
+builder.Services.AddHostedService<Rappels>();
 builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = 200_000_000);
 

@@ -1,13 +1,9 @@
 // Stand-in for the ERP server: what it takes from the program's Services — Stockage.Colonnes and
-// the models' property names, LecturePdf for lecture/pdf, RelaisAide for remote help, and the
-// Avertissements reminder job, run at start and once a day over the server's own database.
-// ServeurErp.csproj leaves this file out until those compile; Provisoire.cs stands in meanwhile.
-using System.Net;
-using System.Net.Mail;
+// the models' property names, LecturePdf for lecture/pdf. ServeurErp.csproj leaves this file out
+// until those compile; Provisoire.cs stands in meanwhile.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using DalsaLix.Services;
-using DalsaLix.Services.AideEcran;
 using Npgsql;
 
 namespace ServeurErp;
@@ -20,12 +16,6 @@ public static class Programme
     /// La propriété du modèle de la table que range la colonne (MontantHT pour montant_ht).
     public static string Propriete(string table, string colonne)
         => Stockage.TypeDeTable(table).GetProperties().First(p => Valeurs.Colonne(p.Name) == colonne).Name;
-
-    public static void Services(IServiceCollection services)
-    {
-        services.AddHostedService<Relais>();
-        services.AddHostedService<Rappels>();
-    }
 
     public static void Routes(Action<string, Traitement, bool> route) => route("lecture/pdf", LirePdf, false);
 
@@ -43,65 +33,5 @@ public static class Programme
         catch (BulletinException) { throw ErreurApi.Code("bulletin"); }
         catch (InvalidOperationException e) { throw ErreurApi.Code("illisible", e.Message); }
         finally { File.Delete(chemin); }
-    }
-
-    /// <summary>Le relais de l'aide à l'écran, en clair sur 127.0.0.1:5443 (AideEcran le joint là
-    /// pour un serveur local) ; les jetons sont ceux d'aide/demander.</summary>
-    sealed class Relais(NpgsqlDataSource source, ILogger<Relais> journal) : BackgroundService
-    {
-        protected override async Task ExecuteAsync(CancellationToken arret)
-        {
-            var relais = new RelaisAide(new IPEndPoint(IPAddress.Loopback, 5443), null,
-                jeton => Aide.Ouvrir(source, jeton),
-                (session, port) => Aide.Noter(source, "UPDATE aide_demande SET port = @p WHERE id = @id", session, port),
-                session => Aide.Noter(source, "UPDATE aide_demande SET terminee_le = now() WHERE id = @id AND terminee_le IS NULL", session),
-                journal: m => journal.LogInformation("{Relais}", m),
-                terminee: session => Aide.Terminee(source, session));
-            Aide.Disponible = true;
-            try { await relais.Lancer(arret); }
-            catch (Exception e) when (e is not OperationCanceledException) { journal.LogWarning(e, "Relais de l'aide arrêté"); }
-            finally { Aide.Disponible = false; }
-        }
-    }
-
-    /// <summary>Les avertissements du programme pour chaque société : actions dues, rappels de
-    /// rendez-vous, rendez-vous passés clôturés ; au démarrage puis chaque jour.</summary>
-    sealed class Rappels(NpgsqlDataSource source, ILogger<Rappels> journal) : BackgroundService
-    {
-        protected override async Task ExecuteAsync(CancellationToken arret)
-        {
-            while (!arret.IsCancellationRequested)
-            {
-                try { await Passer(); }
-                catch (Exception e) { journal.LogError(e, "Avertissements"); }
-                try { await Task.Delay(TimeSpan.FromDays(1), arret); }
-                catch (OperationCanceledException) { }
-            }
-        }
-
-        async Task Passer()
-        {
-            await using var c = await source.OpenConnectionAsync();
-            var societes = new List<int>();
-            await using (var cmd = new NpgsqlCommand("SELECT id FROM societe ORDER BY id", c))
-            await using (var r = await cmd.ExecuteReaderAsync())
-                while (await r.ReadAsync()) societes.Add(r.GetInt32(0));
-            var maintenant = DateTime.Now;
-            foreach (var societe in societes)
-            {
-                var bilan = Avertissements.Passer(c, societe, maintenant,
-                    (smtp, mdp, a, objet, corps) => Envoyer(smtp, mdp, Courriel.Composer(smtp.Expediteur, a, objet, corps)));
-                var rappels = Avertissements.Rappels(c, societe, maintenant, (smtp, mdp, a, objet, corps, logo, repondreA)
-                    => Envoyer(smtp, mdp, Courriel.Composer(smtp.Expediteur, a, objet, corps, null, logo, repondreA)));
-                var closes = Avertissements.CloturerPasses(c, societe, maintenant);
-                journal.LogInformation("Avertissements {Societe} : {Envoyes} envoyés, {Echecs} échecs, {Rappels} rappels, {Closes} rendez-vous clos",
-                    bilan.Societe, bilan.Envoyes, bilan.Echecs, rappels.Count, closes.Count);
-            }
-        }
-
-        static void Envoyer(ReglagesSmtp smtp, string motDePasse, MailMessage m)
-        {
-            using (m) Courriels.Envoyer(smtp, motDePasse, m).GetAwaiter().GetResult();
-        }
     }
 }

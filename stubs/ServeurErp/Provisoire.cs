@@ -15,7 +15,5 @@ public static class Programme
 
     public static string Propriete(string table, string colonne) => Sigles.GetValueOrDefault(colonne) ?? Valeurs.Pascal(colonne);
 
-    public static void Services(IServiceCollection services) { }
-
     public static void Routes(Action<string, Traitement, bool> route) { }
 }
