@@ -74,7 +74,7 @@ public static class Comptes
         await Fiches.Commande(c, "INSERT INTO connexion (client_id, compte, appli, version) VALUES (@c, @l, @a, @v)",
             ("c", a.ClientId), ("l", a.Login), ("a", corps.TexteOuNull("appli") ?? ""), ("v", corps.TexteOuNull("version") ?? ""))
             .ExecuteNonQueryAsync();
-        await using var cmd = Fiches.Commande(c, "SELECT nom, modules, (SELECT numero FROM schema_version) FROM client WHERE id = @c",
+        await using var cmd = Fiches.Commande(c, "SELECT nom, modules, (SELECT numero FROM schema_version), canal_notifications() FROM client WHERE id = @c",
             ("c", a.ClientId));
         await using var r = await cmd.ExecuteReaderAsync();
         await r.ReadAsync();
@@ -82,7 +82,7 @@ public static class Comptes
         {
             ["LectureSeule"] = a.LectureSeule,
             ["EstChantier"] = a.Role == "chantier",
-            ["Canal"] = "telvavel",
+            ["Canal"] = r.GetString(3),
             ["Assistance"] = a.Role == "assistance" ? r.GetString(0) : null,
             ["Modules"] = r.IsDBNull(1) ? null : new JsonArray([.. r.GetFieldValue<string[]>(1).Select(m => JsonValue.Create(m))]),
             ["AideDisponible"] = Aide.Disponible,
