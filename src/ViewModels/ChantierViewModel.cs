@@ -121,6 +121,9 @@ public partial class ChantierViewModel : ViewModelBase
 
     [ObservableProperty] private List<Affaire> affaires = [];
 
+    /// <summary>Ouvre l'affaire choisie dans l'onglet Affaires (double-clic sur sa ligne).</summary>
+    public Action<Affaire>? AffaireAction { get; set; } = a => Fenetres.Ouvrir(a);
+
     public string TitreAffaires => Langues.F(T.Chantier_AffairesCompte, Affaires.Count);
     public string Consolide
     {
@@ -177,12 +180,12 @@ public partial class ChantierViewModel : ViewModelBase
     private bool PeutBudgeter => PeutEcrire && Chantier.Version > 0;
 
     [RelayCommand(CanExecute = nameof(PeutAjouterInitial))]
-    private Task AjouterInitial() => SaisirBudget(new SaisieBudgetViewModel(Chantier.Id, initial: true));
+    private Task AjouterInitial() => SaisirBudget(new SaisieBudgetViewModel(Chantier.Id, initial: true, categorieId: null));
 
     [RelayCommand(CanExecute = nameof(PeutBudgeter))]
     private Task CorrigerBudget() => CorrigerPoste(null);
 
-    public Task CorrigerPoste(int? categorieId) => SaisirBudget(new SaisieBudgetViewModel(Chantier.Id, initial: false, idCategorie: categorieId));
+    public Task CorrigerPoste(int? categorieId) => SaisirBudget(new SaisieBudgetViewModel(Chantier.Id, initial: false, categorieId: categorieId));
 
     private async Task SaisirBudget(SaisieBudgetViewModel saisie)
     {

@@ -94,7 +94,7 @@ public partial class NoteSuiviViewModel : ViewModelBase {
 
   public string AvertiLeTexte {
     get {
-      if (Note.AvertiLe is { } date) return Langues.F(T.Note_AvertiLe, date);
+      if (Note.AvertiLe is { } date) return Langues.F(T.Note_AvertiLe, date, Note.NomsResponsables);
       // Empty text when at least one responsible has an email; otherwise a no-recipient warning.
       return Note.ResponsableIds.Select(Donnees.Responsable)
         .Any(r => !string.IsNullOrWhiteSpace(r?.Email)) ? "" : T.Note_PasDestinataire;

@@ -90,7 +90,7 @@ public partial class PhotosViewModel : ObservableObject
     /// Before the first load, only a count is queried; once toutes is loaded, its size wins, and a
     /// count cached from before is dropped by Relire.
     /// </summary>
-    public int Nombre => toutes?.Count ?? compte ??= Compter();
+    public int Nombre => toutes?.Count ?? (compte ??= Compter());
 
     private int Compter()
     {
@@ -116,7 +116,7 @@ public partial class PhotosViewModel : ObservableObject
     {
         // Registering again is harmless: AddOrUpdate keeps a single entry per panel.
         affiches.AddOrUpdate(this, null);
-        var propre = PhotosFiches.Propre(fiche);
+        (Proprietaire proprietaire, int id) propre = PhotosFiches.Propre(fiche);
         try
         {
             toutes = Donnees.EstNeuve(fiche)
@@ -162,7 +162,7 @@ public partial class PhotosViewModel : ObservableObject
     private void Filtrer()
     {
         if (toutes is null) return;
-        var propre = PhotosFiches.Propre(fiche);
+        (Proprietaire proprietaire, int id) propre = PhotosFiches.Propre(fiche);
         photos.Clear();
         // When Toutes is off, only the photos owned by this very file remain, matched on both
         // owner kind and id.

@@ -39,6 +39,10 @@ public abstract partial class BarreActions : StackPanel
     // Le ViewModel suivi (le DataContext) : c'est lui qui dit « il y a du non-enregistré ».
     private ViewModelBase? suivi;
 
+    // Les boutons des deux barres, posés par le constructeur de chacune ; BoutonNouveau porte le nom accessible.
+    protected Button enregistrer = null!, nouveau = null!, imprimer = null!, supprimer = null!, precedent = null!, suivant = null!;
+    protected Button? BoutonNouveau;
+
     /// <summary>
     /// Makes this bar pick up the StackPanel styles and theme instead of looking for a style keyed
     /// on BarreActions.

@@ -30,12 +30,12 @@ public partial class ChoixPhotosVue : FeuilleVue
             // panel while keeping their proportions.
             var vignette = new Image { Height = 96, Stretch = Stretch.Uniform };
             vignette.Bind(Image.SourceProperty,
-                new Binding("Vignette") { Converter = OctetsEnImage.Instance });
+                new Binding("Miniature") { Converter = OctetsEnImage.Instance });
 
             var date = new TextBlock();
             date.Classes.Add("legende");
             // The "d" format gives the short date pattern of the current culture.
-            date.Bind(TextBlock.TextProperty, new Binding("Date") { StringFormat = "d" });
+            date.Bind(TextBlock.TextProperty, new Binding("PriseLe") { StringFormat = "d" });
 
             // Long names end with an ellipsis so they stay within the 130-pixel cell.
             var nom = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };

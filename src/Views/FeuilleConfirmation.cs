@@ -17,6 +17,9 @@ namespace DalsaLix.Views;
 /// des réponses reste visible.</summary>
 public sealed partial class FeuilleConfirmation : FeuilleVue
 {
+    // Les trois réponses, bâties ici même : la feuille n'a pas de XAML.
+    private readonly Button Ok, Non, Annuler;
+
     /// <summary>
     /// Answers: Ok gives true, Non gives false, Annuler gives null. Non shows only when non is not
     /// null; fichier adds a leading file button.
