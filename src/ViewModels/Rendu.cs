@@ -23,7 +23,7 @@ public record RendezVousPlanning(
 /// ColonnesSurcharge is a set, so each overloaded column counts once.
 /// </summary>
 public record LignePlanning(
-    Salarie Salarie,
+    Salarie? Salarie,
     string Titre,
     IReadOnlyList<BarrePlanning> Barres,
     IReadOnlyList<PlageAbsence> Absences,
@@ -36,7 +36,7 @@ public record LignePlanning(
 /// Titre is optional and defaults to null.
 /// </summary>
 public record SectionPlanning(
-    Chantier Chantier,
+    Chantier? Chantier,
     TotauxChantier Totaux,
     IReadOnlyList<LignePlanning> Lignes,
     string? Titre = null);
