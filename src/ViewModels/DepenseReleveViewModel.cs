@@ -13,6 +13,13 @@ namespace DalsaLix.ViewModels;
 /// </summary>
 public partial class DepenseReleve : LigneFiche
 {
+    /// <summary>La dépense telle qu'elle se rapproche, et ce que la ligne du relevé lui a payé.</summary>
+    public DepenseReleve(object fiche, MouvementBancaire m) : base(RapprochementManuel.Decrire(fiche), false, (_, _) => { })
+    {
+        // Signed like the movement's own share: a payment in the other direction gives back.
+        PayeParLigne = m.Reglements.Where(r => Paie(r, fiche)).Sum(r => r.Sens == m.Sens ? r.Montant : -r.Montant);
+    }
+
     public decimal PayeParLigne { get; }
 
     /// <summary>La fiche de la dépense d’un règlement : sa facture, sa commande, son bulletin, son
