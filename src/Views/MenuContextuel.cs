@@ -225,7 +225,7 @@ public abstract class MenuContextuel
                         Donnees.TiersDuSens(Sens.Fournisseur),
                         RapprochementBancaire.Appris(Donnees.Mouvements, Donnees.Reglements));
                     items.AddRange(BanqueViewModel.Traitements(releve.Mouvement, t).Select(x =>
-                        Entree(x.Libelle, null, x.Action, ViewModelBase.PeutEcrire)));
+                        Entree(x.Libelle, null, x.Faire, ViewModelBase.PeutEcrire)));
                 }
             }
             // Transformer une facture en impot, en frais ou en facture client.
