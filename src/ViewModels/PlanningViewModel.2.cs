@@ -140,7 +140,7 @@ public partial class PlanningViewModel : ViewModelBase
         {
             // A filtered worksite keeps its section even with no bar in the period.
             var chantiers = barres.Select(p => (int?)p.ChantierId).Append(ChantierFiltre).Distinct()
-                .Select(id => Donnees.Chantier(id)).OfType<Chantier>()
+                .Select(ch => Donnees.Chantier(ch)).OfType<Chantier>()
                 .OrderBy(c => c.NomAvecClient, StringComparer.CurrentCultureIgnoreCase);
             foreach (var chantier in chantiers)
             {

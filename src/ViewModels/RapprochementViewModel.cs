@@ -121,6 +121,10 @@ public partial class RapprochementViewModel : ViewModelBase
             var lignes = FichesDuGenre().Select(Decrire).Where(a => Math.Abs(LigneFiche.AFaire(a)) > 0.005m)
                 .Select(a => new LigneFiche(a, fichesCochees.ContainsKey(a.Fiche), Cocher))
                 .OrderBy(l => l.Date).ThenBy(l => l.Tiers, StringComparer.CurrentCultureIgnoreCase).ToList();
+            // A record or a bank line reconciled in the meantime loses its tick; one the filters
+            // only hide keeps it.
+            foreach (var fiche in fichesCochees.Keys.Except(lignes.Select(l => l.Fiche)).ToList()) fichesCochees.Remove(fiche);
+            relevesCoches.RemoveWhere(m => m.ResteAAffecter <= 0.005m);
             var tous = new ChoixProprietaire(NomTous, null, null, SensListe);
             ChoixProprietaires = [tous, .. lignes
                 .Select(l => new ChoixProprietaire(l.Tiers, l.Proprietaire.TiersId, l.Proprietaire.SalarieId, SensListe))
@@ -131,7 +135,10 @@ public partial class RapprochementViewModel : ViewModelBase
                 .Where(l => Filtre == "" || Contient(l.Tiers, Filtre) || Contient(l.Numero, Filtre)
                             || Contient(l.Type, Filtre) || Contient(l.NumeroGestor, Filtre))
                 .ToList();
-            Releves = LignesDuReleve(proprietaire);
+            // The owner of a bank line is guessed among the owners of the records of this kind.
+            Releves = LignesDuReleve(proprietaire,
+                [.. lignes.Select(l => l.Proprietaire.TiersId).OfType<int>().Distinct().Select(Donnees.Tiers).OfType<Tiers>()],
+                [.. lignes.Select(l => l.Proprietaire.SalarieId).OfType<int>().Distinct().Select(Donnees.Salarie).OfType<Salarie>()]);
         }
         finally { enReconstruction = false; }
         TitreFiches = Langues.F(T.Grille_ARapprocher, Fiches.Count);
@@ -151,26 +158,25 @@ public partial class RapprochementViewModel : ViewModelBase
 
     /// <summary>
     /// Les lignes libres du relevé (ni rapprochées en entier, ni classées autrement qu'à réclamer),
-    /// avec leur tiers deviné. Sauf <see cref="TousReleves"/>, seules restent celles qui vont dans le
-    /// sens d'une fiche affichée et, pour un propriétaire choisi, celles qui sont à son nom.
+    /// avec leur tiers (ou salarié) deviné parmi ceux donnés. Sauf <see cref="TousReleves"/>,
+    /// seules restent celles qui vont dans le sens d'une fiche affichée et, pour un propriétaire
+    /// choisi, celles qui sont à son nom.
     /// </summary>
-    private List<LigneReleve> LignesDuReleve(ChoixProprietaire? proprietaire)
+    private List<LigneReleve> LignesDuReleve(ChoixProprietaire? proprietaire, List<Tiers> tiers, List<Salarie> salaries)
     {
         // A record with something left pays in its own direction; a credit note is refunded the
         // other way.
         var sens = Fiches.Select(l => l.Reste >= 0 ? l.Sens : l.Sens == Sens.Client ? Sens.Fournisseur : Sens.Client).ToHashSet();
         var appris = RapprochementBancaire.Appris(Donnees.Mouvements, Donnees.Reglements);
-        var tiersDuSens = new Dictionary<Sens, List<Tiers>>();
         string Devine(MouvementBancaire m)
         {
             if (ModeSalaries)
             {
-                var noms = Donnees.Salaries.Where(s => RapprochementBancaire.Expliquer(m, s.Nom, 0, new(), []).MotsNom.Count > 0).ToList();
+                var noms = salaries.Where(s => RapprochementBancaire.Expliquer(m, s.Nom, 0, new(), []).MotsNom.Count > 0).ToList();
                 return noms.Count == 1 ? noms[0].ToString() : "";
             }
             if (Donnees.Tiers(m.TiersId ?? 0) is { } note) return note.ToString();
-            if (!tiersDuSens.TryGetValue(m.Sens, out var candidats)) tiersDuSens[m.Sens] = candidats = Donnees.TiersDuSens(m.Sens);
-            return RapprochementBancaire.Fournisseur(m, candidats, appris)?.ToString() ?? "";
+            return RapprochementBancaire.Fournisseur(m, tiers, appris)?.ToString() ?? "";
         }
         return Donnees.Mouvements
             .Where(m => m.Date != null && m.ResteAAffecter > 0.005m
