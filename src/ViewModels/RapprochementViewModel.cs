@@ -141,10 +141,11 @@ public partial class RapprochementViewModel : ViewModelBase
                 [.. lignes.Select(l => l.Proprietaire.SalarieId).OfType<int>().Distinct().Select(Donnees.Salarie).OfType<Salarie>()]);
         }
         finally { enReconstruction = false; }
-        TitreFiches = Langues.F(T.Grille_ARapprocher, Fiches.Count);
-        TitreReleves = Langues.F(TousReleves ? T.Grille_TousMouvements : T.Grille_MouvementsProposes, Releves.Count);
+        TitreFiches = T.Grille_ARapprocher;
+        TitreReleves = TousReleves ? T.Grille_TousMouvements : T.Grille_MouvementsProposes;
         var dates = Donnees.Mouvements.Select(m => m.Date).OfType<DateTime>().ToList();
-        InfoReleves = dates.Count == 0 ? "" : Langues.F(T.Rapp_DatesReleves, Impression.Date(dates.Min()), Impression.Date(dates.Max()));
+        InfoReleves = dates.Count == 0 ? ""
+            : $"{Langues.Deux(T.Rapp_DatesReleves)}{Impression.Date(dates.Min())} – {Impression.Date(dates.Max())}";
         OnPropertyChanged(nameof(AvisFiches));
         OnPropertyChanged(nameof(Instruction));
         base.Rafraichir();
@@ -216,8 +217,9 @@ public partial class RapprochementViewModel : ViewModelBase
             decimal signe = SensListe == Sens.Fournisseur ? 1 : -1;
             decimal fiches = signe * fichesCochees.Values.Sum(l => LigneFiche.AFaire(Decrire(l.Fiche)) * (l.Sens == Sens.Fournisseur ? 1 : -1));
             decimal releves = signe * relevesCoches.Sum(m => -m.ResteSigne);
-            return Langues.F(T.RMV_Calcul, fichesCochees.Count, Impression.Euro(fiches),
-                relevesCoches.Count, Impression.Euro(releves), Impression.Euro(fiches - releves));
+            return $"{Langues.Deux(T.Rapp_FichesARapprocher)}{Impression.Euro(fiches)} · "
+                   + $"{Langues.Deux(T.Rapp_ResteAAffecter)}{Impression.Euro(releves)} · "
+                   + $"{Langues.Deux(T.RMV_Reste)}{Impression.Euro(fiches - releves)}";
         }
     }
 
@@ -272,10 +274,10 @@ public partial class RapprochementViewModel : ViewModelBase
     {
         Document { Sens: Sens.Fournisseur, Type: TypeDocument.Facture } f when f.CommandeIds.Count == 0 =>
             Fiches.Select(l => l.Fiche).OfType<Commande>().Where(c => c.TiersId == f.TiersId)
-                .Select(c => (Langues.F(T.RMV_RattacherACommande, c.Numero), (Action)(() => Rattacher(f, c)))),
+                .Select(c => (Langues.Deux(T.Doc_CommandeALier) + c.Numero, (Action)(() => Rattacher(f, c)))),
         Commande c => Fiches.Select(l => l.Fiche).OfType<Document>()
             .Where(f => f is { Sens: Sens.Fournisseur, Type: TypeDocument.Facture } && f.CommandeIds.Count == 0 && f.TiersId == c.TiersId)
-            .Select(f => (Langues.F(T.RMV_RattacherFacture, f.Numero), (Action)(() => Rattacher(f, c)))),
+            .Select(f => (Langues.Deux(T.Doc_FactureARattacher) + f.Numero, (Action)(() => Rattacher(f, c)))),
         _ => [],
     };
 
@@ -301,7 +303,7 @@ public partial class RapprochementViewModel : ViewModelBase
     }
 
     protected override string HtmlImpression() =>
-        $"<h1>{Impression.E(Langues.F(T.RMV_Imprime, Langues.Affichage(Proprietaire)))}</h1>"
+        $"<h1>{Impression.E($"{T.RMV_Imprime} — {Langues.Affichage(Proprietaire)}")}</h1>"
         + $"<h2>{Impression.E(TitreFiches)}</h2>"
         + Impression.Tableau([T.Commun_Type, ColonneTiers, T.Commun_Numero, T.Commun_Date, T.Rapp_ARapprocher],
             Fiches.Select(l => new[] { Impression.E(l.Type), Impression.E(l.Tiers), Impression.E(l.Numero),
