@@ -52,7 +52,7 @@ public partial class CategorieViewModel : ViewModelBase
         // Une facture peut se rattacher à plusieurs catégories : on retient
         // celles dont une part revient à cette catégorie.
         Factures = [.. Donnees.Documents
-            .Where(f => f.Type == TypeDocument.Facture && f.Sens == SensDocument.Fournisseur
+            .Where(f => f.Type == TypeDocument.Facture && f.Sens == Sens.Fournisseur
                 && Services.Depenses.PartsParCategorie(f, Services.Depenses.CategorieDeCommande(f, Donnees.Commandes))
                     .Any(p => p.Item1 == Categorie.Id))
             .OrderByDescending(f => f.Date)];

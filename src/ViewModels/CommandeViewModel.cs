@@ -41,7 +41,7 @@ public partial class CommandeViewModel : ViewModelBase, IAccepteLesPdf
     /// le choix.</summary>
     [RelayCommand]
     void NouveauTiers() => Fenetres.Creer(
-        Donnees.NouveauTiers(liesAuDocument: true),
+        Donnees.NouveauTiers(fournisseur: true),
         (Tiers t) => { TiersListe = Donnees.TiersDuSens(Sens.Fournisseur); Tiers = t; OnPropertyChanged(nameof(Tiers)); });
 
     public Tiers? Tiers
@@ -315,7 +315,7 @@ public partial class CommandeViewModel : ViewModelBase, IAccepteLesPdf
         // The name is taken before removal so the notes can still record which file was withdrawn.
         var nom = piece.Nom;
         Donnees.RetirerPdf(Commande, Commande.PiecesJointes, piece);
-        Commande.Notes = ImportPdf.Noter(Commande.Notes, nom);
+        Commande.Notes = ImportPdf.Noter(Commande.Notes, nom, []);
     }
 
     /// <summary>Lit le PDF joint (nom = son fichier) et reporte les champs pertinents ;

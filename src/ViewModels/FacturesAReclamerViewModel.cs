@@ -38,6 +38,9 @@ public partial class FacturesAReclamerViewModel : ViewModelBase
         base.Rafraichir();
     }
 
+    /// <summary>Ouvre la commande d'une ligne à facturer (double-clic dans la grille des commandes).</summary>
+    public void OuvrirCommande(CommandeAVoir ligne) => Fenetres.Ouvrir(ligne.Commande);
+
     protected override string HtmlImpression() =>
         $"<h1>{T.Tit_FacturesAReclamer}</h1><p class=discret>{Impression.Date(System.DateTime.Today)} — {Impression.E(Resume)}</p>" +
         $"<h2>{T.Imp_PaiementsSansFacture}</h2>" +

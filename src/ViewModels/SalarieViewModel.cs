@@ -201,6 +201,13 @@ public partial class SalarieViewModel : ViewModelBase, IAccepteLesPdf
         Fenetres.Ouvrir(Donnees.NouvelleAbsence(Salarie.Id), Portee);
     }
 
+    /// <summary>Ouvre la fiche d'une absence de l'onglet Congés (double-clic sur sa ligne).</summary>
+    public Task OuvrirFicheAbsence(Absence a)
+    {
+        Fenetres.Ouvrir(a, Portee);
+        return Task.CompletedTask;
+    }
+
     // ---- PDF ----
 
     [RelayCommand]

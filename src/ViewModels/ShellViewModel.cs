@@ -298,7 +298,7 @@ public partial class ShellViewModel : ObservableObject
         var options = new List<string>();
         options.AddRange(modifies.Select(o => o.Titre));
         var boite = Boite = new BoiteModifications(options);
-        ChoixModifications choix;
+        ChoixModifications? choix;
         try { choix = await boite.Fin.Task; }
         finally { Boite = null; }
         if (choix == ChoixModifications.EnregistrerTout)

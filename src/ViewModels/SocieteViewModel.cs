@@ -159,7 +159,7 @@ public partial class SocieteViewModel : ViewModelBase
             {
                 // One request is made per missing language, each sending the single source text
                 // and keeping the first result.
-                var traduit = await TraductionServeur.Textes(Societe.Id, new(Societe.ConditionsDans(source)), source, cible);
+                var traduit = await TraductionServeur.Textes(Societe.Id, [Societe.ConditionsDans(source)], source, cible);
                 traduites.Add((cible, traduit[0]));
             }
             // Translations are collected first and written only after every call has succeeded, so

@@ -83,7 +83,7 @@ public partial class TableauDeBordViewModel : ViewModelBase {
 
         var aEncaisser = TableauDeBord.AEncaisser(docs, reglements);
         var enRetard = TableauDeBord.EnRetard(aEncaisser, aujourdhui);
-        var aPayer = TableauDeBord.APayer(docs, Donnees.Commandes, reglements, aujourdhui);
+        var aPayer = TableauDeBord.APayer(docs, Donnees.Commandes, reglements, aujourdhui, 15);
         var nonRapproches = TableauDeBord.NonRapproches(Donnees.Mouvements);
         var factureDuMois = TableauDeBord.FactureDuMois(docs, aujourdhui);
         // Same month one year back, reduced to its amount so it fits in the subtitle of the

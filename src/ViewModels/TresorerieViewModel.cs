@@ -206,7 +206,7 @@ public partial class TresorerieViewModel : ViewModelBase
         // The PDF is always computed by month, whatever the screen shows, and uses the scenarios
         // applied at the last refresh.
         Tableau tableau = Tresorerie.Calculer(Sources(SansPonderes), DateTime.Today, Appliques, true);
-        return FichePdf.Generer(TresoreriePdf.De(tableau, new(Appliques.Select(x => x.Nom).ToList())));
+        return FichePdf.Generer(TresoreriePdf.De(tableau, Appliques.Select(x => x.Nom).ToList()));
     }
 
     [RelayCommand]

@@ -43,7 +43,7 @@ public class ADetail : IValueConverter
         // bancaires qui la règlent.
         LigneCompteCourant l => l.Reglements.Count > 0,
         Impot i => i.Reglements.Count > 0,
-        Ligne v => v.Reglements.Count > 0,
+        Services.CompteCourant.Ligne v => v.Reglements.Count > 0,
         _ => true
     };
 
