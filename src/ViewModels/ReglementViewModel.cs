@@ -6,8 +6,23 @@ namespace DalsaLix.ViewModels;
 /// une facture passe par le moteur d'affectation, une commande mémorise
 /// le règlement pour la mise à jour de son encaissement.
 /// </summary>
-public sealed partial class ReglementViewModel : ObservableObject
+public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 {
+	public ReglementViewModel(Reglement reglement)
+	{
+		Reglement = reglement;
+		_estSalaire = reglement.EstSalaire;
+		MajListes();
+	}
+
+	public override object Element => Reglement;
+
+	protected override object NouvelleFiche() => EstSalaire
+		? Donnees.NouveauReglementSalaire(Reglement.SalarieId ?? 0)
+		: Donnees.NouveauReglement(Reglement.Sens, Reglement.TiersId);
+
+	public override string Titre => Reglement.Description;
+
 	private string _nomTiers = "";
 
 	public string NomTiers
@@ -32,43 +47,39 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// <c>true</c> si le nom saisi permet de créer un nouveau tiers.
 	/// </summary>
 	public bool NouveauTiersPossible
-		=> NomTiers != "" && !DemandeCommercialeInfos.EstDemande(NomTiers);
+		=> NomTiers != "";
 
-	public IRelayCommand NouveauTiersCommand => CommandeSync(() =>
+	/// <summary>Le payé d'un salaire est le salarié : le tiers ne se choisit ni ne se crée.</summary>
+	public bool TiersModifiable => PeutEcrire && !EstSalaire;
+
+	/// <summary>Le libellé du tiers : client ou fournisseur selon le sens, le salarié pour un salaire.</summary>
+	public string LibelleTiers => EstSalaire ? T.Rapp_Salarie
+		: Reglement.Sens == Sens.Client ? T.Commun_Client : T.Commun_Fournisseur;
+
+	/// <summary>Les tiers du sens du règlement.</summary>
+	public List<Tiers> TiersListe { get; private set; } = [];
+
+	public Tiers? TiersChoisi
 	{
-		EnCours = true;
-
-		try
+		get => Donnees.Tiers(Reglement.TiersId);
+		set
 		{
-			// The guard repeats NouveauTiersPossible here because the command can run even when
-			// the button state is out of date.
-			if (!NouveauTiersPossible)
-				throw new Exception("Nom de tiers invalide.");
+			if (value?.Id == Reglement.TiersId) return;
+			Reglement.TiersId = value?.Id ?? 0;
+			MajListes();
+			Donnees.Signaler();
+		}
+	}
 
-			(long id, string _) = db.Repository.CreeTiers(NomTiers, false);
-
-			// The payee cache must be reloaded before MajListes so that the new id can be found in
-			// the lists.
-			db.LoadTiers();
-
-			MajListes(id);
-
+	/// <summary>Un tiers créé ici (fenêtre de modification) finit dans la liste et le choix.</summary>
+	public IRelayCommand NouveauTiersCommand => new RelayCommand(() =>
+		Fenetres.Creer(Donnees.NouveauTiers(Reglement.Sens == Sens.Fournisseur), (Tiers t) =>
+		{
+			TiersChoisi = t;
 			// Switch back to choosing mode so that the newly created payee appears as the current
 			// selection.
 			ChoixTiers = true;
-
-			AjouteEtat(direction.NAMEROW);
-		}
-		catch (Exception ex)
-		{
-			reponse.execute(ex);
-		}
-		finally
-		{
-			// Cleared in finally so the form is unlocked even when creation fails.
-			EnCours = false;
-		}
-	});
+		}));
 
 	private bool _estSalaire;
 
@@ -87,23 +98,18 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// </summary>
 	public List<Document> Factures { get; private set; } = [];
 
-	private Document? _facture;
-
 	/// <summary>
 	/// Facture sélectionnée dans le tableau (<c>null</c> si aucune).
 	/// </summary>
 	public Document? Facture
 	{
-		get => _facture;
+		get => Reglement.Facture;
 		set
 		{
-			// The row and cell refreshes only fire for payroll selections; other document types
-			// need no cell refresh.
-			if (SetProperty(ref _facture, value) && EstSalaire)
-			{
-				AjouteEtat(direction.NAMEROW);
-				AjouteEtat(direction.NAMECELL);
-			}
+			if (value?.Id == Reglement.FactureId) return;
+			Reglement.FactureId = value?.Id;
+			OnPropertyChanged();
+			OnPropertyChanged(nameof(Titre));
 		}
 	}
 
@@ -127,18 +133,15 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// </summary>
 	public Commande? Commande
 	{
-		get;
-		set => SetProperty(ref field, value);
+		get => Reglement.Commande;
+		set
+		{
+			if (value?.Id == Reglement.CommandeId) return;
+			Reglement.CommandeId = value?.Id;
+			OnPropertyChanged();
+			OnPropertyChanged(nameof(Titre));
+		}
 	}
-
-	public IRelayCommand CalculDuTotalCommand => CommandeSync(() =>
-	{
-		// This assumes a payslip is selected and throws otherwise. The result is rounded to 2
-		// decimals: for example, a rate of 10 on a gross of 2 345.67 gives 234.57.
-		montant = Fonctions.Round(taux * Bulletin!.Brut_R / 100, 2);
-
-		AjouteEtat(direction.NAMECELL);
-	});
 
 	/// <summary>
 	/// Bulletins du tiers sélectionné, mois le plus récent d'abord.
@@ -150,11 +153,67 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// </summary>
 	public BulletinSalaire? Bulletin
 	{
-		get;
-		set => SetProperty(ref field, value);
+		get => Reglement.Bulletin;
+		set
+		{
+			if (value?.Id == Reglement.BulletinId) return;
+			Reglement.BulletinId = value?.Id;
+			OnPropertyChanged();
+			OnPropertyChanged(nameof(Titre));
+		}
 	}
 
-	public Reglement? Reglement { get; private set; }
+	public Reglement Reglement { get; }
+
+	/// <summary>Les listes du payé : ses factures et commandes, ou les bulletins du salarié.</summary>
+	private void MajListes()
+	{
+		var r = Reglement;
+		NomTiers = r.NomTiers;
+		TiersListe = Donnees.TiersDuSens(r.Sens);
+		Factures = EstSalaire ? [] : [.. Donnees.Documents
+			.Where(d => d.Type == TypeDocument.Facture && d.Sens == r.Sens && d.TiersId == r.TiersId && r.TiersId != 0)
+			.OrderByDescending(d => d.Date)];
+		// Only a supplier payment can be a deposit on an order.
+		CommandePossible = !EstSalaire && r.Sens == Sens.Fournisseur;
+		Commandes = CommandePossible && r.TiersId != 0
+			? [.. Donnees.Commandes.Where(c => c.TiersId == r.TiersId).OrderByDescending(c => c.Date)]
+			: [];
+		Bulletins = EstSalaire
+			? [.. Donnees.Bulletins.Where(b => b.SalarieId == r.SalarieId).OrderByDescending(b => b.Periode)]
+			: [];
+		foreach (var p in new[] { nameof(TiersListe), nameof(TiersChoisi), nameof(Factures), nameof(Facture),
+		                          nameof(Commandes), nameof(Commande), nameof(Bulletins), nameof(Bulletin), nameof(Titre) })
+			OnPropertyChanged(p);
+	}
+
+	public DateTime? Date
+	{
+		get => Reglement.Date;
+		set { Reglement.Date = value; OnPropertyChanged(); OnPropertyChanged(nameof(Titre)); }
+	}
+
+	public decimal Montant
+	{
+		get => Reglement.Montant;
+		set { Reglement.Montant = value; OnPropertyChanged(); OnPropertyChanged(nameof(Titre)); }
+	}
+
+	/// <summary>Payé (fournisseur, salaire) ou reçu (client).</summary>
+	public string LibelleMontant => Reglement.Sens == Sens.Client ? T.RVM_MontantRecuCourt : T.RVM_MontantPayeCourt;
+
+	/// <summary>Les modes de règlement proposés.</summary>
+	public string[] ModesPaiement => Reglement.Modes;
+
+	/// <summary>La ligne du relevé pointée, le cas échéant.</summary>
+	public MouvementBancaire? MouvementRapproche => Fenetres.ReleveDe(Reglement);
+
+	public string LibelleMouvement => MouvementRapproche is { } m
+		? $"{Impression.Date(m.Date)} · {m.Libelle} · {Impression.Euro(m.Montant)}"
+		: "";
+
+	[RelayCommand]
+	private void VoirReleve() { if (MouvementRapproche is { } m) Fenetres.VoirSurReleve(m); }
 
 	private CommunityToolkit.Mvvm.Input.IAsyncRelayCommand<string?>? _ajouterPdfCommand;
 
@@ -162,18 +221,16 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// Saisie des paramètres d'un PDF, puis ajout au règlement en cours.
 	/// </summary>
 	public CommunityToolkit.Mvvm.Input.IAsyncRelayCommand<string?> AjouterPdfCommand => _ajouterPdfCommand ??=
-		new AsyncRelayCommand<string?>(async _ =>
+		new AsyncRelayCommand<string?>(async depose =>
 		{
-			PdfJointSaisieViewModel saisie = new();
-
-			// A cancelled dialog adds nothing; once confirmed, the path and the target are read as
-			// non-null.
-			if (!await reponse.confirmeAsync("PdfSaisie", saisie))
+			// A dropped file skips the file picker; a cancelled picker adds nothing.
+			var chemin = depose ?? await Fenetres.ChoisirPdf();
+			if (chemin is null)
 				return;
 
-			View?.Ajoute_Pdf(Agate.Raison, Agate.Liaison.Id, saisie.Path!,
-				saisie.Brulage, saisie.SousType, saisie.Agate!);
+			PieceSelectionnee = Donnees.AttacherPdf(Reglement, chemin);
 		});
+
 
 	private CommunityToolkit.Mvvm.Input.IRelayCommand? _ouvrirPdfCommand;
 
@@ -181,7 +238,7 @@ public sealed partial class ReglementViewModel : ObservableObject
 	/// Ouvre la pièce sélectionnée dans le lecteur natif.
 	/// </summary>
 	public CommunityToolkit.Mvvm.Input.IRelayCommand OuvrirPdfCommand => _ouvrirPdfCommand ??=
-		CommandeSync(() => PieceSelectionnee?.Ouvre());
+		new RelayCommand(() => { if (PieceSelectionnee?.Nom is { } nom) Fenetres.OuvrirPiece(nom); });
 
 	private CommunityToolkit.Mvvm.Input.IAsyncRelayCommand? _enregistrerPdfCommand;
 
@@ -194,13 +251,7 @@ public sealed partial class ReglementViewModel : ObservableObject
 			if (PieceSelectionnee is not { } piece)
 				return;
 
-			IStorageFile? file = await pageSystem.Enregistrer_pdf_DialogueAsync(piece.NomFichierSuggere);
-			// A cancelled save dialog returns null and does nothing.
-			if (file is null) return;
-
-			// Failure is reported through Erreur rather than by throwing.
-			if (!piece.Extrait(file.Path.LocalPath))
-				Erreur = "Extraction du PDF impossible (entrée absente ou corrompue).";
+			await Fenetres.EnregistrerPdf(piece.Nom);
 		});
 
 	private CommunityToolkit.Mvvm.Input.IAsyncRelayCommand? _retirerPdfCommand;
@@ -215,12 +266,10 @@ public sealed partial class ReglementViewModel : ObservableObject
 				return;
 
 			// Nothing is removed unless the user answers yes.
-			if (!await Demande(TypeQuestion.OuiNon,
-				"Retirer cette pièce ?",
-				"La pièce jointe et l'entrée PDF seront supprimées."))
+			if (!await Fenetres.Confirmer(Langues.F(T.DocVM_RetirerPdf, piece.Designation), T.Commun_Retirer))
 				return;
 
-			View?.Retire_pdf(piece);
+			Donnees.RetirerPdf(Reglement, Reglement.PiecesJointes, piece);
 		});
 
 	/// <summary>
@@ -238,34 +287,15 @@ public sealed partial class ReglementViewModel : ObservableObject
 	public bool EnCours
 	{
 		get => _encours;
-		set
-		{
-			// The form and row states are refreshed, and execution is re-evaluated, only when the
-			// busy flag actually changes.
-			if (SetProperty(ref _encours, value))
-			{
-				AjouteEtat(direction.NAMEFORM);
-				AjouteEtat(direction.NAMEROW);
-
-				direction.MajExcution();
-			}
-		}
+		set => SetProperty(ref _encours, value);
 	}
 
-	private string _etat;
+	private string _etat = "";
 
 	public string Etat
 	{
 		get => _etat;
-		set
-		{
-			if (SetProperty(ref _etat, value))
-				AjouteEtat(Fonctions.AItem(value, direction.NacSelect));
-
-			// Runs on every assignment, even when the value is unchanged, so execution is always
-			// re-evaluated.
-			direction.MajExcution();
-		}
+		set => SetProperty(ref _etat, value);
 	}
 
 	public DateTimeOffset? Datp { get; set; } = DateTimeOffset.Now;
@@ -285,4 +315,11 @@ public sealed partial class ReglementViewModel : ObservableObject
 				OnPropertyChanged(nameof(PdfPossible));
 		}
 	}
+
+	/// <summary>Le reçu du règlement : payé ou reçu, le payé et ce qui est réglé.</summary>
+	protected override string HtmlImpression() =>
+		$"<h1>{(EstSalaire ? T.RVM_PaiementSalaire : Reglement.Sens == Sens.Client ? T.RVM_RecuReglement : T.RVM_PaiementFournisseur)}</h1>" +
+		$"<p class=discret>{Impression.Date(Reglement.Date)} — {Impression.E(Langues.Affichage(Reglement.Mode))} {Impression.E(Reglement.Reference)}</p>\n" +
+		$"<p>{Impression.E(LibelleTiers)} : {Impression.E(NomTiers)}<br>{Impression.E(Reglement.Regle)}</p>\n" +
+		$"<p><b>{LibelleMontant} {Impression.Euro(Reglement.Montant)}</b></p>";
 }
