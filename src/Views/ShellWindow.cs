@@ -86,16 +86,16 @@ public partial class ShellWindow : Window
         var mac = OperatingSystem.IsMacOS();
         // On macOS the same actions use Cmd, with brackets in place of arrows and Tab for history
         // and tab cycling.
-        GererToucheBoutonnee(mac ? "Meta+Alt+S" : "Ctrl+Shift+S", BasculerBarre);
-        GererToucheBoutonnee(mac ? "Meta+OemOpenBrackets" : "Alt+Left", shell.Reculer);
-        GererToucheBoutonnee(mac ? "Meta+OemCloseBrackets" : "Alt+Right", shell.Avancer);
-        GererToucheBoutonnee(mac ? "Meta+K" : "Ctrl+K", Rechercher);
+        Raccourci(mac ? "Meta+Alt+S" : "Ctrl+Shift+S", BasculerBarre);
+        Raccourci(mac ? "Meta+OemOpenBrackets" : "Alt+Left", shell.Reculer);
+        Raccourci(mac ? "Meta+OemCloseBrackets" : "Alt+Right", shell.Avancer);
+        Raccourci(mac ? "Meta+K" : "Ctrl+K", Rechercher);
         // Ctrl/Cmd+W closes only the active tab and does nothing when no tab is active.
-        GererToucheBoutonnee(mac ? "Meta+W" : "Ctrl+W",
+        Raccourci(mac ? "Meta+W" : "Ctrl+W",
             () => { if (shell.Actif is { } onglet) _ = shell.Fermer(onglet); });
         // CYCLE DES ONGLETS
-        GererToucheBoutonnee(mac ? "Meta+Shift+OemOpenBrackets" : "Ctrl+Shift+Tab", () => OngletVoisin(-1));
-        GererToucheBoutonnee(mac ? "Meta+Shift+OemCloseBrackets" : "Ctrl+Tab", () => OngletVoisin(1));
+        Raccourci(mac ? "Meta+Shift+OemOpenBrackets" : "Ctrl+Shift+Tab", () => OngletVoisin(-1));
+        Raccourci(mac ? "Meta+Shift+OemCloseBrackets" : "Ctrl+Tab", () => OngletVoisin(1));
     }
 
     /// <summary>RAMÈNE L'ONGLET ACTIF EN TÊTE DE LA BANDE S'IL N'Y EST PAS ENTIÈREMENT VISIBLE, PUIS REMET LE
