@@ -163,7 +163,7 @@ public static partial class Fenetres
     public static async Task TransformerEnFactureClient(Document facture)
     {
         var choix = new ChoixClientViewModel(facture);
-        if (await Feuille(new ChoixClientVue(), choix, T.Fcl_Titre) != true || choix.Resultat() is not { } client) return;
+        if (await Feuille(() => new ChoixClientVue(), choix, T.Fcl_Titre) != true || choix.Resultat() is not { } client) return;
         if (!Donnees.TransformerEnFactureClient(facture, client)) return;
         FermerFiches(facture);
         Ouvrir(facture);

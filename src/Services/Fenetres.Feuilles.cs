@@ -10,10 +10,12 @@ public static partial class Fenetres
     /// Annuler). Dans le shell, elle couvre l'onglet actif ; ailleurs, ou si l'onglet en porte
     /// déjà une, elle vient dans une fenêtre de dialogue.
     /// </summary>
-    private static async Task<bool?> Feuille(FeuilleVue vue, object? contexte, string? titre = null)
+    private static async Task<bool?> Feuille(Func<FeuilleVue> creer, object? contexte, string? titre = null)
     {
+        // Une feuille demandée depuis un travail de fond se bâtit sur le fil de l'interface.
         if (!Dispatcher.UIThread.CheckAccess())
-            return await Dispatcher.UIThread.InvokeAsync(() => Feuille(vue, contexte, titre));
+            return await Dispatcher.UIThread.InvokeAsync(() => Feuille(creer, contexte, titre));
+        var vue = creer();
         if (contexte is not null) vue.DataContext = contexte;
         var fenetre = Active();
         if (fenetre is ShellWindow s && s.Shell.Actif is { Feuille: null } onglet)
@@ -33,43 +35,43 @@ public static partial class Fenetres
 
     /// <summary>Un message, fermé par OK.</summary>
     public static Task Informer(string message)
-        => Feuille(new FeuilleConfirmation(message, T.Commun_OK, false, null!, true), null);
+        => Feuille(() => new FeuilleConfirmation(message, T.Commun_OK, false, null!, true), null);
 
     /// <summary>
     /// Une question : vrai pour le bouton d'action (OK à défaut), faux pour le bouton
     /// <paramref name="non"/> s'il est donné ou pour Annuler (renommé par <paramref name="annuler"/>).
     /// </summary>
     public static async Task<bool> Confirmer(string message, string? bouton = null, string? non = null, string? annuler = null)
-        => await Feuille(new FeuilleConfirmation(message, bouton ?? T.Commun_OK, true, non!, false, null!, annuler!), null) == true;
+        => await Feuille(() => new FeuilleConfirmation(message, bouton ?? T.Commun_OK, true, non!, false, null!, annuler!), null) == true;
 
     /// <summary>Une question à deux réponses : vrai pour <paramref name="oui"/>, faux pour <paramref name="non"/>, null pour Annuler.</summary>
     public static Task<bool?> Demander(string message, string oui, string non)
-        => Feuille(new FeuilleConfirmation(message, oui, true, non, false), null);
+        => Feuille(() => new FeuilleConfirmation(message, oui, true, non, false), null);
 
     /// <summary>La signature d'une affaire ; vrai si elle est validée.</summary>
-    public static async Task<bool> Signer(SignatureViewModel vm) => await Feuille(new SignatureVue(), vm) == true;
+    public static async Task<bool> Signer(SignatureViewModel vm) => await Feuille(() => new SignatureVue(), vm) == true;
 
     /// <summary>Le motif de perte d'une affaire ; vrai s'il est validé.</summary>
-    public static async Task<bool> Perdre(PerteViewModel vm) => await Feuille(new PerteVue(), vm) == true;
+    public static async Task<bool> Perdre(PerteViewModel vm) => await Feuille(() => new PerteVue(), vm) == true;
 
     /// <summary>Une saisie de budget de chantier ; vrai si elle est validée.</summary>
-    public static async Task<bool> SaisirBudget(SaisieBudgetViewModel vm) => await Feuille(new FeuilleBudgetVue(), vm) == true;
+    public static async Task<bool> SaisirBudget(SaisieBudgetViewModel vm) => await Feuille(() => new FeuilleBudgetVue(), vm) == true;
 
     /// <summary>Une hypothèse à ranger dans un scénario ; vrai si elle est validée.</summary>
-    public static async Task<bool> AjouterHypothese(AjoutHypotheseViewModel vm) => await Feuille(new AjoutHypotheseVue(), vm) == true;
+    public static async Task<bool> AjouterHypothese(AjoutHypotheseViewModel vm) => await Feuille(() => new AjoutHypotheseVue(), vm) == true;
 
     /// <summary>Le courriel d'envoi d'un PDF ; vrai s'il faut l'envoyer.</summary>
-    public static async Task<bool> EnvoyerEmail(EnvoiPdfViewModel vm) => await Feuille(new EnvoiPdfVue(), vm) == true;
+    public static async Task<bool> EnvoyerEmail(EnvoiPdfViewModel vm) => await Feuille(() => new EnvoiPdfVue(), vm) == true;
 
     /// <summary>Une photo en grand, avec sa légende ; vrai si elle est validée.</summary>
-    public static async Task<bool> VoirPhoto(PhotoViewModel vm) => await Feuille(new PhotoVue(), vm) == true;
+    public static async Task<bool> VoirPhoto(PhotoViewModel vm) => await Feuille(() => new PhotoVue(), vm) == true;
 
     /// <summary>Les nouveautés d'une version, à lire puis fermer.</summary>
     public static Task MontrerNouveautes(NouveautesViewModel vm)
     {
         var notes = vm.SansNotes ? "" : "\n\n" + string.Join("\n\n", vm.Versions.Select(v =>
             v.Titre + string.Concat(v.Lignes.Select(l => "\n• " + l))));
-        return Feuille(new FeuilleConfirmation($"{vm.Titre}\n{vm.SousTitre}{notes}", vm.Bouton,
+        return Feuille(() => new FeuilleConfirmation($"{vm.Titre}\n{vm.SousTitre}{notes}", vm.Bouton,
             vm.AvecPlusTard, null!, true, null!, T.MAJ_PlusTard), null, vm.Titre);
     }
 

@@ -109,8 +109,8 @@ public static partial class Fenetres
         Rubrique("outils", T.Menu_Outils, "IconeOutils",
             Page("outils.tresorerie", T.Menu_Tresorerie, "IconeTresorerie", () => new TresorerieViewModel()),
             Page("outils.scenarios", T.Menu_Scenarios, "IconeListe", () => new ScenariosViewModel()),
-            Faire("outils.affectations", T.Menu_Affectations, "IconeChantier", () => Feuille(new AffectationsVue(), new AffectationsViewModel())),
-            Faire("outils.joursferies", T.Menu_JoursFeries, "IconePlanning", () => Feuille(new JoursFeriesVue(), new JoursFeriesViewModel())),
+            Faire("outils.affectations", T.Menu_Affectations, "IconeChantier", () => Feuille(() => new AffectationsVue(), new AffectationsViewModel())),
+            Faire("outils.joursferies", T.Menu_JoursFeries, "IconePlanning", () => Feuille(() => new JoursFeriesVue(), new JoursFeriesViewModel())),
             Page("outils.exportgestor", T.Menu_ExporterGestor, "IconeTelecharger", () => new ExportGestorViewModel()),
             Faire("outils.supprimergestor", T.Menu_SupprimerGestor, "IconeSupprimer", SupprimerGestor),
             Page("accueil", T.Menu_TableauDeBord, "IconeAccueil", () => new TableauDeBordViewModel())),
@@ -163,43 +163,51 @@ public static partial class Fenetres
         return new NativeMenuItem(libelle) { Menu = menu };
     }
 
+    /// <summary>Un sous-menu refait à chaque ouverture (les coches et les listes suivent).</summary>
+    private static NativeMenuItem SousMenu(string libelle, Func<IEnumerable<NativeMenuItemBase>> items)
+    {
+        var sousMenu = SousMenu(libelle, [.. items()]);
+        sousMenu.Menu!.NeedsUpdate += (_, _) =>
+        {
+            sousMenu.Menu.Items.Clear();
+            foreach (var item in items()) sousMenu.Menu.Items.Add(item);
+        };
+        return sousMenu;
+    }
+
     /// <summary>
-    /// Le menu de l'application pour une fenêtre : Fichier (société, réglages du poste, langue,
-    /// identité, quitter), Fenêtre (les onglets et les fiches ouverts) et Aide.
+    /// Le menu de l'application pour une fenêtre : Fichier (société, réglages du poste, identité,
+    /// langue, quitter), Fenêtre (les onglets et les fiches ouverts, celle-ci cochée) et Aide.
     /// </summary>
     public static NativeMenu Menu(Window? fenetre)
     {
-        var moi = ReglagesCrm.MoiId;
         var fichier = SousMenu(T.Menu_Fichier,
             Article(T.Menu_ChangerSociete, () => _ = Proteger(ChangerDeSociete)),
             Article(T.Menu_MaSociete, () => Afficher(new SocieteViewModel())),
             Article(T.Menu_EmailsSmtp, () => Afficher(new SocieteViewModel())),
-            SousMenu(T.Menu_JeSuis, [Identite(T.Menu_AucunResponsable, null, moi),
-                .. Donnees.Responsables.Select(r => Identite(r.ToString() ?? "", r.Id, moi))]),
-            SousMenu(T.Menu_Langue, [.. ConnexionViewModel.ChoixLangues.Select(l => Langue(l))]),
+            SousMenu(T.Menu_JeSuis, () => [Identite(T.Menu_AucunResponsable, null),
+                .. Donnees.Responsables.Select(r => Identite(r.ToString() ?? "", r.Id))]),
+            SousMenu(T.Menu_Langue, () => ConnexionViewModel.ChoixLangues.Select(Langue)),
             Article(T.Menu_Whatsapp, () => _ = OuvertureWhatsapp(true)),
             Article(T.Menu_Reglages, () => _ = AfficherReglages(), "Meta+OemComma"),
             new NativeMenuItemSeparator(),
             Article(T.Menu_Quitter, () => _ = Proteger(Quitter), "Meta+Q"));
-        var fenetres = SousMenu(T.Menu_Fenetre);
-        fenetres.Menu!.NeedsUpdate += (_, _) => ListerFenetres(fenetres.Menu, fenetre);
-        ListerFenetres(fenetres.Menu, fenetre);
         var demanderAide = Article(T.Menu_DemanderAide, () => _ = AideEcran.AideEcran.Demander());
         demanderAide.IsEnabled = Base.AideDisponible;
         var aide = SousMenu(T.Menu_Aide,
-            Article(T.Menu_APropos, () => _ = Feuille(new AProposVue(), null)),
+            Article(T.Menu_APropos, () => _ = Feuille(() => new AProposVue(), null)),
             Article(T.Menu_SiteApp, () => Plateforme.OuvrirUrl(Plateforme.SiteApp)),
             Article(T.Menu_MiseAJour, () => _ = MiseAJour.Verifier(false)),
             demanderAide);
-        return new NativeMenu { Items = { fichier, fenetres, aide } };
+        return new NativeMenu { Items = { fichier, SousMenu(T.Menu_Fenetre, () => ListerFenetres(fenetre)), aide } };
     }
 
     /// <summary>Les menus de l'application hors macOS (le menu d'aide, pendant l'aide à distance).</summary>
     public static IEnumerable<NativeMenuItemBase> MenusWindows() => Menu(Active()).Items;
 
     /// <summary>« Je suis » : le responsable que ce poste représente, coché.</summary>
-    private static EntreeMenu Identite(string nom, int? id, int? moi)
-        => new(nom, () => ReglagesCrm.MoiId = id) { ToggleType = MenuItemToggleType.Radio, IsChecked = id == moi };
+    private static EntreeMenu Identite(string nom, int? id)
+        => new(nom, () => ReglagesCrm.MoiId = id) { ToggleType = MenuItemToggleType.Radio, IsChecked = id == ReglagesCrm.MoiId };
 
     /// <summary>Une langue de l'interface : appliquée, retenue, et les menus refaits dans cette langue.</summary>
     private static EntreeMenu Langue(ChoixLangue langue) => new(langue.Nom, () =>
@@ -212,17 +220,14 @@ public static partial class Fenetres
     }) { ToggleType = MenuItemToggleType.Radio, IsChecked = Langues.Courante == langue.Code };
 
     /// <summary>Le menu Fenêtre : les onglets du shell, puis les fiches dans leur fenêtre ; celle du menu est cochée.</summary>
-    private static void ListerFenetres(NativeMenu menu, Window? courante)
+    private static IEnumerable<NativeMenuItemBase> ListerFenetres(Window? courante)
     {
-        menu.Items.Clear();
-        if (shell is { } s)
-            foreach (var onglet in s.Shell.Onglets)
-                menu.Items.Add(new EntreeMenu(onglet.Titre, () => { s.Shell.Actif = onglet; s.Activate(); })
-                    { ToggleType = MenuItemToggleType.Radio, IsChecked = courante == s && onglet.EstActif });
-        var autonomes = Autonomes().ToList();
-        if (menu.Items.Count > 0 && autonomes.Count > 0) menu.Items.Add(new NativeMenuItemSeparator());
-        foreach (var fenetre in autonomes)
-            menu.Items.Add(new EntreeMenu(fenetre.Title ?? "", fenetre.Activate)
-                { ToggleType = MenuItemToggleType.Radio, IsChecked = courante == fenetre });
+        var onglets = shell is { } s
+            ? s.Shell.Onglets.Select(o => new EntreeMenu(o.Titre, () => { s.Shell.Actif = o; s.Activate(); })
+                { ToggleType = MenuItemToggleType.Radio, IsChecked = courante == s && o.EstActif }).ToList()
+            : [];
+        var autonomes = Autonomes().Select(w => new EntreeMenu(w.Title ?? "", w.Activate)
+            { ToggleType = MenuItemToggleType.Radio, IsChecked = courante == w }).ToList();
+        return [.. onglets, .. onglets.Count > 0 && autonomes.Count > 0 ? [new NativeMenuItemSeparator()] : Array.Empty<NativeMenuItemBase>(), .. autonomes];
     }
 }

@@ -323,7 +323,7 @@ public static partial class Fenetres
     public static void Rechercher() => Afficher(new RechercheViewModel());
 
     /// <summary>Les réglages du poste, en feuille.</summary>
-    public static Task AfficherReglages() => Feuille(new ReglagesVue(), new ReglagesViewModel());
+    public static Task AfficherReglages() => Feuille(() => new ReglagesVue(), new ReglagesViewModel());
 
     /// <summary>Le planning se redessine à chaque changement des données tant qu'il est affiché.</summary>
     public static void BrancherPlanning(GanttPlanning gantt)

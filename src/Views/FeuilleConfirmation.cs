@@ -17,6 +17,8 @@ namespace DalsaLix.Views;
 /// des réponses reste visible.</summary>
 public sealed partial class FeuilleConfirmation : FeuilleVue
 {
+    private readonly Button Ok, Non, Annuler;
+
     /// <summary>
     /// Answers: Ok gives true, Non gives false, Annuler gives null. Non shows only when non is not
     /// null; fichier adds a leading file button.
