@@ -240,6 +240,20 @@ public partial class ShellViewModel : ObservableObject
         }
     }
 
+    /// <summary>Ferme les autres onglets après contrôle de leurs modifications ; une feuille ouverte sur l'un d'eux l'empêche.</summary>
+    public async Task<bool> FermerAutres(OngletShell garde)
+    {
+        var autres = Onglets.Where(o => !ReferenceEquals(o, garde)).ToArray();
+        if (autres.Any(o => o.Feuille is not null) || !await ControlerModifications(autres)) return false;
+        foreach (var onglet in autres)
+        {
+            Retirer(onglet);
+            Fermee(onglet.Vm);
+        }
+        Actif = garde;
+        return true;
+    }
+
     /// <summary>Vrai pendant que tous les onglets du shell se ferment ensemble.</summary>
     public bool FermetureGenerale { get; private set; }
 
@@ -299,7 +313,7 @@ public partial class ShellViewModel : ObservableObject
         options.AddRange(modifies.Select(o => o.Titre));
         var boite = Boite = new BoiteModifications(options);
         ChoixModifications choix;
-        try { choix = await boite.Fin.Task; }
+        try { choix = await boite.Fin.Task ?? ChoixModifications.Annuler; }
         finally { Boite = null; }
         if (choix == ChoixModifications.EnregistrerTout)
         {

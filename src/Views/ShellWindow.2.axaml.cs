@@ -29,7 +29,7 @@ public partial class ShellWindow : Window
         // weekday and month names follow the interface language.
         AccueilDate.Text = Majuscule(DateTime.Today.ToString("dddd d MMMM", CultureInfo.CurrentUICulture))
             .ToUpper(CultureInfo.CurrentUICulture);
-        AccueilTitre.Text = $"{T.Shell_Bonjour}, {Societe.Nom}";
+        AccueilTitre.Text = $"{T.Shell_Bonjour}, {Donnees.Societe.Nom}";
         AideRecherche.Text = string.Format(
             T.Shell_AideRecherche, OperatingSystem.IsMacOS() ? "⌘K" : "Ctrl K");
 
@@ -194,7 +194,7 @@ public partial class ShellWindow : Window
     /// <summary>Le pinceau porté par une clé dans les ressources, selon la
     /// variante de thème de la fenêtre ; gris à défaut.</summary>
     private Avalonia.Media.IBrush Brosse(string cle) =>
-        TryFindResource(cle, ActualThemeVariant, out var res) && res is Avalonia.Media.IBrush brosse
+        this.TryFindResource(cle, ActualThemeVariant, out var res) && res is Avalonia.Media.IBrush brosse
             ? brosse : Avalonia.Media.Brushes.Gray;
 
     /// <summary>Construit une entrée de navigation et la mémorise pour le

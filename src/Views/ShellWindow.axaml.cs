@@ -39,6 +39,10 @@ public partial class ShellWindow : Window
     private bool reduit;
     private readonly HashSet<string> repliees;
     private IReadOnlyList<NativeMenuItemBase> menusCourants = Array.Empty<NativeMenuItemBase>();
+    // Les boutons de la barre par clé d'entrée (l'entrée active s'éclaire), et les pastilles de
+    // compteur avec ce qu'il faut pour les remettre à jour.
+    private readonly Dictionary<string, Button> boutonsEntrees = new();
+    private readonly List<(Func<int> Compteur, Border Pastille, TextBlock Libelle, Button Bouton, string Nom)> pastilles = new();
 
     // La rubrique d'accueil : un aperçu du tableau de bord, et l'ouvreur
     // du tableau de bord.
@@ -236,6 +240,14 @@ public partial class ShellWindow : Window
         ConstruireBarre(menusCourants);
     }
 
+    /// <summary>Retient qu'une section de la barre est repliée ou dépliée (Apparence > Shell).</summary>
+    private void RetenirRepliees(string cle, bool replie)
+    {
+        if (replie) repliees.Add(cle);
+        else repliees.Remove(cle);
+        ReglagesShell.Modifier(v => v with { SectionsRepliees = [.. repliees] });
+    }
+
     /// <summary>
     /// Ferme sans redemander confirmation.
     /// </summary>
@@ -251,7 +263,7 @@ public partial class ShellWindow : Window
     private void MontrerAide()
     {
         EtatAide etat = AideEcran.Etat;
-        bool teinte = Base.Assistance != null || etat != EtatAide.Aucun;
+        bool teinte = Base.Assistance != null || etat != EtatAide.Aucune;
         Ambiance.Assistance = teinte;
         // Recomputed at every screen-help change: assistance or an active help state gives the
         // assistance tint, otherwise DEV, otherwise the local override is removed so the inherited
@@ -263,7 +275,7 @@ public partial class ShellWindow : Window
         // Outside macOS the help menu is managed only when AideMenusPartout is set; otherwise the
         // tint above is the only effect.
         if (!OperatingSystem.IsMacOS() && !AideMenusPartout) return;
-        bool visible = etat != EtatAide.Aucun;
+        bool visible = etat != EtatAide.Aucune;
         // The items are rebuilt only when the menu goes from hidden to visible, so a menu already
         // on screen keeps its items while the help state changes.
         if (visible && !MenusAide.IsVisible) MenusAide.ItemsSource = EnMenu(Fenetres.MenusWindows());
