@@ -240,10 +240,10 @@ public static partial class Donnees
     /// le signal en attente.</summary>
     public static TimeSpan DelaiRafale
     {
-        get => jje;
+        get => delaiRafale;
         set
         {
-            jje = value;
+            delaiRafale = value;
             // Stopping here means a window already open is not finished with the old delay.
             rafale?.Stop();
             // A signal still pending is dropped, not delivered.
@@ -288,7 +288,7 @@ public static partial class Donnees
     /// <summary>Les fiches tiers de l'autre bout d'une écriture : les fournisseurs pour un achat,
     /// tous les tiers sinon.</summary>
     public static List<Tiers> TiersDuSens(Sens sens) =>
-        sens == Sens.Achat ? Fournisseurs() : Contacts();
+        sens == Sens.Fournisseur ? Fournisseurs() : Contacts();
 
     /// <summary>Tiers marqués fournisseurs, triés par nom.</summary>
     public static List<Tiers> Fournisseurs() =>

@@ -412,7 +412,7 @@ public static partial class Donnees
 
             // The affaire moves from preparation to "devis envoyé" only if it is already part of
             // this save or nobody is editing it in a window.
-            if (doc.Statut == "Envoyé" && doc.Affaire is { Etape: EtapeAffaire.EnPrepa } a
+            if (doc.Statut == "Envoyé" && doc.Affaire is { Etape: EtapeAffaire.Nouvelle } a
                 && (fiches.Contains(a) || !Fenetres.EnModification(a)))
             {
                 a.Etape = EtapeAffaire.DevisEnvoye;
@@ -459,7 +459,7 @@ public static partial class Donnees
         // A version sent or refused means the client saw an offer, so the affaire reopens at
         // "devis envoyé".
         a.Etape = a.Versions.Any(d => d.Statut is "Envoyé" or "Refusé")
-            ? EtapeAffaire.DevisEnvoye : EtapeAffaire.EnPrepa;
+            ? EtapeAffaire.DevisEnvoye : EtapeAffaire.Nouvelle;
         a.MotifPerte = "";
         return [a, trace];
     }
@@ -607,7 +607,7 @@ public static partial class Donnees
     /// <summary>
     /// Un paiement de salaire, rattaché au bulletin et portant son solde.
     /// </summary>
-    public static Reglement NouveauReglementSalaire(int salarieId, BulletinSalaire? bulletin)
+    public static Reglement NouveauReglementSalaire(int salarieId, BulletinSalaire? bulletin = null)
     {
         var r = NouveauReglement(Sens.Fournisseur, 0);
         (r.SalarieId, r.BulletinId) = (salarieId, bulletin?.Id);
