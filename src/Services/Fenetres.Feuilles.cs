@@ -66,13 +66,36 @@ public static partial class Fenetres
     /// <summary>Une photo en grand, avec sa légende ; vrai si elle est validée.</summary>
     public static async Task<bool> VoirPhoto(PhotoViewModel vm) => await Feuille(() => new PhotoVue(), vm) == true;
 
+    /// <summary>Les notes des versions, chacune sous son titre ; rien sans notes.</summary>
+    private static string Notes(IReadOnlyList<NotesVersion> versions)
+        => versions.Count == 0 ? "" : "\n\n" + string.Join("\n\n", versions.Select(v =>
+            v.Titre + string.Concat(v.Lignes.Select(l => "\n• " + l))));
+
     /// <summary>Les nouveautés d'une version, à lire puis fermer.</summary>
     public static Task MontrerNouveautes(NouveautesViewModel vm)
-    {
-        var notes = vm.SansNotes ? "" : "\n\n" + string.Join("\n\n", vm.Versions.Select(v =>
-            v.Titre + string.Concat(v.Lignes.Select(l => "\n• " + l))));
-        return Feuille(() => new FeuilleConfirmation($"{vm.Titre}\n{vm.SousTitre}{notes}", vm.Bouton,
+        => Feuille(() => new FeuilleConfirmation($"{vm.Titre}\n{vm.SousTitre}{Notes(vm.Versions)}", vm.Bouton,
             vm.AvecPlusTard, null!, true, null!, T.MAJ_PlusTard), null, vm.Titre);
+
+    /// <summary>
+    /// L'avis d'une version plus récente : ses nouveautés (attendues du site quelques secondes au
+    /// plus), puis l'installer maintenant ou plus tard.
+    /// </summary>
+    public static async Task Ouvrir(MiseAJourViewModel vm)
+    {
+        if (vm.SansNotes)
+        {
+            var lues = new TaskCompletionSource();
+            void Lues(object? _, System.ComponentModel.PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(vm.Versions)) lues.TrySetResult();
+            }
+            vm.PropertyChanged += Lues;
+            await Task.WhenAny(lues.Task, Task.Delay(TimeSpan.FromSeconds(5)));
+            vm.PropertyChanged -= Lues;
+        }
+        if (await Feuille(() => new FeuilleConfirmation($"{vm.Titre}\n{vm.Question}\n{vm.SousTitre}{Notes(vm.Versions)}",
+                T.MAJ_InstallerMaintenant, true, null!, true, null!, T.MAJ_PlusTard), null, vm.Titre) == true)
+            await vm.InstallerCommand.ExecuteAsync(null);
     }
 
     /// <summary>
