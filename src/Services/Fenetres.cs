@@ -358,8 +358,9 @@ public static partial class Fenetres
             SessionFenetres.Restaurer(entrees);
     }
 
-    /// <summary>L'écran de connexion ; la société ouverte, il cède la place au shell.</summary>
-    private static ConnexionWindow Connexion(ConnexionViewModel vm)
+    /// <summary>L'écran de connexion ; la société ouverte, il cède la place au shell (le démarrage
+    /// de l'application passe aussi par lui).</summary>
+    internal static ConnexionWindow Connexion(ConnexionViewModel vm)
     {
         var fenetre = new ConnexionWindow { DataContext = vm };
         vm.Ouverte += () =>
