@@ -97,7 +97,7 @@ public static partial class Fenetres
     /// </summary>
     public static async Task ExporterGestor(IReadOnlyList<DateTime> mois)
     {
-        if (mois.Count == 0 || await ChoisirDossier(T.Exp_ChoisirDossier) is not { } parent) return;
+        if (mois.Count == 0 || await ChoisirDossier() is not { } parent) return;
         using var annulation = new CancellationTokenSource();
         var avancement = new ProgressionViewModel { Titre = T.Exp_Titre, Annulation = annulation };
         var fenetre = Progresser(avancement);
@@ -129,7 +129,7 @@ public static partial class Fenetres
     /// <summary>Efface toute la numérotation Gestor, après confirmation, et en rend compte.</summary>
     private static async Task SupprimerGestor()
     {
-        if (!await Confirmer(T.Sup_Confirmer, T.Gestor_Supprimer)) return;
+        if (!await Confirmer(T.Sup_Confirmer, T.Commun_Supprimer)) return;
         using var annulation = new CancellationTokenSource();
         var avancement = new ProgressionViewModel { Titre = T.Menu_SupprimerGestor.TrimEnd('…'), Annulation = annulation };
         var fenetre = Progresser(avancement);

@@ -34,13 +34,11 @@ public static partial class Fenetres
     public static async Task<string?> ChoisirImage()
         => (await Choisir(null, false, FilePickerFileTypes.ImageAll)).FirstOrDefault();
 
-    /// <summary>Le dossier où exporter des photos ; null si rien n'est choisi.</summary>
-    public static Task<string?> ChoisirDossier() => ChoisirDossier(T.Photo_ChoisirDossier);
-
-    private static async Task<string?> ChoisirDossier(string titre)
+    /// <summary>Un dossier où exporter (photos, pièces du gestionnaire) ; null si rien n'est choisi.</summary>
+    public static async Task<string?> ChoisirDossier()
     {
         if (Active()?.StorageProvider is not { CanPickFolder: true } stockage) return null;
-        var choisis = await stockage.OpenFolderPickerAsync(new FolderPickerOpenOptions { Title = titre });
+        var choisis = await stockage.OpenFolderPickerAsync(new FolderPickerOpenOptions { Title = T.Exp_ChoisirDossier });
         return choisis.Select(d => d.TryGetLocalPath()).OfType<string>().FirstOrDefault();
     }
 
