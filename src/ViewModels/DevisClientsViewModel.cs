@@ -158,7 +158,7 @@ public partial class DevisClientsViewModel : ViewModelBase
         // no quote.
         var payesFacture = Donnees.Documents.Where(d => d is
         {
-            Type: TypeDocument.AchatOuFacture, DevisOrigineId: not null,
+            Type: TypeDocument.Facture, DevisOrigineId: not null,
         })
             .GroupBy(f => f.DevisOrigineId!.Value)
             .ToDictionary(g => g.Key, g => g.Sum(f => f.TotalHT));

@@ -17,11 +17,10 @@ namespace DalsaLix.Views
         /// <summary>
         /// Column hiding is wired per document scenario; the view model raises MasquerLesColonnes
         /// with the extraction scenario and the view decides which tagged grid columns to hide.
+        /// Called once by the constructor (DocumentVue.axaml.cs).
         /// </summary>
-        public DocumentVue()
+        private void SuivreMasquage()
         {
-            InitializeComponent();
-
             // Subscribes on every DataContext change, so a view model set again gets another
             // handler; the lambda holds no reference to unsubscribe later.
             this.DataContextChanged += (_, _) =>
@@ -50,5 +49,16 @@ namespace DalsaLix.Views
             };
         }
 
+        /// Les colonnes du détail marquées, que MasquerColonnesTaggees cache ensuite.
+        private readonly List<DataGridColumn> colonnesAMasquer = [];
+
+        private void MarquerColonnesAMasquer(System.Func<DataGridColumn, bool> critere)
+            => colonnesAMasquer.AddRange(GrilleOuvrages.Columns.Where(critere));
+
+        private void MasquerColonnesTaggees()
+        {
+            foreach (var c in colonnesAMasquer) c.IsVisible = false;
+            colonnesAMasquer.Clear();
+        }
     }
 }

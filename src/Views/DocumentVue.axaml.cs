@@ -27,6 +27,7 @@ namespace DalsaLix.Views
         public DocumentVue()
         {
             InitializeComponent();
+            SuivreMasquage();
             // Silencieux hors client : le handler teste le mode.
             GrilleOuvrages.AddHandler(DragDrop.DropEvent, async (_, e) =>
             {

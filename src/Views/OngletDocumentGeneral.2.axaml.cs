@@ -64,7 +64,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         DockPanel.SetDock(boutonsGestor, Dock.Right);
         var supprimerGestor = new Button();
         supprimerGestor.Classes.Add("icone");
-        supprimerGestor.Bind(Button.CommandProperty, Lien("SupprimerGestorCommand"));
+        supprimerGestor.Bind(Button.CommandProperty, Lien("SupprimerNumeroGestorCommand"));
         // The delete button appears only when an export number exists. A null number and an empty
         // string both hide it.
         supprimerGestor.Bind(Visual.IsVisibleProperty, new Binding("Document.NumeroGestor") { Converter = StringConverters.IsNotNullOrEmpty });
@@ -86,7 +86,7 @@ public partial class OngletDocumentGeneral : OngletFiche
 
         var aideProvisoire = new TextBlock { Margin = new Thickness(0, 2, 0, 0) };
         aideProvisoire.Classes.Add("aide");
-        aideProvisoire.Bind(Visual.IsVisibleProperty, Lien("Document.NumeroProvisoire"));
+        aideProvisoire.Bind(Visual.IsVisibleProperty, Lien("Document.Provisoire"));
         Traduire(aideProvisoire, TextBlock.TextProperty, "Doc_NumeroProvisoire");
         racine.Children.Add(aideProvisoire);
 
@@ -188,7 +188,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         libelleEcheance.Bind(TextBlock.TextProperty, Lien("LibelleEcheance"));
         colonneEcheance.Children.Add(libelleEcheance);
         var echeance = new CalendarDatePicker { HorizontalAlignment = HorizontalAlignment.Stretch };
-        echeance.Bind(CalendarDatePicker.SelectedDateProperty, Lien("Document.DateEcheance"));
+        echeance.Bind(CalendarDatePicker.SelectedDateProperty, Lien("Document.Echeance"));
         colonneEcheance.Children.Add(echeance);
         grilleDates.Children.Add(colonneEcheance);
         racine.Children.Add(grilleDates);
@@ -338,7 +338,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         };
         grilleCategorie.Bind(Visual.IsVisibleProperty, Lien("SaisieLibre"));
         var choixCategorie = new ListeCherchable { HorizontalAlignment = HorizontalAlignment.Stretch };
-        choixCategorie.Bind(ItemsControl.ItemsSourceProperty, Lien("ListeCategories"));
+        choixCategorie.Bind(ItemsControl.ItemsSourceProperty, Lien("Categories"));
         choixCategorie.Bind(ListeCherchable.ChoisiProperty, Lien("Categorie"));
         Traduire(choixCategorie, ComboBox.PlaceholderTextProperty, "Tiers_AucuneCategorie");
         choixCategorie.Bind(ListeCherchable.NouveauProperty, Lien("AjouterCategorieCommand"));
@@ -357,8 +357,8 @@ public partial class OngletDocumentGeneral : OngletFiche
         };
         grilleAffectation.Bind(Visual.IsVisibleProperty, Lien("AffectationChantierVisible"));
         var choixAffectation = new ListeCherchable { HorizontalAlignment = HorizontalAlignment.Stretch };
-        choixAffectation.Bind(ItemsControl.ItemsSourceProperty, Lien("ChantiersDisponibles"));
-        choixAffectation.Bind(ListeCherchable.ChoisiProperty, Lien("ChantierAffecte"));
+        choixAffectation.Bind(ItemsControl.ItemsSourceProperty, Lien("ListeChantiers"));
+        choixAffectation.Bind(ListeCherchable.ChoisiProperty, Lien("Chantier"));
         Traduire(choixAffectation, ComboBox.PlaceholderTextProperty, "Commun_Aucun");
         choixAffectation.Bind(ListeCherchable.NouveauProperty, Lien("AjouterChantierCommand"));
         grilleAffectation.Children.Add(choixAffectation);
@@ -402,7 +402,7 @@ public partial class OngletDocumentGeneral : OngletFiche
             FormatString = "0",
             Width = 160
         };
-        jour.Bind(NumericUpDown.ValueProperty, Lien("Document.JourRecurrence"));
+        jour.Bind(NumericUpDown.ValueProperty, Lien("Document.RecurrenceJour"));
         colonneJour.Children.Add(jour);
         recurrence.Children.Add(colonneJour);
 
@@ -410,7 +410,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         colonneFin.Bind(Visual.IsVisibleProperty, Lien("RecurrenceActiveSiFrequence"));
         colonneFin.Children.Add(LibelleClasse("Rec_Fin"));
         var fin = new CalendarDatePicker { Width = 200 };
-        fin.Bind(CalendarDatePicker.SelectedDateProperty, Lien("Document.DateFinRecurrence"));
+        fin.Bind(CalendarDatePicker.SelectedDateProperty, Lien("Document.RecurrenceFin"));
         colonneFin.Children.Add(fin);
         recurrence.Children.Add(colonneFin);
         racine.Children.Add(recurrence);
@@ -439,7 +439,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         // view finds this box; the Name property alone does not add it to the scope created here.
         var objetTraduit = new TextBox { Name = "ObjetTraduit" };
         portee.Register("ObjetTraduit", objetTraduit);
-        objetTraduit.Bind(TextBox.TextProperty, Lien("Document.ObjetTraduit"));
+        objetTraduit.Bind(TextBox.TextProperty, Lien("Document.ObjetTraduction"));
         // The translated subject and its label share TraductionVisible, so they appear and hide
         // together.
         objetTraduit.Bind(Visual.IsVisibleProperty, Lien("TraductionVisible"));

@@ -5,13 +5,12 @@ using DalsaLix.ViewModels;
 
 namespace DalsaLix.Views;
 
+/// <summary>
+/// The tab is built in code by the constructor of OngletDocumentGeneral.2.axaml.cs; this piece holds
+/// its handlers.
+/// </summary>
 public partial class OngletDocumentGeneral : OngletFiche
 {
-    public OngletDocumentGeneral()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Runs when the total field loses focus; it only refills an empty or whitespace-only field and
     /// leaves any typed value untouched.
