@@ -67,7 +67,7 @@ public partial class DocumentViewModel
             // « Avoir » dans le nom du fichier : les montants lus passent en négatif, comme à l'import.
             if (ImportPdf.AvoirDuNom(Document, Donnees.NomOrigine(nom)) is { } signe) problemes.Add(signe);
             ImportPdf.Noter(Document, nom, problemes);
-            EtatLecture = T.DocVM_PdfLocal + string.Join(", ", problemes)
+            EtatLecture = T.DocVM_PdfLocal + (problemes.Count == 0 ? "" : string.Join(", ", problemes) + ". ")
                 + (cree ? Langues.F(T.DocVM_NouveauTiersPropose, TiersPropose!) : "") + T.DocVM_VerifiezEnregistrez;
             Rafraichir();
             // En série, l'appelant prévient les écrans une fois, à la fin.

@@ -125,6 +125,18 @@ public partial class DocumentViewModel : ViewModelBase, IAccepteLesPdf, IAvecDem
 
     // ── Enregistrement ───────────────────────────────────────────────────────
 
+    /// <summary>Une échéance avant la date du document, ou des commandes liées d'un autre
+    /// fournisseur, se confirment ; en série, rien n'est demandé.</summary>
+    protected override async Task<bool> PeutEnregistrer()
+    {
+        if (EnSerie) return true;
+        if (Document.Echeance < Document.Date
+            && !await Fenetres.Confirmer(T.DocVM_EcheanceAvantDate, T.Commun_Enregistrer))
+            return false;
+        return !Document.CommandeIds.Select(Donnees.Commande).Any(c => c is not null && c.TiersId != Document.TiersId)
+            || await Fenetres.Confirmer(T.DocVM_CommandesAutreFournisseur, T.Commun_Enregistrer);
+    }
+
     /// <summary>Les lignes vides (ni désignation, ni prix, ni détail) ne partent pas en base.</summary>
     protected override void AvantEnregistrement() => Donnees.RetirerLignesVides(Document);
 
