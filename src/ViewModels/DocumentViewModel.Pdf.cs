@@ -88,7 +88,7 @@ public partial class DocumentViewModel
     [RelayCommand(CanExecute = nameof(ClassementLie))]
     private async Task CreerPdf()
     {
-        if (await Generer() is { } piece) Fenetres.OuvrirPiece(piece.Nom);
+        if (await Generer() is { } piece) await Fenetres.OuvrirPiece(piece.Nom);
     }
 
     /// <summary>Le PDF du document enregistré, produit et joint à sa place (la version d'avant
