@@ -17,7 +17,6 @@ namespace DalsaLix.Views;
 /// des réponses reste visible.</summary>
 public sealed partial class FeuilleConfirmation : FeuilleVue
 {
-    // Les trois réponses, bâties ici même : la feuille n'a pas de XAML.
     private readonly Button Ok, Non, Annuler;
 
     /// <summary>
