@@ -17,13 +17,13 @@ public partial class ChoixPhotosVue : FeuilleVue
     /// <summary>
     /// Panneau de la liste : les photos s'enchaînent à la ligne.
     /// </summary>
-    internal static ITemplate<Panel?> PanneauPhotos { get; } =
+    public static ITemplate<Panel?> PanneauPhotos { get; } =
         new FuncTemplate<Panel?>(() => new WrapPanel());
 
     /// <summary>
     /// Modèle d'une photo : vignette, date puis nom.
     /// </summary>
-    internal static FuncDataTemplate<Photo> ModelePhoto { get; } =
+    public static FuncDataTemplate<Photo> ModelePhoto { get; } =
         new((_, _) =>
         {
             // The fixed 96-pixel height with uniform stretch keeps thumbnails aligned in the wrap
