@@ -104,13 +104,7 @@ public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 	public Document? Facture
 	{
 		get => Reglement.Facture;
-		set
-		{
-			if (value?.Id == Reglement.FactureId) return;
-			Reglement.FactureId = value?.Id;
-			OnPropertyChanged();
-			OnPropertyChanged(nameof(Titre));
-		}
+		set { if (value?.Id != Reglement.FactureId) { Reglement.FactureId = value?.Id; Lier(); } }
 	}
 
 	/// <summary>
@@ -134,13 +128,7 @@ public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 	public Commande? Commande
 	{
 		get => Reglement.Commande;
-		set
-		{
-			if (value?.Id == Reglement.CommandeId) return;
-			Reglement.CommandeId = value?.Id;
-			OnPropertyChanged();
-			OnPropertyChanged(nameof(Titre));
-		}
+		set { if (value?.Id != Reglement.CommandeId) { Reglement.CommandeId = value?.Id; Lier(); } }
 	}
 
 	/// <summary>
@@ -154,16 +142,18 @@ public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 	public BulletinSalaire? Bulletin
 	{
 		get => Reglement.Bulletin;
-		set
-		{
-			if (value?.Id == Reglement.BulletinId) return;
-			Reglement.BulletinId = value?.Id;
-			OnPropertyChanged();
-			OnPropertyChanged(nameof(Titre));
-		}
+		set { if (value?.Id != Reglement.BulletinId) { Reglement.BulletinId = value?.Id; Lier(); } }
 	}
 
 	public Reglement Reglement { get; }
+
+	/// <summary>Un champ du règlement a changé : le titre le décrit, la fiche est à enregistrer.</summary>
+	private void Lier([System.Runtime.CompilerServices.CallerMemberName] string? nom = null)
+	{
+		OnPropertyChanged(nom);
+		OnPropertyChanged(nameof(Titre));
+		Donnees.Signaler();
+	}
 
 	/// <summary>Les listes du payé : ses factures et commandes, ou les bulletins du salarié.</summary>
 	private void MajListes()
@@ -190,13 +180,13 @@ public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 	public DateTime? Date
 	{
 		get => Reglement.Date;
-		set { Reglement.Date = value; OnPropertyChanged(); OnPropertyChanged(nameof(Titre)); }
+		set { Reglement.Date = value; Lier(); }
 	}
 
 	public decimal Montant
 	{
 		get => Reglement.Montant;
-		set { Reglement.Montant = value; OnPropertyChanged(); OnPropertyChanged(nameof(Titre)); }
+		set { Reglement.Montant = value; Lier(); }
 	}
 
 	/// <summary>Payé (fournisseur, salaire) ou reçu (client).</summary>
