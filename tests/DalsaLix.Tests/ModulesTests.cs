@@ -3,6 +3,7 @@ using DalsaLix.Services;
 namespace DalsaLix.Tests;
 
 /// <summary>Les entrées du menu suivent les modules que la session ouvre.</summary>
+[Collection("Modules")]
 public class ModulesTests
 {
     [Fact]
