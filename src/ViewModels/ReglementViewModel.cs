@@ -108,8 +108,8 @@ public sealed partial class ReglementViewModel : ViewModelBase, IAccepteLesPdf
 	}
 
 	/// <summary>
-	/// <c>true</c> : la sélection porte sur une commande, le règlement est
-	/// mémorisé sur la commande.
+	/// <c>true</c> : le règlement peut porter sur une commande (acompte d'un
+	/// fournisseur), il est alors mémorisé sur la commande.
 	/// </summary>
 	public bool CommandePossible
 	{
