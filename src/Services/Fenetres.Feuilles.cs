@@ -66,6 +66,9 @@ public static partial class Fenetres
     /// <summary>Une photo en grand, avec sa légende ; vrai si elle est validée.</summary>
     public static async Task<bool> VoirPhoto(PhotoViewModel vm) => await Feuille(() => new PhotoVue(), vm) == true;
 
+    /// <summary>Pourquoi une ligne de relevé est tenue pour un tiers.</summary>
+    public static Task<bool?> Expliquer(PourquoiReleveViewModel vm) => Feuille(() => new PourquoiReleveVue(), vm);
+
     /// <summary>Les notes des versions, chacune sous son titre ; rien sans notes.</summary>
     private static string Notes(IReadOnlyList<NotesVersion> versions)
         => versions.Count == 0 ? "" : "\n\n" + string.Join("\n\n", versions.Select(v =>
