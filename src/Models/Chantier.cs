@@ -149,6 +149,11 @@ public class Chantier
         : DateFinReelle is not null ? T.Chan_Termine
         : Donnees.Plannings.Any(p => p.ChantierId == Id) ? T.Chan_EnCours : T.Chan_APlanifier;
 
+    /// <summary>Les dates d'ouverture et, quand elle est posée, de fermeture, telles qu'elles
+    /// s'affichent sous le nom du chantier.</summary>
+    [JsonIgnore] public string Dates => $"{Langues.Deux(T.Chantier_Ouverture)}{Impression.Date(DateOuverture)}"
+        + (DateFermeture is null ? "" : " — " + Langues.Deux(T.Chantier_Fermeture.ToLowerInvariant()) + Impression.Date(DateFermeture));
+
     /// <summary>L'état du chantier, ouvert ou fermé.</summary>
     [JsonIgnore] public string Etat => Ouvert ? T.Mod_Ouvert : T.Mod_Ferme;
     /// <summary>

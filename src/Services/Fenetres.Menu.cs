@@ -110,11 +110,21 @@ public static partial class Fenetres
             Page("outils.tresorerie", T.Menu_Tresorerie, "IconeTresorerie", () => new TresorerieViewModel()),
             Page("outils.scenarios", T.Menu_Scenarios, "IconeListe", () => new ScenariosViewModel()),
             Faire("outils.affectations", T.Menu_Affectations, "IconeChantier", () => Feuille(() => new AffectationsVue(), new AffectationsViewModel())),
-            Faire("outils.joursferies", T.Menu_JoursFeries, "IconePlanning", () => Feuille(() => new JoursFeriesVue(), new JoursFeriesViewModel())),
+            Faire("outils.joursferies", T.Menu_JoursFeries, "IconePlanning", JoursFeries),
             Page("outils.exportgestor", T.Menu_ExporterGestor, "IconeTelecharger", () => new ExportGestorViewModel()),
             Faire("outils.supprimergestor", T.Menu_SupprimerGestor, "IconeSupprimer", SupprimerGestor),
             Page("accueil", T.Menu_TableauDeBord, "IconeAccueil", () => new TableauDeBordViewModel())),
     ];
+
+    /// <summary>Les jours fériés : la liste revue dans la feuille entre dans la fiche de la société
+    /// quand la feuille est enregistrée.</summary>
+    private static async Task JoursFeries()
+    {
+        var feries = new JoursFeriesViewModel();
+        if (await Feuille(() => new JoursFeriesVue(), feries) != true || feries.Texte == Donnees.Societe.JoursFeries) return;
+        Donnees.Societe.JoursFeries = feries.Texte;
+        Donnees.EnregistrerOuAnnuler(Donnees.Societe);
+    }
 
     /// <summary>L'entrée du menu qui donne une page de liste ; null pour une fiche.</summary>
     private static string? CleMenu(ViewModelBase vm) => vm switch

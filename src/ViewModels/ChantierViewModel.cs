@@ -63,6 +63,8 @@ public partial class ChantierViewModel : ViewModelBase
             Rafraichir();
         }
     }
+    /// <summary>Le chantier n'est pas encore enregistré : il n'a pas de factures à montrer.</summary>
+    public bool EstNouveau => Donnees.EstNeuve(Chantier);
     public bool EstClient => Chantier.EstClient;
     public bool EstInterne => Chantier.Type == TypeChantier.Interne;
     public bool EstFraisGeneraux => Chantier.EstFraisGeneraux;
@@ -355,6 +357,7 @@ public partial class ChantierViewModel : ViewModelBase
         OnPropertyChanged(nameof(Avancement));
         Heures.Rafraichir();
         OnPropertyChanged(nameof(TypeModifiable));
+        OnPropertyChanged(nameof(EstNouveau));
         OnPropertyChanged(nameof(Client));
         OnPropertyChanged(nameof(NomClient));
         OnPropertyChanged(nameof(DevisValides));
@@ -419,9 +422,7 @@ public partial class ChantierViewModel : ViewModelBase
     {
         var c = Chantier;
         return $"<h1>{Impression.E(c.ToString())}</h1><p class=discret>{Langues.F(T.Imp_ChantierEntete, Impression.E(c.NomType), Impression.E(NomClient), Impression.Date(DateTime.Today))}</p>\n" +
-               $"<p>{Impression.E(c.Adresse)}<br>{Impression.E(c.CodePostal)} {Impression.E(c.Ville)}<br>" +
-               $"{Langues.Deux(T.Chantier_Ouverture)}{Impression.Date(c.DateOuverture)}" +
-               $"{(c.DateFermeture is null ? "" : " — " + Langues.Deux(T.Chantier_Fermeture.ToLowerInvariant()) + Impression.Date(c.DateFermeture))}</p>\n" +
+               $"<p>{Impression.E(c.Adresse)}<br>{Impression.E(c.CodePostal)} {Impression.E(c.Ville)}<br>{Impression.E(c.Dates)}</p>\n" +
                $"<h2>{T.Chantier_DepensesParCategorie}</h2>" +
                (SansTva
                 ? Impression.Tableau([T.Commun_Categorie, T.Commun_EngageTTC, T.Chantier_Regle, T.Chantier_ResteAPayer],
