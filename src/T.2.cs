@@ -842,6 +842,13 @@ namespace DalsaLix
                 return ResourceManager.GetString("Tiers_AideCommandesAVoir", resourceCulture);
             }
         }
+        internal static string Tiers_AideDoublon
+        {
+            get
+            {
+                return ResourceManager.GetString("Tiers_AideDoublon", resourceCulture);
+            }
+        }
         internal static string Tiers_AideFactures
         {
             get

@@ -164,6 +164,10 @@ public partial class NoteSuivi : ObservableObject
         : null)
         ?? "";
 
+    // L'affaire de la note, pour la colonne des suivis d'un contact ; vide sans affaire.
+    [JsonIgnore]
+    public string NomAffaire => Services.Donnees.Affaire(AffaireId)?.Libelle ?? "";
+
     // Les interlocuteurs concernés, pour la colonne de la liste.
     [JsonIgnore]
     public string NomsResponsables =>

@@ -60,9 +60,15 @@ public partial class AffaireViewModel : ViewModelBase
                     (Affaire.Adresse, Affaire.CodePostal, Affaire.Ville) = (value.Adresse, value.CodePostal, value.Ville);
             }
             OnPropertyChanged(nameof(Contact));
+            OnPropertyChanged(nameof(InfoContact));
             OnPropertyChanged(nameof(Titre));
         }
     }
+
+    /// <summary>Comment joindre le contact : son téléphone et son e-mail, les cases vides omises.</summary>
+    public string InfoContact => Contact is { } c
+        ? string.Join(" · ", new[] { c.Telephone, c.Email }.Where(x => !string.IsNullOrWhiteSpace(x)))
+        : "";
 
     /// <summary>Payeur éventuellement distinct du contact — copropriété, pôle famille, maître d'ouvrage.
     /// Vide, c'est la personne qui signe.</summary>
@@ -194,6 +200,11 @@ public partial class AffaireViewModel : ViewModelBase
             Impression.Euro(Affaire.Encaisse), Affaire.Financier)
         : "";
 
+    /// <summary>La prochaine action en attente de l'affaire, vide quand il n'y en a pas.</summary>
+    public string ProchaineEtape => Affaire.ProchaineAction is { } date
+        ? Langues.Deux(T.Aff_ProchaineAction) + Impression.Date(date)
+        : "";
+
     public override Func<object, bool> Portee => o => o is Affaire;
 
     public override void Rafraichir()
@@ -203,7 +214,7 @@ public partial class AffaireViewModel : ViewModelBase
         Notes = Donnees.NotesDeLAffaire(Affaire.Id);
         // Lists read live data, so they are re-raised to pick up records added or renamed in other
         // windows.
-        foreach (var n in new[] { nameof(TitreDevis), nameof(TitreFactures), nameof(TitreSuivi), nameof(Resume),
+        foreach (var n in new[] { nameof(TitreDevis), nameof(TitreFactures), nameof(TitreSuivi), nameof(Resume), nameof(ProchaineEtape), nameof(InfoContact),
             nameof(Contacts), nameof(Origines), nameof(Apporteurs), nameof(Chantiers), nameof(Cibles) })
             OnPropertyChanged(n);
         base.Rafraichir();

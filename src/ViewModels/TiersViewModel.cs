@@ -107,6 +107,22 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
         set { if (value == Tiers.Particulier) return; Tiers.Particulier = value; OnPropertyChanged(); VerifierModifie(); }
     }
 
+    /// <summary>Les autres tiers de même nom ou de même numéro fiscal, fiches jumelles à fusionner ;
+    /// vide quand il n'y en a pas.</summary>
+    public string AideDoublon
+    {
+        get
+        {
+            static string Cle(string s) => s.Trim().ToUpperInvariant();
+            var fiscal = Cle(Tiers.NumeroFiscal);
+            // Sans aucun nom, le libellé est le numéro de la fiche, propre à chacune.
+            var nom = Tiers.Societe.Trim() == "" && Tiers.Nom.Trim() == "" ? "" : Cle(Tiers.ToString());
+            var doublons = Donnees.TousLesTiers.Where(t => !ReferenceEquals(t, Tiers)
+                && (fiscal != "" && Cle(t.NumeroFiscal) == fiscal || nom != "" && Cle(t.ToString()) == nom)).ToList();
+            return doublons.Count == 0 ? "" : Langues.F(T.Tiers_AideDoublon, string.Join(", ", doublons));
+        }
+    }
+
     /// <summary>Actif / prospect / inactif (champ calculé de la base).</summary>
     public string Statut => Tiers.Statut;
 
@@ -301,6 +317,7 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
         LibellesAppris = RapprochementBancaire.LibellesAppris(Donnees.Mouvements, Donnees.Reglements)
             .GetValueOrDefault(Tiers.Id) ?? new();
         OnPropertyChanged(nameof(Statut));
+        OnPropertyChanged(nameof(AideDoublon));
         base.Rafraichir();
     }
 
