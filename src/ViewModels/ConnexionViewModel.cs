@@ -66,6 +66,8 @@ public partial class ConnexionViewModel : ObservableObject
     public string TxtDev => T.Dev_Bandeau;
 
     public string Serveur => Langues.F(T.Connexion_Serveur, Base.Serveur);
+    // Pied de l'écran : la version de l'appli, comme dans « À propos ».
+    public string Version => Langues.F(T.Apropos_Version, Base.VersionAppli);
 
     public string TxtConnexion => T.Connexion_Titre;
     public string TxtIdentifiant => T.Connexion_Identifiant;
