@@ -257,6 +257,7 @@ public static partial class Fenetres
         LigneAReclamer l => l.Element,
         CompteCourant.Ligne l => l.Element,
         TableauDeBord.Ligne l => l.Element,
+        TableauDeBord.MargeChantier m => m.Chantier,
         Tresorerie.MouvementPrevu m => m.Element,
         ImportsEmailViewModel.Ligne l => l.Fiche,
         LigneRepartition l => l.Fiche,
