@@ -5,7 +5,7 @@ using Avalonia.Input;
 public partial class UniteVue : FicheVue
 {
 	/// <summary>
-	/// Code-behind for the unit edit form; all editing goes through bindings to Unite.Libelle.
+	/// Code-behind for the unit edit form; all editing goes through bindings to Unite.Nom.
 	/// </summary>
 	public UniteVue() => InitializeComponent();
 }
