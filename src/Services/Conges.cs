@@ -8,11 +8,7 @@ public static class Conges
     /// <summary>Le solde d'une année, en jours calendaires. Finiquito : le solde à régler au départ
     /// du salarié, quand il part dans l'année.</summary>
     public record SoldeConges(decimal Droit, decimal Report, int Compensations, decimal Pris,
-                              int Permisos, int Bajas, decimal? Finiquito, decimal Solde)
-    {
-        /// <summary>Les jours pris au-delà du droit, quand le solde est négatif ; sinon null.</summary>
-        public decimal? Alerte => Solde < 0 ? -Solde : null;
-    }
+                              int Permisos, int Bajas, decimal? Finiquito, decimal Solde);
 
     /// <summary>Le nom d'un type d'absence, dans la langue donnée (celle de l'interface à défaut).</summary>
     public static string Nom(TypeAbsence type, string? langue = null) => Langues.Texte(type switch
