@@ -17,25 +17,25 @@ public partial class ChoixPhotosVue : FeuilleVue
     /// <summary>
     /// Panneau de la liste : les photos s'enchaînent à la ligne.
     /// </summary>
-    internal static ITemplate<Panel?> PanneauPhotos { get; } =
+    public static ITemplate<Panel?> PanneauPhotos { get; } =
         new FuncTemplate<Panel?>(() => new WrapPanel());
 
     /// <summary>
     /// Modèle d'une photo : vignette, date puis nom.
     /// </summary>
-    internal static FuncDataTemplate<Photo> ModelePhoto { get; } =
+    public static FuncDataTemplate<Photo> ModelePhoto { get; } =
         new((_, _) =>
         {
             // The fixed 96-pixel height with uniform stretch keeps thumbnails aligned in the wrap
             // panel while keeping their proportions.
             var vignette = new Image { Height = 96, Stretch = Stretch.Uniform };
             vignette.Bind(Image.SourceProperty,
-                new Binding("Vignette") { Converter = OctetsEnImage.Instance });
+                new Binding("Miniature") { Converter = OctetsEnImage.Instance });
 
             var date = new TextBlock();
             date.Classes.Add("legende");
             // The "d" format gives the short date pattern of the current culture.
-            date.Bind(TextBlock.TextProperty, new Binding("Date") { StringFormat = "d" });
+            date.Bind(TextBlock.TextProperty, new Binding("PriseLe") { StringFormat = "d" });
 
             // Long names end with an ellipsis so they stay within the 130-pixel cell.
             var nom = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
