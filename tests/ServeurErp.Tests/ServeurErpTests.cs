@@ -1,84 +1,74 @@
-using System.Net;
-using System.Text.Json.Nodes;
+using DalsaLix.Models;
+using DalsaLix.Services;
+using Npgsql;
 
 namespace ServeurErp.Tests;
 
-/// <summary>Le serveur de remplacement tient le contrat que le programme lit (Api, Stockage, Ecoute).</summary>
+/// <summary>Le serveur de remplacement tient le contrat que lit le programme, par son propre code
+/// (Base, Api, Stockage).</summary>
 public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
 {
-    static object Enveloppe(string table, object fiche) => new { table, fiche };
-
-    async Task<int> NouvelId(string table) => (int)(await serveur.Appeler("stockage/nouvel-id", new { table }))!;
-
-    Task<JsonNode?> Enregistrer(params object[] fiches)
-        => serveur.Appeler("stockage/enregistrer", new { societeId = 1, fiches, parentsNeufs = Array.Empty<object>(),
-            pieces = Array.Empty<object>(), aSupprimer = Array.Empty<object>() });
+    /// Aucune fiche neuve à envoyer avec celles du test.
+    static object? SansParent(string table, int id) => null;
 
     [Fact]
-    public async Task ConnexionRefuseeOuAccordee()
+    public void ConnexionRefuseeOuAccordee()
     {
-        Assert.Equal(HttpStatusCode.Unauthorized, (await serveur.Connexion("alice", "faux")).StatusCode);
-        var bonne = await serveur.Connexion("alice", ServeurJetable.MotDePasse);
-        Assert.Equal(HttpStatusCode.OK, bonne.StatusCode);
-        Assert.False(string.IsNullOrEmpty(JsonNode.Parse(await bonne.Content.ReadAsStringAsync())!["jeton"]!.GetValue<string>()));
+        Assert.Equal("28P01", Assert.Throws<PostgresException>(() => Base.Connecter("alice", "faux")).SqlState);
+        Base.Connecter("alice", ServeurJetable.MotDePasse);
+        Assert.False(Base.LectureSeule);
     }
 
     [Fact]
-    public async Task EnregistrerPuisChargerRendLaNouvelleVersion_UneVersionPerimeeEstEnConflit()
+    public void EnregistrerPuisChargerRendLaNouvelleVersion_UneVersionPerimeeEstEnConflit()
     {
-        var id = await NouvelId("tiers");
-        Assert.Equal(1, (int)(await Enregistrer(Enveloppe("tiers", new { Id = id, Version = 0, Nom = "Dupont" })))!["versions"]![0]!);
-        Assert.Equal(2, (int)(await Enregistrer(Enveloppe("tiers", new { Id = id, Version = 1, Nom = "Dupont SA" })))!["versions"]![0]!);
+        var tiers = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Dupont" };
+        Stockage.Enregistrer(1, [tiers], SansParent);
+        tiers.Nom = "Dupont SA";
+        Stockage.Enregistrer(1, [tiers], SansParent);
 
-        var tiers = (await serveur.Appeler("stockage/charger", new { societeId = 1 }))!["Tiers"]!.AsArray().Single(t => (int)t!["Id"]! == id)!;
-        Assert.Equal((2, "Dupont SA"), ((int)tiers["Version"]!, (string)tiers["Nom"]!));
+        var charge = Stockage.Charger(1).Tiers.Single(t => t.Id == tiers.Id);
+        Assert.Equal((2, "Dupont SA"), (charge.Version, charge.Nom));
 
-        var conflit = await Enregistrer(Enveloppe("tiers", new { Id = id, Version = 1, Nom = "Périmé" }));
-        Assert.Equal("conflit", (string)conflit!["erreur"]!);
-        Assert.Equal(("tiers", id), ((string)conflit["table"]!, (int)conflit["id"]!));
+        var perime = new Tiers { Id = tiers.Id, Version = 1, Nom = "Périmé" };
+        Assert.Same(perime, Assert.Throws<ConflitException>(() => Stockage.Enregistrer(1, [perime], SansParent)).Fiche);
     }
 
     [Fact]
-    public async Task ValiderFactureNumeroteDeuxFacturesDeSuiteAuMasque()
+    public void ValiderFactureNumeroteDeuxFacturesDeSuiteAuMasque()
     {
-        var numeros = new List<string>();
-        foreach (var _ in new[] { 1, 2 })
+        var numeros = new[] { 1, 2 }.Select(_ => Stockage.ValiderFacture(1, new Document
         {
-            var facture = new { Id = await NouvelId("document"), Version = 0, Type = "Facture", Sens = "Client", Numero = "", TiersId = 0 };
-            var r = await serveur.Appeler("stockage/valider-facture",
-                new { societeId = 1, fiche = Enveloppe("document", facture), parentsNeufs = Array.Empty<object>() });
-            numeros.Add((string)r!["numero"]!);
-        }
+            Id = Stockage.NouvelId("document"), Type = TypeDocument.Facture, Sens = Sens.Client, Provisoire = true,
+        }, SansParent)).ToList();
         var annee = DateTime.Today.Year;
-        Assert.Equal([$"F{annee}-0001", $"F{annee}-0002"], numeros);
+        Assert.Equal([($"F{annee}-0001", 2), ($"F{annee}-0002", 3)], numeros.Select(n => (n.Numero, n.Suivant)));
     }
 
     [Fact]
-    public async Task UnePieceAjouteeSeRelit()
+    public void UnePieceAjouteeSeRelit()
     {
-        var id = await NouvelId("commande");
-        await Enregistrer(Enveloppe("commande", new { Id = id, Version = 0, Numero = "C1" }));
-        await serveur.Appeler("stockage/ajouter-piece", new { societeId = 1, proprietaire = Enveloppe("commande", new { Id = id, Version = 1 }),
-            nom = $"{id}-20250301-101010-000-bon.pdf", designation = "bon", contenu = "JVBERi0=" });
+        var commande = new Commande { Id = Stockage.NouvelId("commande"), Numero = "C1" };
+        Stockage.Enregistrer(1, [commande], SansParent);
+        var nom = $"{commande.Id}-20250301-101010-000-bon.pdf";
+        Stockage.AjouterPiece(1, commande, nom, "bon", "%PDF-"u8.ToArray());
 
-        Assert.Equal("JVBERi0=", (string)(await serveur.Appeler("stockage/lire-piece", new { nom = $"{id}-20250301-101010-000-bon.pdf" }))!);
-        var commande = (await serveur.Appeler("stockage/relire", new { table = "commande", id }))!["fiche"]!;
-        Assert.Equal("bon", (string)commande["PiecesJointes"]![0]!["Designation"]!);
+        Assert.Equal("%PDF-"u8.ToArray(), Stockage.LirePiece(nom));
+        Assert.Equal("bon", Assert.Single(((Commande)Stockage.Relire("commande", commande.Id)!).PiecesJointes).Designation);
     }
 
     [Fact]
     public async Task UnEnregistrementArriveSurLeFluxOuvert()
     {
-        using var flux = await serveur.Client.GetAsync("evenements", HttpCompletionOption.ResponseHeadersRead);
-        using var lecteur = new StreamReader(await flux.Content.ReadAsStreamAsync());
         using var delai = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        await using var flux = await Api.OuvrirEvenements(delai.Token);
+        using var lecteur = new StreamReader(flux!);
         Assert.NotNull(await lecteur.ReadLineAsync(delai.Token));
 
-        var id = await NouvelId("categorie");
-        await Enregistrer(Enveloppe("categorie", new { Id = id, Version = 0, Nom = "Plomberie" }));
+        var categorie = new Categorie { Id = Stockage.NouvelId("categorie"), Nom = "Plomberie" };
+        Stockage.Enregistrer(1, [categorie], SansParent);
         string? ligne;
         while ((ligne = await lecteur.ReadLineAsync(delai.Token)) is not null && !ligne.StartsWith("data:")) { }
-        var avis = JsonNode.Parse(ligne![5..])!;
-        Assert.Equal(("categorie", id, 1, 1), ((string)avis["table"]!, (int)avis["id"]!, (int)avis["societe_id"]!, (int)avis["version"]!));
+        Assert.Equal($"{{\"table\":\"categorie\",\"id\":{categorie.Id},\"societe_id\":1,\"version\":1}}", ligne![5..].Trim());
     }
 }

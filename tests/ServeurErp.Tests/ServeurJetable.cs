@@ -1,21 +1,19 @@
 using System.Diagnostics;
-using System.Net.Http.Json;
-using System.Text.Json.Nodes;
+using DalsaLix.Services;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Npgsql;
 
 namespace ServeurErp.Tests;
 
-/// <summary>Le serveur de remplacement en mémoire, sur une grappe PostgreSQL 15 jetable (comme
-/// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur).</summary>
+/// <summary>Le serveur de remplacement, sur une grappe PostgreSQL 15 jetable (comme
+/// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur), le programme
+/// connecté (Api.Adresse, Base.Connecter).</summary>
 public sealed class ServeurJetable : IAsyncLifetime
 {
     public const string MotDePasse = "mot-de-passe-essai";
     readonly string dossier = Directory.CreateTempSubdirectory("serveurerp-tests.").FullName;
     readonly bool root = Environment.UserName == "root";
     WebApplicationFactory<Program>? usine;
-
-    public HttpClient Client { get; private set; } = null!;
 
     static string Bin(string outil) => Path.Combine("/usr/lib/postgresql/15/bin", outil);
 
@@ -56,21 +54,12 @@ public sealed class ServeurJetable : IAsyncLifetime
             cmd.Parameters.AddWithValue("m", MotDePasse);
             await cmd.ExecuteNonQueryAsync();
         }
+        // Un vrai port : le programme joint le serveur par son propre client (Api).
         usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", chaine + "telvavel"));
-        Client = usine.CreateClient();
-        var jeton = (await (await Connexion("alice", MotDePasse)).Content.ReadFromJsonAsync<JsonObject>())!["jeton"]!.GetValue<string>();
-        Client.DefaultRequestHeaders.Authorization = new("Bearer", jeton);
-    }
-
-    public Task<HttpResponseMessage> Connexion(string compte, string motDePasse)
-        => usine!.CreateClient().PostAsJsonAsync("auth/connexion", new { compte, motDePasse });
-
-    /// <summary>Appelle une route ; rend son corps JSON (null si vide).</summary>
-    public async Task<JsonNode?> Appeler(string route, object corps)
-    {
-        // Les noms tels qu'écrits, comme FichesJson.Options (sans politique de nommage).
-        var texte = await (await Client.PostAsync(route, JsonContent.Create(corps, options: new()))).Content.ReadAsStringAsync();
-        return texte == "" ? null : JsonNode.Parse(texte);
+        usine.UseKestrel(0);
+        usine.StartServer();
+        Api.Adresse = usine.CreateClient().BaseAddress;
+        Base.Connecter("alice", MotDePasse);
     }
 
     public async ValueTask DisposeAsync()
