@@ -42,7 +42,7 @@ public static class PositionsFenetres
 
     /// <summary>Les grilles de la vue, chacune avec sa clé.</summary>
     private static IEnumerable<(string Cle, DataGrid Grille)> Grilles(Control vue)
-        => vue.GetLogicalDescendants().OfType<DataGrid>()
+        => vue.GetLogicalDescendants().OfType<DataGrid>().Distinct()
             .Select((g, i) => (string.IsNullOrEmpty(g.Name) ? i.ToString() : g.Name, g));
 
     /// <summary>

@@ -191,7 +191,7 @@ public partial class ChantierViewModel : ViewModelBase
 
     private async Task SaisirBudget(SaisieBudgetViewModel saisie)
     {
-        if (!await Fenetres.SaisirBudget(saisie)) return;
+        if (!await Fenetres.SaisirBudget(saisie.Choisir())) return;
         var message = EnregistrerSaisie(saisie);
         if (message is { Length: > 0 }) await Fenetres.Informer(message);
     }
