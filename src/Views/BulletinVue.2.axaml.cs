@@ -120,10 +120,10 @@ public partial class BulletinVue : FicheVue
         barre.Classes.Add("barre");
         DockPanel.SetDock(barre, Dock.Top);
         var progression = new ProgressBar { IsIndeterminate = true, Width = 80, VerticalAlignment = VerticalAlignment.Center };
-        progression.Bind(Visual.IsVisibleProperty, new Binding("Occupe"));
+        progression.Bind(Visual.IsVisibleProperty, new Binding("EnCours"));
         barre.Children.Add(progression);
         var statut = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Opacity = 0.7 };
-        statut.Bind(TextBlock.TextProperty, new Binding("Statut"));
+        statut.Bind(TextBlock.TextProperty, new Binding("Etat"));
         barre.Children.Add(statut);
         racine.Children.Add(barre);
 
@@ -140,7 +140,7 @@ public partial class BulletinVue : FicheVue
         var net = TexteLie("Bulletin.NetAPayer", Tr("Bul_NetMontant"));
         net.Classes.Add("gras");
         totaux.Children.Add(net);
-        var reste = TexteLie("Bulletin.ResteAPayer", Tr("Sal_ResteAPayer"));
+        var reste = TexteLie("Bulletin.Reste", Tr("Sal_ResteAPayer"));
         reste.Classes.Add("gras");
         totaux.Children.Add(reste);
         racine.Children.Add(totaux);
@@ -156,15 +156,15 @@ public partial class BulletinVue : FicheVue
 
         var grilleSalarie = new Grid { ColumnDefinitions = new ColumnDefinitions("*,Auto,Auto"), ColumnSpacing = 8 };
         var listeSalaries = new ListeCherchable { HorizontalAlignment = HorizontalAlignment.Stretch };
-        listeSalaries.Bind(ItemsControl.ItemsSourceProperty, new Binding("Salaries"));
-        listeSalaries.Bind(ListeCherchable.ChoisiProperty, new Binding("SalarieChoisi"));
+        listeSalaries.Bind(ItemsControl.ItemsSourceProperty, new Binding("SalariesListe"));
+        listeSalaries.Bind(ListeCherchable.ChoisiProperty, new Binding("Salarie"));
         listeSalaries.Bind(Visual.IsVisibleProperty, new Binding("ChoixSalarie"));
         listeSalaries.Bind(ListeCherchable.NouveauProperty, new Binding("NouveauSalarieCommand"));
         grilleSalarie.Children.Add(listeSalaries);
         var salarieFixe = new TextBox { IsReadOnly = true };
-        salarieFixe.Bind(TextBox.TextProperty, new Binding("SalarieNom") { Mode = BindingMode.OneWay });
+        salarieFixe.Bind(TextBox.TextProperty, new Binding("NomSalarie") { Mode = BindingMode.OneWay });
         salarieFixe.Bind(Visual.IsVisibleProperty, new Binding("!ChoixSalarie"));
-        salarieFixe.Bind(OeilFiche.FicheProperty, new Binding("SalarieChoisi"));
+        salarieFixe.Bind(OeilFiche.FicheProperty, new Binding("Salarie"));
         grilleSalarie.Children.Add(salarieFixe);
         fiche.Children.Add(grilleSalarie);
 
@@ -177,15 +177,15 @@ public partial class BulletinVue : FicheVue
         champsProposes.Children.Add(aidePropose);
         champsProposes.Children.Add(Texte("Sal_NomPrenom", "libelle"));
         var nomPropose = new TextBox();
-        nomPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.NomPrenom"));
+        nomPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.Nom"));
         champsProposes.Children.Add(nomPropose);
         champsProposes.Children.Add(Texte("Sal_DniNie", "libelle"));
         var dniPropose = new TextBox();
-        dniPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.DniNie"));
+        dniPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.NumeroFiscal"));
         champsProposes.Children.Add(dniPropose);
         champsProposes.Children.Add(Texte("Sal_Naf", "libelle"));
         var nafPropose = new TextBox();
-        nafPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.Naf"));
+        nafPropose.Bind(TextBox.TextProperty, new Binding("SalariePropose.NumeroSecuriteSociale"));
         champsProposes.Children.Add(nafPropose);
         propose.Child = champsProposes;
         fiche.Children.Add(propose);
@@ -218,7 +218,7 @@ public partial class BulletinVue : FicheVue
         fiche.Children.Add(ligneGestor);
 
         fiche.Children.Add(Texte("Bul_SalaireBrut"));
-        fiche.Children.Add(Montant("Bulletin.SalaireBrut"));
+        fiche.Children.Add(Montant("Bulletin.Brut"));
         fiche.Children.Add(Texte("Bul_CotisationsSalariales"));
         fiche.Children.Add(Montant("Bulletin.CotisationsSalariales"));
         fiche.Children.Add(Texte("Bul_RetenueIrpf"));
@@ -226,9 +226,9 @@ public partial class BulletinVue : FicheVue
         fiche.Children.Add(Texte("Bul_NetAPayerChamp"));
         fiche.Children.Add(Montant("Bulletin.NetAPayer"));
         fiche.Children.Add(Texte("Bul_ChargesPatronales"));
-        fiche.Children.Add(Montant("Bulletin.ChargesPatronales"));
+        fiche.Children.Add(Montant("Bulletin.CotisationsPatronales"));
 
-        var controle = TexteLie("Bulletin.Controle", Tr("Bul_Controle"));
+        var controle = TexteLie("Bulletin.Ecart", Tr("Bul_Controle"));
         controle.Classes.Add("aide");
         controle.Margin = new Thickness(0, 8, 0, 0);
         fiche.Children.Add(controle);
@@ -236,7 +236,7 @@ public partial class BulletinVue : FicheVue
         // Carte de contrôle des heures
         var carte = new Border { Margin = new Thickness(0, 16, 0, 0) };
         carte.Classes.Add("propose");
-        carte.Bind(Visual.IsVisibleProperty, new Binding("ControleHeures") { Converter = ObjectConverters.IsNotNull });
+        carte.Bind(Visual.IsVisibleProperty, new Binding("Controle") { Converter = ObjectConverters.IsNotNull });
         var grilleControle = new Grid
         {
             ColumnDefinitions = new ColumnDefinitions("Auto,140"),
@@ -247,11 +247,11 @@ public partial class BulletinVue : FicheVue
         Grid.SetColumnSpan(titreControle, 2);
         titreControle.Margin = new Thickness(0, 0, 0, 8);
         grilleControle.Children.Add(titreControle);
-        LigneControle(grilleControle, 1, "Heu_Heures", "ControleHeures.Heures", Tr("Heu_FormatHeures"));
-        LigneControle(grilleControle, 2, "Ctl_CoutEstime", "ControleHeures.CoutEstime", "{0:N2} €");
-        LigneControle(grilleControle, 3, "Ctl_CoutBulletin", "ControleHeures.CoutBulletin", "{0:N2} €");
-        LigneControle(grilleControle, 4, "Ctl_Ecart", "ControleHeures.Ecart", "{0:N2} €", fort: true);
-        LigneControle(grilleControle, 5, "Ctl_EcartPourcent", "ControleHeures.EcartPourcent", "{0:N1} %");
+        LigneControle(grilleControle, 1, "Heu_Heures", "Controle.Heures", Tr("Heu_FormatHeures"));
+        LigneControle(grilleControle, 2, "Ctl_CoutEstime", "Controle.CoutEstime", "{0:N2} €");
+        LigneControle(grilleControle, 3, "Ctl_CoutBulletin", "Controle.CoutBulletin", "{0:N2} €");
+        LigneControle(grilleControle, 4, "Ctl_Ecart", "Controle.Ecart", "{0:N2} €", fort: true);
+        LigneControle(grilleControle, 5, "Ctl_EcartPourcent", "Controle.EcartPourcent", "{0:N1} %");
         carte.Child = grilleControle;
         fiche.Children.Add(carte);
 
@@ -277,8 +277,8 @@ public partial class BulletinVue : FicheVue
 
         // ── Onglet Paiements ──
         var ongletPaiements = new OngletLie();
-        ongletPaiements.Bind(Control.TagProperty, new Binding("NouveauReglementCommand"));
-        ongletPaiements.Bind(HeaderedContentControl.HeaderProperty, new Binding("Reglements.Count") { StringFormat = Tr("Sal_PaiementsCompte") });
+        ongletPaiements.Bind(Control.TagProperty, new Binding("NouveauPaiementCommand"));
+        ongletPaiements.Bind(HeaderedContentControl.HeaderProperty, new Binding("Paiements.Count") { StringFormat = Tr("Sal_PaiementsCompte") });
         var dockPaiements = new DockPanel();
         var entetePaiements = new StackPanel
         {
@@ -287,18 +287,18 @@ public partial class BulletinVue : FicheVue
             Margin = new Thickness(0, 8, 0, 8),
         };
         DockPanel.SetDock(entetePaiements, Dock.Top);
-        var titrePaiements = TexteLie("TitrePaiements");
+        var titrePaiements = TexteLie("EtatPaiement");
         titrePaiements.Classes.Add("gras");
         titrePaiements.VerticalAlignment = VerticalAlignment.Center;
         entetePaiements.Children.Add(titrePaiements);
-        var dejaPaye = TexteLie("DejaPaye", Tr("Bul_DejaPaye"));
+        var dejaPaye = TexteLie("Regle", Tr("Bul_DejaPaye"));
         dejaPaye.VerticalAlignment = VerticalAlignment.Center;
         entetePaiements.Children.Add(dejaPaye);
         dockPaiements.Children.Add(entetePaiements);
 
         var grillePaiements = new DataGrid { IsReadOnly = true };
         grillePaiements.Classes.Add("ouvrable");
-        grillePaiements.Bind(DataGrid.ItemsSourceProperty, new Binding("Reglements"));
+        grillePaiements.Bind(DataGrid.ItemsSourceProperty, new Binding("Paiements"));
         grillePaiements.DoubleTapped += OuvrirLigne;
         grillePaiements.Columns.Add(new ColonneDate { Header = Tr("Commun_Date"), Champ = "Date" });
         grillePaiements.Columns.Add(new DataGridTextColumn
@@ -321,7 +321,7 @@ public partial class BulletinVue : FicheVue
 
         // ── Onglet Journal PDF ──
         var ongletPdf = new OngletLie();
-        ongletPdf.Bind(HeaderedContentControl.HeaderProperty, new Binding("Bulletin.Pdfs.Count") { StringFormat = Tr("Doc_PdfCompte") });
+        ongletPdf.Bind(HeaderedContentControl.HeaderProperty, new Binding("Bulletin.PiecesJointes.Count") { StringFormat = Tr("Doc_PdfCompte") });
         ongletPdf.Bind(Control.TagProperty, new Binding("AjouterPdfCommand"));
         var dockPdf = new DockPanel();
         var boutonsPdf = new StackPanel
@@ -336,8 +336,8 @@ public partial class BulletinVue : FicheVue
         boutonsPdf.Children.Add(nouveauPdf);
         var analyser = new Button { Content = Tr("Bul_AnalyserRemplir") };
         analyser.Classes.Add("accent");
-        analyser.Bind(Button.CommandProperty, new Binding("AnalyserRemplirCommand"));
-        analyser.Bind(InputElement.IsEnabledProperty, new Binding("!Occupe"));
+        analyser.Bind(Button.CommandProperty, new Binding("AnalyserPdfCommand"));
+        analyser.Bind(InputElement.IsEnabledProperty, new Binding("!EnCours"));
         boutonsPdf.Children.Add(analyser);
         boutonsPdf.Children.Add(BoutonIcone("OuvrirPdfCommand", "Doc_OuvrirPdf", "Doc_OuvrirLePdf", "IconeOuvrir"));
         boutonsPdf.Children.Add(BoutonIcone("EnregistrerPdfCommand", "Doc_EnregistrerPdf", "Doc_EnregistrerPdf", "IconeTelecharger"));
@@ -350,10 +350,10 @@ public partial class BulletinVue : FicheVue
         dockPdf.Children.Add(aidePdf);
 
         var grillePdf = new DataGrid();
-        grillePdf.Bind(DataGrid.ItemsSourceProperty, new Binding("Bulletin.Pdfs"));
-        grillePdf.Bind(DataGrid.SelectedItemProperty, new Binding("PdfChoisi"));
+        grillePdf.Bind(DataGrid.ItemsSourceProperty, new Binding("Bulletin.PiecesJointes"));
+        grillePdf.Bind(DataGrid.SelectedItemProperty, new Binding("PieceSelectionnee"));
         grillePdf.DoubleTapped += OuvrirPdf;
-        grillePdf.Bind(DataGrid.IsReadOnlyProperty, new Binding("!PdfModifiable"));
+        grillePdf.Bind(DataGrid.IsReadOnlyProperty, new Binding("!PdfModifiables"));
         grillePdf.Columns.Add(new DataGridTemplateColumn { CellTemplate = Ressource("OeilPdf") as IDataTemplate });
         grillePdf.Columns.Add(new DataGridTextColumn
         {
@@ -364,7 +364,7 @@ public partial class BulletinVue : FicheVue
         grillePdf.Columns.Add(new DataGridTextColumn
         {
             Header = Tr("Pdf_AjouteLe"),
-            Binding = new Binding("AjouteLe") { StringFormat = "dd/MM/yyyy HH:mm", Mode = BindingMode.OneWay },
+            Binding = new Binding("DateAjout") { StringFormat = "dd/MM/yyyy HH:mm", Mode = BindingMode.OneWay },
             IsReadOnly = true,
         });
         dockPdf.Children.Add(grillePdf);
