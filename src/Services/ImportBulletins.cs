@@ -43,7 +43,7 @@ public static class ImportBulletins
             var nombre = Donnees.Salaries.Count;
             var salarie = Donnees.TrouverOuCreerSalarie(donnees, false);
             if (salarie is null)
-                resultats.Add(new(fichier, null, T.Pdf_SalarieNonTrouve, false));
+                resultats.Add(new(fichier, null, Langues.F(T.Pdf_SalarieNonTrouve, donnees.Salarie), false));
             else
             {
                 var b = donnees.Periode is { } p
