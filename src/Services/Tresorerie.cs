@@ -140,7 +140,7 @@ public static partial class Tresorerie
     {
         var res = TableauDeBord.ResteFournisseurs(s.Documents, s.Commandes, s.Reglements)
             .Where(l => l.Item2 != 0)
-            .Select(l => new MouvementPrevu(l.Item1.Date ?? depart, Rubrique.FacturesFournisseurs,
+            .Select(l => new MouvementPrevu(l.Item1.Echeance ?? l.Item1.Date ?? depart, Rubrique.FacturesFournisseurs,
                 Joindre(l.Item1.Numero, l.Item1.Objet), s.NomTiers(l.Item1.TiersId), -l.Item2,
                 "", l.Item1)).ToList();
         res.AddRange(ReglementsPrevus(s, depart, Sens.Fournisseur));
