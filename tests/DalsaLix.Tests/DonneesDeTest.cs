@@ -3,12 +3,14 @@ using DalsaLix.Services;
 
 namespace DalsaLix.Tests;
 
-/// <summary>Charge dans Donnees une petite société tenue en mémoire ; sans argument, la remet à vide.
-/// Les tests qui s'en servent sont de la collection « Donnees ».</summary>
+/// <summary>Charge dans Donnees une petite société tenue en mémoire, comme après sa lecture sur le serveur ;
+/// sans argument, la remet à vide. Les tests qui s'en servent sont de la collection « Donnees » et tournent
+/// sur le fil de l'interface ([AvaloniaFact]), où Donnees signale ses changements.</summary>
 static class DonneesDeTest
 {
-    public static void Charger(Societe? societe = null, List<Document>? documents = null, List<Reglement>? reglements = null,
-        List<MouvementBancaire>? mouvements = null, List<SoldeBancaire>? soldes = null) =>
-        Donnees.Charger(new DonneesSociete(societe ?? new(), [], documents ?? [], reglements ?? [], [], mouvements ?? [],
-            [], [], [], [], [], [], [], [], [], Soldes: soldes));
+    public static void Charger(Societe? societe = null, List<Tiers>? tiers = null, List<Document>? documents = null,
+        List<Reglement>? reglements = null, List<MouvementBancaire>? mouvements = null, List<Salarie>? salaries = null,
+        List<BulletinSalaire>? bulletins = null, List<Absence>? absences = null, List<SoldeBancaire>? soldes = null) =>
+        Donnees.Charger(new DonneesSociete(societe ?? new(), tiers ?? [], documents ?? [], reglements ?? [], [], mouvements ?? [],
+            salaries ?? [], bulletins ?? [], [], [], [], [], [], [], [], Absences: absences, Soldes: soldes));
 }

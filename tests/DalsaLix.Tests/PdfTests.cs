@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using SkiaSharp;
@@ -9,7 +10,8 @@ using UglyToad.PdfPig.Writer;
 namespace DalsaLix.Tests;
 
 /// <summary>Les fiches PDF (congés, salarié, trésorerie), le devis ou la facture, et l'OCR d'un scan,
-/// relus avec PdfPig.</summary>
+/// relus avec PdfPig. Donnees se charge sur le fil de l'interface, à part des autres tests qui s'en servent.</summary>
+[Collection("Donnees")]
 public class PdfTests
 {
     /// <summary>Le texte de chaque page, sans aucun blanc (les espaces de milliers varient).</summary>
@@ -29,12 +31,11 @@ public class PdfTests
     /// <summary>La société en mémoire, comme après sa lecture sur le serveur.</summary>
     private static void Charger(List<Tiers>? tiers = null, List<Salarie>? salaries = null,
         List<BulletinSalaire>? bulletins = null, List<Reglement>? reglements = null, List<Absence>? absences = null) =>
-        Donnees.Charger(new DonneesSociete(
+        DonneesDeTest.Charger(
             new Societe { Id = 1, Nom = "Obras Dalsa S.L.", NumeroFiscal = "B87654321", Ville = "Girona", Iban = "ES12 3456" },
-            tiers ?? [], [], reglements ?? [], [], [], salaries ?? [], bulletins ?? [], [], [], [], [], [], [], [],
-            Absences: absences ?? []));
+            tiers, reglements: reglements, salaries: salaries, bulletins: bulletins, absences: absences);
 
-    [Fact]
+    [AvaloniaFact]
     public void FicheDeCongesLongueSurDeuxPages()
     {
         var s = new Salarie { Id = 7, Nom = "Lucia Ortega", Langue = "fr", NumeroFiscal = "X1234567L",
@@ -53,7 +54,7 @@ public class PdfTests
         Contient(pages[1], "Motif39", "Pris-10", "Solde20", "Page 2 / 2");
     }
 
-    [Fact]
+    [AvaloniaFact]
     public void FicheDuSalarie()
     {
         var s = new Salarie { Id = 3, Nom = "Marco Bianchi", Langue = "fr", Poste = "Encofrador",
@@ -70,7 +71,7 @@ public class PdfTests
             "2 150,00 €", "690,15 €", "02/06/2025", "VIR-0425", "Reste à payer1 712,35 €", "Carnet C en règle");
     }
 
-    [Fact]
+    [AvaloniaFact]
     public void FicheDeTresorerieEnPaysage()
     {
         var jour = DateTime.Today;
@@ -87,7 +88,7 @@ public class PdfTests
             "12 345,67 €", "Embauche", "4 321", "16 667");
     }
 
-    [Fact]
+    [AvaloniaFact]
     public void FactureAvecSesLignesEtSesTotaux()
     {
         var client = new Tiers { Id = 4, Nom = "Jardins Moreau", Langue = "fr" };
