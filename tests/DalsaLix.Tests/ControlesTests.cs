@@ -7,6 +7,8 @@ using DalsaLix.Services;
 using DalsaLix.Views;
 
 [assembly: AvaloniaTestApplication(typeof(DalsaLix.Tests.ApplicationDeTest))]
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
+[assembly: AssemblyFixture(typeof(DalsaLix.Tests.SessionAvalonia))]
 
 namespace DalsaLix.Tests;
 
@@ -15,6 +17,14 @@ public static class ApplicationDeTest
 {
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+}
+
+/// <summary>La session sans écran démarre avant tout test : le fil de l'interface reste le sien,
+/// même quand un test hors session touche au Dispatcher (Donnees le consulte).</summary>
+public sealed class SessionAvalonia
+{
+    public SessionAvalonia() => HeadlessUnitTestSession.GetOrStartForAssembly(typeof(SessionAvalonia).Assembly)
+        .Dispatch(() => { }, CancellationToken.None).GetAwaiter().GetResult();
 }
 
 /// <summary>Le menu des onglets ne montre que ce que les modules ouverts au poste permettent.</summary>
