@@ -4,8 +4,7 @@ using DalsaLix.Services;
 namespace DalsaLix.Tests;
 
 /// <summary>Charge dans Donnees une petite société tenue en mémoire, comme après sa lecture sur le serveur ;
-/// sans argument, la remet à vide. Les tests qui s'en servent sont de la collection « Donnees » et tournent
-/// sur le fil de l'interface ([AvaloniaFact]), où Donnees signale ses changements.</summary>
+/// sans argument, la remet à vide. Les tests qui s'en servent sont de la collection « Donnees ».</summary>
 static class DonneesDeTest
 {
     public static void Charger(Societe? societe = null, List<Tiers>? tiers = null, List<Document>? documents = null,

@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using SkiaSharp;
@@ -10,7 +9,7 @@ using UglyToad.PdfPig.Writer;
 namespace DalsaLix.Tests;
 
 /// <summary>Les fiches PDF (congés, salarié, trésorerie), le devis ou la facture, et l'OCR d'un scan,
-/// relus avec PdfPig. Donnees se charge sur le fil de l'interface, à part des autres tests qui s'en servent.</summary>
+/// relus avec PdfPig.</summary>
 [Collection("Donnees")]
 public class PdfTests
 {
@@ -35,7 +34,7 @@ public class PdfTests
             new Societe { Id = 1, Nom = "Obras Dalsa S.L.", NumeroFiscal = "B87654321", Ville = "Girona", Iban = "ES12 3456" },
             tiers, reglements: reglements, salaries: salaries, bulletins: bulletins, absences: absences);
 
-    [AvaloniaFact]
+    [Fact]
     public void FicheDeCongesLongueSurDeuxPages()
     {
         var s = new Salarie { Id = 7, Nom = "Lucia Ortega", Langue = "fr", NumeroFiscal = "X1234567L",
@@ -54,7 +53,7 @@ public class PdfTests
         Contient(pages[1], "Motif39", "Pris-10", "Solde20", "Page 2 / 2");
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void FicheDuSalarie()
     {
         var s = new Salarie { Id = 3, Nom = "Marco Bianchi", Langue = "fr", Poste = "Encofrador",
@@ -71,7 +70,7 @@ public class PdfTests
             "2 150,00 €", "690,15 €", "02/06/2025", "VIR-0425", "Reste à payer1 712,35 €", "Carnet C en règle");
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void FicheDeTresorerieEnPaysage()
     {
         var jour = DateTime.Today;
@@ -88,7 +87,7 @@ public class PdfTests
             "12 345,67 €", "Embauche", "4 321", "16 667");
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void FactureAvecSesLignesEtSesTotaux()
     {
         var client = new Tiers { Id = 4, Nom = "Jardins Moreau", Langue = "fr" };

@@ -1,4 +1,3 @@
-using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 
@@ -26,7 +25,7 @@ public class PlanningTests
         finally { DonneesDeTest.Charger(); }
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void JoursComptesSansFeriesWeekEndsNiAbsences()
     {
         var barre = new Planning { SalarieId = 1, Du = Lundi, Au = Lundi.AddDays(11) };
@@ -37,7 +36,7 @@ public class PlanningTests
         Assert.Equal([22, 23, 24, 26, 27, 28, 2], AvecFeries(() => CalculsPlanning.JoursComptes(barre, Ana, Absences).Select(j => j.Day).ToList()));
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void LignesAReporterJusquAujourdhuiAvecLeurMotif()
     {
         Planning[] barres =

@@ -1,7 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 
@@ -35,7 +34,7 @@ public class RapprochementTests
         return ecoute;
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void LeReglementEnAttenteSeCoupeSurLesDeuxDebits()
     {
         var facture = new Document { Id = 1, Type = TypeDocument.Facture, Sens = Sens.Fournisseur, TiersId = 3, Statut = "Reçue",

@@ -1,4 +1,3 @@
-using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 
@@ -14,7 +13,7 @@ public class TresorerieTests
         Date = date, Echeance = echeance, Lignes = [new Ligne { Quantite = 1, PrixUnitaire = ttc, TauxTva = 0 }],
     };
 
-    [AvaloniaFact]
+    [Fact]
     public void SoldesDeFinEtPointBasParSemaine()
     {
         var jeudi = new DateTime(2026, 11, 12);
