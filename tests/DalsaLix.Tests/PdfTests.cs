@@ -10,6 +10,7 @@ namespace DalsaLix.Tests;
 
 /// <summary>Les fiches PDF (congés, salarié, trésorerie), le devis ou la facture, et l'OCR d'un scan,
 /// relus avec PdfPig.</summary>
+[Collection("Donnees")]
 public class PdfTests
 {
     /// <summary>Le texte de chaque page, sans aucun blanc (les espaces de milliers varient).</summary>
@@ -29,10 +30,9 @@ public class PdfTests
     /// <summary>La société en mémoire, comme après sa lecture sur le serveur.</summary>
     private static void Charger(List<Tiers>? tiers = null, List<Salarie>? salaries = null,
         List<BulletinSalaire>? bulletins = null, List<Reglement>? reglements = null, List<Absence>? absences = null) =>
-        Donnees.Charger(new DonneesSociete(
+        DonneesDeTest.Charger(
             new Societe { Id = 1, Nom = "Obras Dalsa S.L.", NumeroFiscal = "B87654321", Ville = "Girona", Iban = "ES12 3456" },
-            tiers ?? [], [], reglements ?? [], [], [], salaries ?? [], bulletins ?? [], [], [], [], [], [], [], [],
-            Absences: absences ?? []));
+            tiers, reglements: reglements, salaries: salaries, bulletins: bulletins, absences: absences);
 
     [Fact]
     public void FicheDeCongesLongueSurDeuxPages()
