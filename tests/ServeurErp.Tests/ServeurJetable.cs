@@ -29,19 +29,22 @@ public sealed class ServeurJetable : IAsyncLifetime
         if (processus.ExitCode != 0) throw new InvalidOperationException($"{outil} : {erreur.Result}");
     }
 
+    /// <summary>La chaîne de connexion au cluster, sans sa base.</summary>
+    public string Chaine { get; private set; } = "";
+
     public async ValueTask InitializeAsync()
     {
         if (root) Process.Start("chown", ["postgres", dossier])!.WaitForExit();
         var port = 20000 + Random.Shared.Next(20000);
         Lancer("initdb", "-D", dossier + "/donnees", "-U", Environment.UserName, "--auth=trust", "-E", "UTF8", "--locale=C.UTF-8");
         Lancer("pg_ctl", "-D", dossier + "/donnees", "-l", dossier + "/journal", "-w", "-o", $"-p {port} -k {dossier} -c listen_addresses=''", "start");
-        var chaine = $"Host={dossier};Port={port};Username={Environment.UserName};Database=";
-        await using (var c = new NpgsqlConnection(chaine + "postgres"))
+        Chaine = $"Host={dossier};Port={port};Username={Environment.UserName};Database=";
+        await using (var c = new NpgsqlConnection(Chaine + "postgres"))
         {
             await c.OpenAsync();
             await new NpgsqlCommand("CREATE DATABASE telvavel", c).ExecuteNonQueryAsync();
         }
-        await using (var c = new NpgsqlConnection(chaine + "telvavel"))
+        await using (var c = new NpgsqlConnection(Chaine + "telvavel"))
         {
             await c.OpenAsync();
             var racine = AppContext.BaseDirectory[..AppContext.BaseDirectory.IndexOf("/tests/", StringComparison.Ordinal)];
@@ -55,7 +58,7 @@ public sealed class ServeurJetable : IAsyncLifetime
             await cmd.ExecuteNonQueryAsync();
         }
         // Un vrai port : le programme joint le serveur par son propre client (Api).
-        usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", chaine + "telvavel"));
+        usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", Chaine + "telvavel"));
         usine.UseKestrel(0);
         usine.StartServer();
         Api.Adresse = usine.CreateClient().BaseAddress;
