@@ -41,7 +41,8 @@ public partial class ServeurErpTests
         Assert.True(Donnees.EnregistrerOuAnnuler(s));
         // Le mois en cours : une échéance déjà passée ne pose pas de charge.
         var mois = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
-        var nomMois = $"{mois.ToString("MMMM", new System.Globalization.CultureInfo("es-ES"))} {mois.Year}";
+        string[] noms = ["enero", "febrero", "marzo", "abril", "mayo", "junio", "julio", "agosto", "septiembre", "octubre", "noviembre", "diciembre"];
+        var nomMois = $"{noms[mois.Month - 1]} {mois.Year}";
         var (garcia, lopez) = (Nomina("GARCIA PEDRO", "12345678Z", nomMois), Nomina("LOPEZ ANA", "X1234567L", nomMois));
         try
         {
