@@ -112,7 +112,7 @@ public partial class ShellWindow : Window
         {
             // The assistance tint goes into the window's own resources, so it takes precedence
             // over the application-level "TacheBleue" for this window only.
-            Resources["TacheBleue"] = this.FindResource("TacheAssistance");
+            Resources["TacheBleue"] = Application.Current!.FindResource(ActualThemeVariant, "TacheAssistance");
             Ambiance.Assistance = true;
         }
 
@@ -124,7 +124,7 @@ public partial class ShellWindow : Window
             // Assistance takes precedence over DEV for the tint: the DEV colour is applied only
             // when no assistance address is set, although the DEV banner and title still show.
             if (Base.Assistance == null)
-                Resources["TacheBleue"] = this.FindResource("TacheDev");
+                Resources["TacheBleue"] = Application.Current!.FindResource(ActualThemeVariant, "TacheDev");
             Ambiance.Dev = true;
             BandeauDev.IsVisible = true;
             Title = T.Commun_NomApp + " — DEV";
@@ -268,8 +268,8 @@ public partial class ShellWindow : Window
         // Recomputed at every screen-help change: assistance or an active help state gives the
         // assistance tint, otherwise DEV, otherwise the local override is removed so the inherited
         // resource applies again.
-        if (teinte) Resources["TacheBleue"] = this.FindResource("TacheAssistance");
-        else if (Base.EstDev) Resources["TacheBleue"] = this.FindResource("TacheDev");
+        if (teinte) Resources["TacheBleue"] = Application.Current!.FindResource(ActualThemeVariant, "TacheAssistance");
+        else if (Base.EstDev) Resources["TacheBleue"] = Application.Current!.FindResource(ActualThemeVariant, "TacheDev");
         else Resources.Remove("TacheBleue");
 
         // Outside macOS the help menu is managed only when AideMenusPartout is set; otherwise the
