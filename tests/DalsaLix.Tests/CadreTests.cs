@@ -5,7 +5,7 @@ using DalsaLix.ViewModels;
 
 namespace DalsaLix.Tests;
 
-/// <summary>Le cadre : la barre latérale selon les modules, les onglets du shell et leurs modifications.</summary>
+/// <summary>La barre latérale selon les modules ouverts.</summary>
 [Collection("Modules")]
 public class CadreTests
 {
@@ -29,7 +29,12 @@ public class CadreTests
         }
         finally { Modules.Poser(null); }
     }
+}
 
+/// <summary>Les onglets du shell : fermer une fiche modifiée, l'historique.</summary>
+[Collection("Donnees")]
+public class OngletsTests
+{
     [AvaloniaFact]
     public async Task FermerUnOngletModifieDemandeQuoiFaire()
     {
