@@ -18,7 +18,7 @@ public static class ReglagesShell
     public static string FichierDuPoste { get; } = Path.Combine(
         OperatingSystem.IsMacOS() || OperatingSystem.IsWindows()
             ? Plateforme.DossierReglages
-            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DalsaLix"),
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "DalsaLix"),
         "shell.json");
 
     /// <summary>
