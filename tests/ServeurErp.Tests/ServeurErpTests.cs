@@ -20,6 +20,20 @@ public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJeta
     }
 
     [Fact]
+    public void UnCompteEnLectureNEcritRien()
+    {
+        try
+        {
+            Base.Connecter("lecteur", ServeurJetable.MotDePasse);
+            Assert.True(Base.LectureSeule);
+            Assert.False(new DalsaLix.ViewModels.TiersViewModel(new Tiers()).EnregistrerCommand.CanExecute(null));
+            var tiers = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Lu seulement" };
+            Assert.Equal("42501", Assert.Throws<PostgresException>(() => Stockage.Enregistrer(1, [tiers], SansParent)).SqlState);
+        }
+        finally { Base.Connecter("alice", ServeurJetable.MotDePasse); }
+    }
+
+    [Fact]
     public void EnregistrerPuisChargerRendLaNouvelleVersion_UneVersionPerimeeEstEnConflit()
     {
         var tiers = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Dupont" };

@@ -6,7 +6,7 @@ using Npgsql;
 namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement, sur une grappe PostgreSQL 15 jetable (comme
-/// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur), le programme
+/// stubs/ServeurErp/demarrer) : une société « Essai », les comptes « alice » (éditeur) et « lecteur » (lecture), le programme
 /// connecté (Api.Adresse, Base.Connecter).</summary>
 public sealed class ServeurJetable : IAsyncLifetime
 {
@@ -49,7 +49,8 @@ public sealed class ServeurJetable : IAsyncLifetime
             var cmd = new NpgsqlCommand("""
                 WITH c AS (INSERT INTO client (nom) VALUES ('Essai') RETURNING id),
                      s AS (INSERT INTO societe (client_id, nom) SELECT id, 'Essai' FROM c)
-                INSERT INTO compte (login, client_id, mot_de_passe, role) SELECT 'alice', id, crypt(@m, gen_salt('bf')), 'editeur' FROM c
+                INSERT INTO compte (login, client_id, mot_de_passe, role)
+                SELECT login, id, crypt(@m, gen_salt('bf')), role FROM c, (VALUES ('alice', 'editeur'), ('lecteur', 'lecture')) AS r(login, role)
                 """, c);
             cmd.Parameters.AddWithValue("m", MotDePasse);
             await cmd.ExecuteNonQueryAsync();
