@@ -43,7 +43,7 @@ public static class PositionsFenetres
     /// <summary>Les grilles de la vue, chacune avec sa clé.</summary>
     private static IEnumerable<(string Cle, DataGrid Grille)> Grilles(Control vue)
         => vue.GetLogicalDescendants().OfType<DataGrid>()
-            .Select((g, i) => (string.IsNullOrEmpty(g.Name) ? i.ToString() : g.Name, g));
+            .Select((g, i) => (string.IsNullOrEmpty(g.Name) ? i.ToString() : g.Name, g)).DistinctBy(x => x.Item1);
 
     /// <summary>
     /// Remet sur les grilles de la vue les colonnes retenues, une fois la vue posée. Une grille dont

@@ -1,5 +1,5 @@
 // Stand-in for the ERP server: what it takes from the program's Services — Stockage.Colonnes and
-// the models' property names, LecturePdf for lecture/pdf. ServeurErp.csproj leaves this file out
+// the models' property names, LecturePdf for lecture/pdf, DocumentPdf for pdf/document. ServeurErp.csproj leaves this file out
 // until those compile; Provisoire.cs stands in meanwhile.
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -17,7 +17,19 @@ public static class Programme
     public static string Propriete(string table, string colonne)
         => Stockage.TypeDeTable(table).GetProperties().First(p => Valeurs.Colonne(p.Name) == colonne).Name;
 
-    public static void Routes(Action<string, Traitement, bool> route) => route("lecture/pdf", LirePdf, false);
+    public static void Routes(Action<string, Traitement, bool> route)
+    {
+        route("lecture/pdf", LirePdf, false);
+        route("pdf/document", Document, false);
+    }
+
+    /// <summary>pdf/document : le rendu du programme (DocumentPdf.Rendre) du contenu reçu ; le PDF
+    /// et si le logo a dû être ignoré.</summary>
+    static Task<JsonNode?> Document(Appel a, JsonObject corps, NpgsqlConnection c, Fiches f)
+    {
+        var (pdf, logoIgnore) = DocumentPdf.Rendre(corps.Deserialize<ContenuPdf>(FichesJson.Options)!);
+        return Task.FromResult(JsonSerializer.SerializeToNode(new DocumentPdf.Fabrique(pdf, logoIgnore), FichesJson.Options));
+    }
 
     /// <summary>lecture/pdf : la lecture locale du programme (LecturePdf.LireIci, l'OCR pour un PDF
     /// image) ; un bulletin de salaire rend {"code":"bulletin"}, un PDF illisible {"code":"illisible"}.</summary>
