@@ -6,7 +6,8 @@ namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement tient le contrat que lit le programme, par son propre code
 /// (Base, Api, Stockage).</summary>
-public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
+[Collection("Serveur")]
+public class ServeurErpTests(ServeurJetable serveur)
 {
     /// Aucune fiche neuve à envoyer avec celles du test.
     static object? SansParent(string table, int id) => null;
@@ -37,12 +38,13 @@ public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJeta
     [Fact]
     public void ValiderFactureNumeroteDeuxFacturesDeSuiteAuMasque()
     {
+        var n = Stockage.Charger(1).Societe.CompteurFacture;
         var numeros = new[] { 1, 2 }.Select(_ => Stockage.ValiderFacture(1, new Document
         {
             Id = Stockage.NouvelId("document"), Type = TypeDocument.Facture, Sens = Sens.Client, Provisoire = true,
         }, SansParent)).ToList();
         var annee = DateTime.Today.Year;
-        Assert.Equal([($"F{annee}-0001", 2), ($"F{annee}-0002", 3)], numeros.Select(n => (n.Numero, n.Suivant)));
+        Assert.Equal([($"F{annee}-{n:D4}", n + 1), ($"F{annee}-{n + 1:D4}", n + 2)], numeros.Select(v => (v.Numero, v.Suivant)));
     }
 
     [Fact]

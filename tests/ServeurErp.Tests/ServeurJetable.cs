@@ -8,6 +8,10 @@ namespace ServeurErp.Tests;
 /// <summary>Le serveur de remplacement, sur une grappe PostgreSQL 15 jetable (comme
 /// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur), le programme
 /// connecté (Api.Adresse, Base.Connecter).</summary>
+/// <summary>Un seul serveur pour toutes les classes : Api et Donnees sont statiques.</summary>
+[CollectionDefinition("Serveur")]
+public sealed class CollectionServeur : ICollectionFixture<ServeurJetable>;
+
 public sealed class ServeurJetable : IAsyncLifetime
 {
     public const string MotDePasse = "mot-de-passe-essai";
@@ -59,6 +63,7 @@ public sealed class ServeurJetable : IAsyncLifetime
         usine.UseKestrel(0);
         usine.StartServer();
         Api.Adresse = usine.CreateClient().BaseAddress;
+        LectureServeur.AttenteMax = TimeSpan.FromSeconds(60);
         Base.Connecter("alice", MotDePasse);
     }
 

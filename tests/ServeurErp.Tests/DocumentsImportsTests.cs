@@ -1,0 +1,122 @@
+using DalsaLix.Models;
+using DalsaLix.Services;
+using DalsaLix.ViewModels;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
+
+namespace ServeurErp.Tests;
+
+/// <summary>Les devis et factures (issue 10) et les imports (issue 14) par le code du programme,
+/// enregistrés par le serveur de remplacement.</summary>
+[Collection("Serveur")]
+public class DocumentsImportsTests(ServeurJetable serveur)
+{
+    static string Fichier(string extension, byte[] contenu)
+    {
+        var chemin = Path.Combine(Path.GetTempPath(), $"dalsalix-import-{Guid.NewGuid():N}{extension}");
+        File.WriteAllBytes(chemin, contenu);
+        return chemin;
+    }
+
+    /// Une facture fournisseur en PDF texte (la police standard n'a pas les accents).
+    static string FacturePdf(params (double X, double Y, string Texte)[] textes)
+    {
+        var doc = new PdfDocumentBuilder();
+        var police = doc.AddStandard14Font(Standard14Font.Helvetica);
+        var page = doc.AddPage(595, 842);
+        foreach (var (x, y, texte) in textes) page.AddText(texte, 10, new PdfPoint(x, y), police);
+        return Fichier(".pdf", doc.Build());
+    }
+
+    [Fact]
+    public void DevisSaisiPuisFactureValideeAuNumeroDuMasque()
+    {
+        Donnees.Charger(1);
+        var client = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Durand Bati" };
+        Assert.True(Donnees.Enregistrer(client));
+        var vm = new DocumentViewModel(Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client, client.Id));
+        foreach (var (quantite, prix, tva) in new[] { (12m, 45m, 21m), (1m, 100m, 10m) })
+        {
+            vm.AjouterOuvrageCommand.Execute(null);
+            (vm.LigneSelectionnee!.Designation, vm.LigneSelectionnee.Quantite, vm.LigneSelectionnee.PrixUnitaire, vm.LigneSelectionnee.TauxTva)
+                = ("Carrelage", quantite, prix, tva);
+        }
+        // Les totaux suivent la saisie ; la TVA se résume par taux.
+        Assert.Equal((640m, 763.4m), (vm.TotalHT, vm.TotalTTC));
+        Assert.Equal([(10m, 10m), (21m, 113.4m)], vm.TvaParTaux.Select(t => (t.Taux, t.Tva)).OrderBy(t => t.Taux));
+        Assert.True(Donnees.Enregistrer(vm.Document));
+
+        var facture = Donnees.FactureDuDevis(vm.Document);
+        Assert.Equal(vm.Document.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire)),
+            facture.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire)));
+        Assert.True(facture.Provisoire);
+        var n = Donnees.Societe.CompteurFacture;
+        Assert.True(Donnees.ValiderFacture(facture));
+        Assert.Equal((false, $"F{DateTime.Today.Year}-{n:D4}", n + 1), (facture.Provisoire, facture.Numero, Donnees.Societe.CompteurFacture));
+    }
+
+    [Fact]
+    public async Task FactureFournisseurImporteeAvecSonTiers_UneSecondeFoisRefusee()
+    {
+        Donnees.Charger(1);
+        var chemin = FacturePdf(
+            (50, 800, "Construcciones Ruiz S.L."), (350, 800, "FACTURA"),
+            (50, 786, "CIF: B11223344"), (350, 786, "Factura No: F-2026-031"),
+            (50, 772, "C/ Mayor 12"), (350, 772, "Fecha: 15/03/2026"),
+            (50, 758, "28001 Madrid"),
+            (50, 600, "Descripcion"), (300, 600, "Cant."), (360, 600, "Precio"), (450, 600, "Importe"),
+            (50, 585, "Cemento gris"), (300, 585, "10"), (360, 585, "12,50"), (450, 585, "125,00"),
+            (300, 520, "Base imponible"), (450, 520, "125,00"),
+            (300, 505, "IVA 21%"), (450, 505, "26,25"),
+            (300, 490, "Total factura"), (450, 490, "151,25"));
+        try
+        {
+            var r = Assert.Single((await ImportPdf.Importer([chemin], TypeDocument.Facture, Sens.Fournisseur))!);
+            Assert.Equal("", r.Probleme);
+            var d = Assert.IsType<Document>(r.Fiche);
+            Assert.Equal(("F-2026-031", 151.25m), (d.Numero, d.TotalTTC));
+            Assert.Equal("B11223344", Donnees.Tiers(d.TiersId)!.NumeroFiscal);
+            Assert.Equal(d.Numero, ((Document)Stockage.Relire("document", d.Id)!).Numero);
+            Assert.NotEmpty(d.PiecesJointes);
+
+            // Relu : le même numéro du même tiers n'entre pas deux fois, et aucun tiers ne s'ajoute.
+            var (tiers, documents) = (Donnees.TousLesTiers.Count, Donnees.Documents.Count);
+            var encore = Assert.Single((await ImportPdf.Importer([chemin], TypeDocument.Facture, Sens.Fournisseur))!);
+            Assert.Same(d, encore.Fiche);
+            Assert.Contains("F-2026-031", encore.Probleme);
+            Assert.Equal((tiers, documents), (Donnees.TousLesTiers.Count, Donnees.Documents.Count));
+        }
+        finally { File.Delete(chemin); }
+    }
+
+    [Fact]
+    public void ReleveNorma43Importe_LeMemeFichierNAjouteRien()
+    {
+        Donnees.Charger(1);
+        static string Montant(decimal m) => ((long)(m * 100)).ToString("D14");
+        var lignes = new[]
+        {
+            "11" + "2100" + "0001" + "0123456789" + "261201" + "261231",
+            "22" + "    " + "0001" + "261205" + "261205" + "99001" + "1" + Montant(60.5m) + "0000000000" + "REF1".PadRight(12) + "".PadRight(16),
+            "2301" + "RECIBO ENDESA".PadRight(38) + "".PadRight(38),
+            "22" + "    " + "0001" + "261210" + "261210" + "99002" + "2" + Montant(1000m) + "0000000000" + "REF2".PadRight(12) + "".PadRight(16),
+            "2301" + "TRANSFERENCIA DURAND".PadRight(38) + "".PadRight(38),
+            "33" + "2100" + "0001" + "0123456789" + "00001" + Montant(60.5m) + "00001" + Montant(1000m) + "2" + Montant(1939.5m),
+            "88",
+        };
+        var chemin = Fichier(".n43", System.Text.Encoding.Latin1.GetBytes(string.Join("\r\n", lignes)));
+        ImportReleves.TexteAutorise = true;
+        try
+        {
+            Assert.True(ImportReleves.EstReleve(chemin));
+            var avant = Donnees.Mouvements.Count;
+            var r = Assert.Single(ImportReleves.Importer([chemin]));
+            Assert.Equal("", r.Probleme);
+            Assert.Equal([-60.5m, 1000m], Donnees.Mouvements.Skip(avant).Select(m => m.Montant).Order());
+            Assert.Single(ImportReleves.Importer([chemin]));
+            Assert.Equal(avant + 2, Donnees.Mouvements.Count);
+        }
+        finally { ImportReleves.TexteAutorise = false; File.Delete(chemin); }
+    }
+}
