@@ -45,11 +45,16 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         // Les totaux suivent la saisie ; la TVA se résume par taux.
         Assert.Equal((640m, 763.4m), (vm.TotalHT, vm.TotalTTC));
         Assert.Equal([(10m, 10m), (21m, 113.4m)], vm.TvaParTaux.Select(t => (t.Taux, t.Tva)).OrderBy(t => t.Taux));
+        vm.LigneSelectionnee!.Photos.Add([1, 2, 3]);
+        vm.Document.PhotosImprimees.Add(7);
         Assert.True(Donnees.Enregistrer(vm.Document));
 
+        // La facture du devis en reprend les lignes (copiées), leurs photos et les photos imprimées.
         var facture = Donnees.FactureDuDevis(vm.Document);
-        Assert.Equal(vm.Document.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire)),
-            facture.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire)));
+        Assert.Equal(vm.Document.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire, l.Photos.Count)),
+            facture.Lignes.Select(l => (l.Designation, l.Quantite, l.PrixUnitaire, l.Photos.Count)));
+        Assert.DoesNotContain(facture.Lignes, vm.Document.Lignes.Contains);
+        Assert.Equal([7], facture.PhotosImprimees);
         Assert.True(facture.Provisoire);
         var n = Donnees.Societe.CompteurFacture;
         Assert.True(Donnees.ValiderFacture(facture));
