@@ -1,6 +1,7 @@
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
+using MimeKit;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
@@ -61,13 +62,10 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         Assert.Equal((false, $"F{DateTime.Today.Year}-{n:D4}", n + 1), (facture.Provisoire, facture.Numero, Donnees.Societe.CompteurFacture));
     }
 
-    [Fact]
-    public async Task FactureFournisseurImporteeAvecSonTiers_UneSecondeFoisRefusee()
-    {
-        Donnees.Charger(1);
-        var chemin = FacturePdf(
+    /// Une facture fournisseur lisible : son émetteur, son numéro et son CIF.
+    static string FactureFournisseur(string numero, string cif) => FacturePdf(
             (50, 800, "Construcciones Ruiz S.L."), (350, 800, "FACTURA"),
-            (50, 786, "CIF: B11223344"), (350, 786, "Factura No: F-2026-031"),
+            (50, 786, "CIF: " + cif), (350, 786, "Factura No: " + numero),
             (50, 772, "C/ Mayor 12"), (350, 772, "Fecha: 15/03/2026"),
             (50, 758, "28001 Madrid"),
             (50, 600, "Descripcion"), (300, 600, "Cant."), (360, 600, "Precio"), (450, 600, "Importe"),
@@ -75,6 +73,12 @@ public class DocumentsImportsTests(ServeurJetable serveur)
             (300, 520, "Base imponible"), (450, 520, "125,00"),
             (300, 505, "IVA 21%"), (450, 505, "26,25"),
             (300, 490, "Total factura"), (450, 490, "151,25"));
+
+    [Fact]
+    public async Task FactureFournisseurImporteeAvecSonTiers_UneSecondeFoisRefusee()
+    {
+        Donnees.Charger(1);
+        var chemin = FactureFournisseur("F-2026-031", "B11223344");
         try
         {
             var r = Assert.Single((await ImportPdf.Importer([chemin], TypeDocument.Facture, Sens.Fournisseur))!);
@@ -123,5 +127,49 @@ public class DocumentsImportsTests(ServeurJetable serveur)
             Assert.Equal(avant + 2, Donnees.Mouvements.Count);
         }
         finally { ImportReleves.TexteAutorise = false; File.Delete(chemin); }
+    }
+
+    /// Un mail reçu par OVH, d'un expéditeur, avec le résultat DMARC et une facture en PDF.
+    static MimeMessage Mail(string de, string dmarc, string pdf)
+    {
+        var corps = new BodyBuilder { TextBody = "Factures" };
+        corps.Attachments.Add("facture.pdf", File.ReadAllBytes(pdf));
+        var m = new MimeMessage { Subject = "Gastos marzo", Body = corps.ToMessageBody(), MessageId = $"{Guid.NewGuid():N}@essai" };
+        m.From.Add(MailboxAddress.Parse(de));
+        m.Headers.Add("Authentication-Results", $"mx.mail.ovh.net; spf=pass; dmarc={dmarc} header.from=dalsa.es");
+        return m;
+    }
+
+    [Fact]
+    public async Task MailImporteSeulementDUnResponsableAuthentifie_LaReponseDitCeQuiEstEntre()
+    {
+        Donnees.Charger(1);
+        Assert.True(Donnees.Enregistrer(new Responsable { Id = Stockage.NouvelId("responsable"), Nom = "Chef", Email = "Chef@dalsa.es", Langue = "fr" }));
+        var pdf = FactureFournisseur("F-2026-077", "B55667788");
+        try
+        {
+            // DMARC en échec, ou un inconnu : refusé, sans réponse.
+            foreach (var refuse in new[] { Mail("chef@dalsa.es", "fail", pdf), Mail("inconnu@ailleurs.es", "pass", pdf) })
+            {
+                var r0 = await ImportParEmail.Traiter(refuse, 1);
+                Assert.Equal(("refuse", null), (r0.Import.Statut, r0.Reponse));
+            }
+
+            // Plusieurs sociétés pour un mail non authentifié : aucune n'est choisie.
+            var rattachees = new List<int>();
+            var ambigu = await ImportParEmail.TraiterPourExpediteur(Mail("chef@dalsa.es", "none", pdf), 1,
+                _ => [new(1, "B1", "fr"), new(2, "B2", "fr")], rattachees.Add);
+            Assert.Equal("refuse", ambigu.Import.Statut);
+            Assert.Equal([1], rattachees);
+
+            var r = await ImportParEmail.TraiterPourExpediteur(Mail("chef@dalsa.es", "pass", pdf), 1, _ => [new(1, "B1", "fr")], rattachees.Add);
+            // L'adresse se compare sans la casse ; la réponse part à celle du responsable.
+            Assert.Equal(("importe", "Chef@dalsa.es"), (r.Import.Statut, r.Destinataire));
+            Assert.Contains(Donnees.Documents, d => d.Numero == "F-2026-077");
+            Assert.StartsWith("Votre envoi « Gastos marzo » a été traité :", r.Reponse);
+            Assert.Contains("facture.pdf", r.Reponse);
+            Assert.Contains(Stockage.ImportsNonVus(1), i => i.MessageId == r.Import.MessageId);
+        }
+        finally { File.Delete(pdf); }
     }
 }
