@@ -59,6 +59,24 @@ public class LecturePdfLocaleTests
     }
 
     [Fact]
+    public async Task FactureEnDollarsSansTauxBceResteEnDollars_AvecUnTauxPasseEnEuros()
+    {
+        // api.frankfurter.dev ne se joint pas d'ici : la facture revient telle que lue, devise portée.
+        var chemin = Pdf((50, 800, "Hardware Store Inc."), (50, 780, "Ticket 4411"), (50, 760, "Date: 2024-05-02"),
+                         (50, 740, "IVA 21%"), (50, 700, "TOTAL A PAGAR"), (200, 700, "$ 108,50"));
+        try
+        {
+            var p = await LecturePdf.LireIci(chemin);
+            Assert.Equal(("USD", 108.5m, ""), (p.Devise, p.TotalTTC, p.NoteDevise));
+            // La réponse du service (1 € = 1,085 $ le 02/05/2024) : montants en euros, note du taux.
+            var e = LecturePdf.Convertir(p, 1.085m, new DateTime(2024, 5, 2));
+            Assert.Equal(100m, e.TotalTTC);
+            Assert.StartsWith("Montants convertis de USD en euros au taux BCE du 02/05/2024 : 1 € = 1,085 USD.", e.NoteDevise);
+        }
+        finally { File.Delete(chemin); }
+    }
+
+    [Fact]
     public void TicketSansTableauEnDollars()
     {
         // Ni tableau ni base : une ligne porte le montant hors taxe tiré du total et du taux.
