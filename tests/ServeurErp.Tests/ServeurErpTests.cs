@@ -6,6 +6,7 @@ namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement tient le contrat que lit le programme, par son propre code
 /// (Base, Api, Stockage).</summary>
+[Collection("Serveur")]
 public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
 {
     /// Aucune fiche neuve à envoyer avec celles du test.
