@@ -82,4 +82,22 @@ public class AffairesCommandesTests(ServeurJetable serveur) : IClassFixture<Serv
         Assert.Equal(1000m, vm.ResteAFacturer);
         Assert.Empty(Stockage.Charger(1).Documents.Single(d => d.Id == facture.Id).CommandeIds);
     }
+
+    [Fact]
+    public async Task CloturerUneActionLEnregistreCloseEtOuvreLaSuivanteAvecLesMemesDestinataires()
+    {
+        Donnees.Charger(1);
+        var client = Donnees.NouveauTiers();
+        client.Nom = "Lopez";
+        var note = Donnees.NouvelleNote(tiersId: client.Id);
+        note.Texte = "Rappeler";
+        note.JoursAvertissement = 5;
+        Assert.True(Donnees.EnregistrerOuAnnuler(client, note));
+
+        var suivante = await new NoteSuiviViewModel(note).CloturerEtCreer();
+
+        Assert.True(Stockage.Charger(1).Notes.Single(n => n.Id == note.Id).Cloturee);
+        Assert.NotNull(suivante);
+        Assert.Equal((client.Id, false, 5), (suivante.TiersId, suivante.Cloturee, suivante.JoursAvertissement));
+    }
 }
