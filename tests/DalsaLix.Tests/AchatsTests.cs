@@ -36,13 +36,11 @@ public class AchatsTests
     {
         try
         {
-            Donnees.TousLesTiers.Add(new Tiers { Id = 1, Societe = "Brico" });
             Commande sansFacture = Commande(1, 1000), complete = Commande(2, 500), partielle = Commande(3, 300), enErreur = Commande(4, 100);
-            foreach (var c in new[] { sansFacture, complete, partielle, enErreur }) Donnees.Commandes.Add(c);
-            foreach (var f in new[] { Facture(10, 500, 1, 2), Facture(11, 200, 1, 3), Facture(12, 150, 1, 4) }) Donnees.Documents.Add(f);
             var paiement = new MouvementBancaire { Id = 20, TiersId = 1, Montant = -80, Date = Jour, Classement = "Facture à réclamer" };
-            Donnees.Mouvements.Add(paiement);
-            Donnees.Mouvements.Add(new MouvementBancaire { Id = 21, TiersId = 1, Montant = -90, Date = Jour });
+            DonneesDeTest.Charger(tiers: [new Tiers { Id = 1, Societe = "Brico" }], commandes: [sansFacture, complete, partielle, enErreur],
+                documents: [Facture(10, 500, 1, 2), Facture(11, 200, 1, 3), Facture(12, 150, 1, 4)],
+                mouvements: [paiement, new MouvementBancaire { Id = 21, TiersId = 1, Montant = -90, Date = Jour }]);
 
             var areclamer = new FacturesAReclamerViewModel();
             areclamer.Rafraichir();
@@ -58,9 +56,6 @@ public class AchatsTests
             Assert.True(Donnees.AlignerSurFactures(enErreur));
             Assert.Equal((150m, "Validée"), (enErreur.MontantHT, Donnees.EtatCommande(enErreur, Donnees.Commandes, Donnees.Documents)));
         }
-        finally
-        {
-            Donnees.TousLesTiers.Clear(); Donnees.Commandes.Clear(); Donnees.Documents.Clear(); Donnees.Mouvements.Clear();
-        }
+        finally { DonneesDeTest.Charger(); }
     }
 }
