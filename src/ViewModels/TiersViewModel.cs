@@ -281,6 +281,9 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
         OnPropertyChanged(nameof(TitreNotes));
         OnPropertyChanged(nameof(TitreDocuments));
         OnPropertyChanged(nameof(TitreInterlocuteurs));
+        // The grid titles name the tiers: a new record gets its name once saved.
+        foreach (var titre in new[] { nameof(TitreDevis), nameof(TitreCommandes), nameof(TitreFactures), nameof(TitreReglements), nameof(TitreChantiers) })
+            OnPropertyChanged(titre);
 
         // Les chantiers distincts des affaires du contact, sans chantier, dédoublonnés.
         Chantiers = Affaires.Select(a => Donnees.Chantier(a.ChantierId))
