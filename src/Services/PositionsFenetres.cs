@@ -42,8 +42,8 @@ public static class PositionsFenetres
 
     /// <summary>Les grilles de la vue, chacune avec sa clé.</summary>
     private static IEnumerable<(string Cle, DataGrid Grille)> Grilles(Control vue)
-        => vue.GetLogicalDescendants().OfType<DataGrid>().Distinct()
-            .Select((g, i) => (string.IsNullOrEmpty(g.Name) ? i.ToString() : g.Name, g));
+        => vue.GetLogicalDescendants().OfType<DataGrid>()
+            .Select((g, i) => (string.IsNullOrEmpty(g.Name) ? i.ToString() : g.Name, g)).DistinctBy(x => x.Item1);
 
     /// <summary>
     /// Remet sur les grilles de la vue les colonnes retenues, une fois la vue posée. Une grille dont

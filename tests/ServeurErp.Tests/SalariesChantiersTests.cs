@@ -10,7 +10,8 @@ namespace ServeurErp.Tests;
 
 /// <summary>Bulletins, budget de chantier et poste chantier, par les vues-modèles du programme et
 /// jusqu'au serveur.</summary>
-public partial class ServeurErpTests
+[Collection("Serveur")]
+public class SalariesChantiersTests(ServeurJetable serveur)
 {
     /// <summary>Un bulletin de salaire espagnol d'une page, tel que le gestor l'envoie.</summary>
     static string Nomina(string nom, string nif, string mois)
