@@ -1,0 +1,74 @@
+using DalsaLix.Models;
+using DalsaLix.Services;
+using Npgsql;
+
+namespace ServeurErp.Tests;
+
+/// <summary>Le serveur de remplacement tient le contrat que lit le programme, par son propre code
+/// (Base, Api, Stockage).</summary>
+public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
+{
+    /// Aucune fiche neuve à envoyer avec celles du test.
+    static object? SansParent(string table, int id) => null;
+
+    [Fact]
+    public void ConnexionRefuseeOuAccordee()
+    {
+        Assert.Equal("28P01", Assert.Throws<PostgresException>(() => Base.Connecter("alice", "faux")).SqlState);
+        Base.Connecter("alice", ServeurJetable.MotDePasse);
+        Assert.False(Base.LectureSeule);
+    }
+
+    [Fact]
+    public void EnregistrerPuisChargerRendLaNouvelleVersion_UneVersionPerimeeEstEnConflit()
+    {
+        var tiers = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Dupont" };
+        Stockage.Enregistrer(1, [tiers], SansParent);
+        tiers.Nom = "Dupont SA";
+        Stockage.Enregistrer(1, [tiers], SansParent);
+
+        var charge = Stockage.Charger(1).Tiers.Single(t => t.Id == tiers.Id);
+        Assert.Equal((2, "Dupont SA"), (charge.Version, charge.Nom));
+
+        var perime = new Tiers { Id = tiers.Id, Version = 1, Nom = "Périmé" };
+        Assert.Same(perime, Assert.Throws<ConflitException>(() => Stockage.Enregistrer(1, [perime], SansParent)).Fiche);
+    }
+
+    [Fact]
+    public void ValiderFactureNumeroteDeuxFacturesDeSuiteAuMasque()
+    {
+        var numeros = new[] { 1, 2 }.Select(_ => Stockage.ValiderFacture(1, new Document
+        {
+            Id = Stockage.NouvelId("document"), Type = TypeDocument.Facture, Sens = Sens.Client, Provisoire = true,
+        }, SansParent)).ToList();
+        var annee = DateTime.Today.Year;
+        Assert.Equal([($"F{annee}-0001", 2), ($"F{annee}-0002", 3)], numeros.Select(n => (n.Numero, n.Suivant)));
+    }
+
+    [Fact]
+    public void UnePieceAjouteeSeRelit()
+    {
+        var commande = new Commande { Id = Stockage.NouvelId("commande"), Numero = "C1" };
+        Stockage.Enregistrer(1, [commande], SansParent);
+        var nom = $"{commande.Id}-20250301-101010-000-bon.pdf";
+        Stockage.AjouterPiece(1, commande, nom, "bon", "%PDF-"u8.ToArray());
+
+        Assert.Equal("%PDF-"u8.ToArray(), Stockage.LirePiece(nom));
+        Assert.Equal("bon", Assert.Single(((Commande)Stockage.Relire("commande", commande.Id)!).PiecesJointes).Designation);
+    }
+
+    [Fact]
+    public async Task UnEnregistrementArriveSurLeFluxOuvert()
+    {
+        using var delai = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        await using var flux = await Api.OuvrirEvenements(delai.Token);
+        using var lecteur = new StreamReader(flux!);
+        Assert.NotNull(await lecteur.ReadLineAsync(delai.Token));
+
+        var categorie = new Categorie { Id = Stockage.NouvelId("categorie"), Nom = "Plomberie" };
+        Stockage.Enregistrer(1, [categorie], SansParent);
+        string? ligne;
+        while ((ligne = await lecteur.ReadLineAsync(delai.Token)) is not null && !ligne.StartsWith("data:")) { }
+        Assert.Equal($"{{\"table\":\"categorie\",\"id\":{categorie.Id},\"societe_id\":1,\"version\":1}}", ligne![5..].Trim());
+    }
+}
