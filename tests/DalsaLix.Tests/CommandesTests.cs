@@ -1,15 +1,13 @@
-using Avalonia.Headless.XUnit;
 using DalsaLix.Models;
 using DalsaLix.Services;
 
 namespace DalsaLix.Tests;
 
-/// <summary>Une commande fournisseur : son TTC saisi, et ce qu'il en reste à payer une fois ses factures et acomptes comptés.
-/// Un HT changé le signale aux écrans par le fil de l'interface : les tests tournent sur celui de l'application sans écran.</summary>
+/// <summary>Une commande fournisseur : son TTC saisi, et ce qu'il en reste à payer une fois ses factures et acomptes comptés.</summary>
 [Collection("Donnees")]
 public class CommandesTests
 {
-    [AvaloniaFact]
+    [Fact]
     public void UnTtcSaisiFigeLeTtcEtEnDeduitLeHt()
     {
         var c = new Commande { TauxTva = 10m, TtcSaisi = 10m };
@@ -24,7 +22,7 @@ public class CommandesTests
         Assert.Equal(242m, c.TotalTTC);
     }
 
-    [AvaloniaFact]
+    [Fact]
     public void LeResteDeduitLaPartDeChaqueFactureEtLesAcomptesDeLaCommande()
     {
         var a = new Commande { Id = 9101, MontantHT = 400m };
@@ -34,17 +32,10 @@ public class CommandesTests
             Lignes = { new Ligne { PrixUnitaire = 500m } } };
         try
         {
-            Donnees.Commandes.Add(a);
-            Donnees.Commandes.Add(b);
-            Donnees.Documents.Add(f);
-            Donnees.Reglements.Add(new Reglement { CommandeId = a.Id, Sens = Sens.Fournisseur, Montant = 100m });
+            DonneesDeTest.Charger(commandes: [a, b], documents: [f],
+                reglements: [new Reglement { CommandeId = a.Id, Sens = Sens.Fournisseur, Montant = 100m }]);
             Assert.Equal((484m - 242m - 100m, 726m - 363m), (a.ResteAPayer, b.ResteAPayer));
         }
-        finally
-        {
-            Donnees.Reglements.Clear();
-            Donnees.Documents.Clear();
-            Donnees.Commandes.Clear();
-        }
+        finally { DonneesDeTest.Charger(); }
     }
 }

@@ -9,7 +9,8 @@ static class DonneesDeTest
 {
     public static void Charger(Societe? societe = null, List<Tiers>? tiers = null, List<Document>? documents = null,
         List<Reglement>? reglements = null, List<MouvementBancaire>? mouvements = null, List<Salarie>? salaries = null,
-        List<BulletinSalaire>? bulletins = null, List<Absence>? absences = null, List<SoldeBancaire>? soldes = null) =>
-        Donnees.Charger(new DonneesSociete(societe ?? new(), tiers ?? [], documents ?? [], reglements ?? [], [], mouvements ?? [],
+        List<BulletinSalaire>? bulletins = null, List<Absence>? absences = null, List<SoldeBancaire>? soldes = null,
+        List<Commande>? commandes = null) =>
+        Donnees.Charger(new DonneesSociete(societe ?? new(), tiers ?? [], documents ?? [], reglements ?? [], commandes ?? [], mouvements ?? [],
             salaries ?? [], bulletins ?? [], [], [], [], [], [], [], [], Absences: absences, Soldes: soldes));
 }

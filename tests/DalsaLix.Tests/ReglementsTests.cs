@@ -14,6 +14,7 @@ public class ReglementsTests
         (string, string) Etat(string cle, string code) => (Langues.Affichage(cle), code);
         try
         {
+            DonneesDeTest.Charger(documents: [f]);
             Assert.Equal(Etat("Impayée", "alerte"), (f.EtatPaiement, f.PaiementCode));
             var virement = new Reglement { FactureId = f.Id, Sens = Sens.Client, Montant = 60m };
             Donnees.Reglements.Add(virement);
@@ -28,9 +29,6 @@ public class ReglementsTests
             Donnees.Reglements.Add(new Reglement { FactureId = f.Id, Sens = Sens.Fournisseur, Montant = 100m, MouvementId = 2 });
             Assert.Equal(Etat("Impayée", "alerte"), (f.EtatPaiement, f.PaiementCode));
         }
-        finally
-        {
-            Donnees.Reglements.Clear();
-        }
+        finally { DonneesDeTest.Charger(); }
     }
 }
