@@ -6,8 +6,12 @@ using Npgsql;
 namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement, sur une grappe PostgreSQL 15 jetable (comme
-/// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur), le programme
+/// stubs/ServeurErp/demarrer) : une société « Essai », les comptes « alice » (éditeur) et « lecteur » (lecture), le programme
 /// connecté (Api.Adresse, Base.Connecter).</summary>
+/// <summary>Un seul serveur pour toutes les classes : Api et Donnees sont statiques.</summary>
+[CollectionDefinition("Serveur")]
+public sealed class CollectionServeur : ICollectionFixture<ServeurJetable>;
+
 public sealed class ServeurJetable : IAsyncLifetime
 {
     public const string MotDePasse = "mot-de-passe-essai";
@@ -49,7 +53,8 @@ public sealed class ServeurJetable : IAsyncLifetime
             var cmd = new NpgsqlCommand("""
                 WITH c AS (INSERT INTO client (nom) VALUES ('Essai') RETURNING id),
                      s AS (INSERT INTO societe (client_id, nom) SELECT id, 'Essai' FROM c)
-                INSERT INTO compte (login, client_id, mot_de_passe, role) SELECT 'alice', id, crypt(@m, gen_salt('bf')), 'editeur' FROM c
+                INSERT INTO compte (login, client_id, mot_de_passe, role)
+                SELECT login, id, crypt(@m, gen_salt('bf')), role FROM c, (VALUES ('alice', 'editeur'), ('lecteur', 'lecture')) AS r(login, role)
                 """, c);
             cmd.Parameters.AddWithValue("m", MotDePasse);
             await cmd.ExecuteNonQueryAsync();
@@ -59,6 +64,7 @@ public sealed class ServeurJetable : IAsyncLifetime
         usine.UseKestrel(0);
         usine.StartServer();
         Api.Adresse = usine.CreateClient().BaseAddress;
+        LectureServeur.AttenteMax = TimeSpan.FromSeconds(60);
         Base.Connecter("alice", MotDePasse);
     }
 
