@@ -56,6 +56,9 @@ public static partial class Fenetres
             if (Bureau is { } bureau) bureau.ShutdownRequested += (_, _) => { RetenirSession(); enArret = true; };
             // Un import reçu par courriel s'annonce aussitôt par son compte rendu.
             Donnees.ImportsEmail += () => Dispatcher.UIThread.Post(() => Afficher(new ImportsEmailViewModel()));
+            // La mise à jour se cherche à l'ouverture, puis toutes les 30 minutes.
+            MiseAJour.Surveiller();
+            _ = MiseAJour.AuLancement();
         }
         if (shell is null)
         {
