@@ -18,7 +18,7 @@ public static class CongesPdf
     {
         string L(string nom) => Langues.Texte(nom, langue);
         var soc = Donnees.Societe;
-        return new ContenuFiche(titre, [Langues.F(L("Con_EditeLe"), Impression.Date(DateTime.Today))],
+        return new ContenuFiche(titre, [L("Con_EditeLe") + " " + Impression.Date(DateTime.Today)],
                                 soc.Nom, Impression.LignesCoordonnees(soc, langue),
                                 L("Rapp_Salarie"), s.ToString(), cadre, sections, soc.Logo,
                                 L("Imp_Page"), "—", false);

@@ -20,7 +20,7 @@ public static class TresoreriePdf
         var lignes = t.Lignes.Select((l, i) => (l, i)).Where(x => x.l.EstTotal).Select(x => x.i).ToList();
         var resume = new List<string>
         {
-            Langues.F(TexteLangue("Con_EditeLe", langue), Impression.Date(DateTime.Today)),
+            TexteLangue("Con_EditeLe", langue) + " " + Impression.Date(DateTime.Today),
             t.DateSolde is { } dateSolde
                 ? Langues.F(TexteLangue("Tre_SoldeAu", langue), Impression.Date(dateSolde), Montant(t.SoldeDepart))
                 : TexteLangue("Tre_AucunReleve", langue),
