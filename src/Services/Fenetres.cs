@@ -61,6 +61,8 @@ public static partial class Fenetres
         {
             var nouveau = shell = new ShellWindow(new ShellViewModel(), RubriquesMenu());
             NativeMenu.SetMenu(nouveau, Menu(nouveau));
+            // Sous Linux, sans menu global qui l'exporte, la barre du shell porte ce menu.
+            if (OperatingSystem.IsLinux()) nouveau.MontrerBarreMenus();
             nouveau.Shell.Onglets.CollectionChanged += (_, _) => RetenirSession();
             nouveau.Closed += (_, _) => { if (shell == nouveau) shell = null; };
             if (Bureau is { } bureau) bureau.MainWindow = nouveau;

@@ -9,12 +9,13 @@ using Npgsql;
 namespace ServeurErp;
 
 /// <summary>Le relais de l'aide à l'écran, en clair sur 127.0.0.1:5443 (AideEcran le joint là
-/// pour un serveur local) ; les jetons sont ceux d'aide/demander.</summary>
-public sealed class Relais(NpgsqlDataSource source, ILogger<Relais> journal) : BackgroundService
+/// pour un serveur local), ou sur l'adresse:port de TELVAVEL_RELAIS, le réglage du programme ;
+/// les jetons sont ceux d'aide/demander.</summary>
+public sealed class Relais(NpgsqlDataSource source, IConfiguration reglages, ILogger<Relais> journal) : BackgroundService
 {
     protected override async Task ExecuteAsync(CancellationToken arret)
     {
-        var relais = new RelaisAide(new IPEndPoint(IPAddress.Loopback, 5443), null,
+        var relais = new RelaisAide(IPEndPoint.Parse(reglages["TELVAVEL_RELAIS"] ?? "127.0.0.1:5443"), null,
             jeton => Aide.Ouvrir(source, jeton),
             (session, port) => Aide.Noter(source, "UPDATE aide_demande SET port = @p WHERE id = @id", session, port),
             session => Aide.Noter(source, "UPDATE aide_demande SET terminee_le = now() WHERE id = @id AND terminee_le IS NULL", session),

@@ -12,11 +12,12 @@ using DalsaLix.Views;
 
 namespace DalsaLix.Tests;
 
-/// <summary>L'application sans écran des tests de contrôles.</summary>
+/// <summary>L'application sans écran des tests de contrôles, dessinée par Skia pour que les
+/// captures (l'aide à l'écran) aient de vrais pixels.</summary>
 public static class ApplicationDeTest
 {
     public static AppBuilder BuildAvaloniaApp() =>
-        AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+        AppBuilder.Configure<Application>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
 }
 
 /// <summary>La session sans écran démarre avant tout test : le fil de l'interface reste le sien,
