@@ -257,9 +257,9 @@ public static class Avertissements
 
     /// <summary>
     /// Dapper fills this record through its constructor, so its parameters must match the selected
-    /// columns.
+    /// columns (Npgsql 10 reads date and time as DateOnly and TimeOnly).
     /// </summary>
-    private record RdvLu(int Id, int Version, DateTime DateAction, TimeSpan HeureRdv, decimal DureeRdv, string Texte, string Email, string Langue,
+    private record RdvLu(int Id, int Version, DateOnly DateAction, TimeOnly HeureRdv, decimal DureeRdv, string Texte, string Email, string Langue,
         string Adresse, string CodePostal, string Ville, string NomResponsable, string EmailResponsable, string TelephoneResponsable);
 
     /// <summary>Rappels des rendez-vous confirmés proches : jusqu'à demain, ou jusqu'à lundi le vendredi. Marqués envoyés avant l'envoi, démarqués s'il échoue.</summary>
@@ -320,7 +320,7 @@ public static class Avertissements
             var signataire = string.Join("\n", new[] { r.NomResponsable.Trim(), r.TelephoneResponsable.Trim(), r.EmailResponsable.Trim() }.Where(x => x != ""));
             // The appointment start is the action date plus its time of day. Only the first line
             // of the text is used as the title.
-            var (sujet, corps) = RendezVous.Email(new InfosRendezVous(societeId, r.Id, r.Version, r.Texte.Split('\n')[0].Trim(), r.DateAction.Date + r.HeureRdv,
+            var (sujet, corps) = RendezVous.Email(new InfosRendezVous(societeId, r.Id, r.Version, r.Texte.Split('\n')[0].Trim(), r.DateAction.ToDateTime(r.HeureRdv),
                 r.DureeRdv, lieu, nomSociete, smtp.Expediteur, signataire), TypeEnvoiRdv.Rappel, r.Langue);
             try
             {

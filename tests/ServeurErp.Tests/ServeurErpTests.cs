@@ -6,7 +6,7 @@ namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement tient le contrat que lit le programme, par son propre code
 /// (Base, Api, Stockage).</summary>
-public class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
+public partial class ServeurErpTests(ServeurJetable serveur) : IClassFixture<ServeurJetable>
 {
     /// Aucune fiche neuve à envoyer avec celles du test.
     static object? SansParent(string table, int id) => null;

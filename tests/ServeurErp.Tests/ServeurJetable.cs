@@ -14,6 +14,8 @@ public sealed class ServeurJetable : IAsyncLifetime
     readonly string dossier = Directory.CreateTempSubdirectory("serveurerp-tests.").FullName;
     readonly bool root = Environment.UserName == "root";
     WebApplicationFactory<Program>? usine;
+    /// La base du serveur, pour les tâches du programme qui la lisent directement (Avertissements, MessagesSite).
+    public string Chaine { get; private set; } = "";
 
     static string Bin(string outil) => Path.Combine("/usr/lib/postgresql/15/bin", outil);
 
@@ -54,6 +56,7 @@ public sealed class ServeurJetable : IAsyncLifetime
             cmd.Parameters.AddWithValue("m", MotDePasse);
             await cmd.ExecuteNonQueryAsync();
         }
+        Chaine = chaine + "telvavel";
         // Un vrai port : le programme joint le serveur par son propre client (Api).
         usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", chaine + "telvavel"));
         usine.UseKestrel(0);
