@@ -6,16 +6,18 @@ using Npgsql;
 namespace ServeurErp.Tests;
 
 /// <summary>Le serveur de remplacement, sur une grappe PostgreSQL 15 jetable (comme
-/// stubs/ServeurErp/demarrer) : une société « Essai », le compte « alice » (éditeur), le programme
+/// stubs/ServeurErp/demarrer) : une société « Essai », les comptes « alice » (éditeur) et « lecteur » (lecture), le programme
 /// connecté (Api.Adresse, Base.Connecter).</summary>
+/// <summary>Un seul serveur pour toutes les classes : Api et Donnees sont statiques.</summary>
+[CollectionDefinition("Serveur")]
+public sealed class CollectionServeur : ICollectionFixture<ServeurJetable>;
+
 public sealed class ServeurJetable : IAsyncLifetime
 {
     public const string MotDePasse = "mot-de-passe-essai";
     readonly string dossier = Directory.CreateTempSubdirectory("serveurerp-tests.").FullName;
     readonly bool root = Environment.UserName == "root";
     WebApplicationFactory<Program>? usine;
-    /// La base du serveur, pour les tâches du programme qui la lisent directement (Avertissements, MessagesSite).
-    public string Chaine { get; private set; } = "";
 
     static string Bin(string outil) => Path.Combine("/usr/lib/postgresql/15/bin", outil);
 
@@ -31,19 +33,22 @@ public sealed class ServeurJetable : IAsyncLifetime
         if (processus.ExitCode != 0) throw new InvalidOperationException($"{outil} : {erreur.Result}");
     }
 
+    /// <summary>La chaîne de connexion au cluster, sans sa base.</summary>
+    public string Chaine { get; private set; } = "";
+
     public async ValueTask InitializeAsync()
     {
         if (root) Process.Start("chown", ["postgres", dossier])!.WaitForExit();
         var port = 20000 + Random.Shared.Next(20000);
         Lancer("initdb", "-D", dossier + "/donnees", "-U", Environment.UserName, "--auth=trust", "-E", "UTF8", "--locale=C.UTF-8");
         Lancer("pg_ctl", "-D", dossier + "/donnees", "-l", dossier + "/journal", "-w", "-o", $"-p {port} -k {dossier} -c listen_addresses=''", "start");
-        var chaine = $"Host={dossier};Port={port};Username={Environment.UserName};Database=";
-        await using (var c = new NpgsqlConnection(chaine + "postgres"))
+        Chaine = $"Host={dossier};Port={port};Username={Environment.UserName};Database=";
+        await using (var c = new NpgsqlConnection(Chaine + "postgres"))
         {
             await c.OpenAsync();
             await new NpgsqlCommand("CREATE DATABASE telvavel", c).ExecuteNonQueryAsync();
         }
-        await using (var c = new NpgsqlConnection(chaine + "telvavel"))
+        await using (var c = new NpgsqlConnection(Chaine + "telvavel"))
         {
             await c.OpenAsync();
             var racine = AppContext.BaseDirectory[..AppContext.BaseDirectory.IndexOf("/tests/", StringComparison.Ordinal)];
@@ -51,17 +56,18 @@ public sealed class ServeurJetable : IAsyncLifetime
             var cmd = new NpgsqlCommand("""
                 WITH c AS (INSERT INTO client (nom) VALUES ('Essai') RETURNING id),
                      s AS (INSERT INTO societe (client_id, nom) SELECT id, 'Essai' FROM c)
-                INSERT INTO compte (login, client_id, mot_de_passe, role) SELECT 'alice', id, crypt(@m, gen_salt('bf')), 'editeur' FROM c
+                INSERT INTO compte (login, client_id, mot_de_passe, role)
+                SELECT login, id, crypt(@m, gen_salt('bf')), role FROM c, (VALUES ('alice', 'editeur'), ('lecteur', 'lecture')) AS r(login, role)
                 """, c);
             cmd.Parameters.AddWithValue("m", MotDePasse);
             await cmd.ExecuteNonQueryAsync();
         }
-        Chaine = chaine + "telvavel";
         // Un vrai port : le programme joint le serveur par son propre client (Api).
-        usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", chaine + "telvavel"));
+        usine = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("ConnectionStrings:Base", Chaine + "telvavel"));
         usine.UseKestrel(0);
         usine.StartServer();
         Api.Adresse = usine.CreateClient().BaseAddress;
+        LectureServeur.AttenteMax = TimeSpan.FromSeconds(60);
         Base.Connecter("alice", MotDePasse);
     }
 

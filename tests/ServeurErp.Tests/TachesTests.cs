@@ -12,7 +12,7 @@ public partial class ServeurErpTests
 
     NpgsqlConnection Ouvrir()
     {
-        var c = new NpgsqlConnection(serveur.Chaine);
+        var c = new NpgsqlConnection(serveur.Chaine + "telvavel");
         c.Open();
         c.Execute("""
             UPDATE societe SET smtp_serveur = '127.0.0.1', smtp_expediteur = 'bureau@essai.es' WHERE id = 1;
