@@ -34,3 +34,24 @@ public class DocumentsTests
         Assert.Equal((123.8m, 21.3m, 123.75m), (d.TotalTTC, d.TotalTva, d.TotalTtcCalcule));
     }
 }
+
+/// <summary>L'échéancier : une étape ajoutée prend le reste jusqu'à 100 %, le total est signalé faux dès qu'il manque 100.</summary>
+public class EcheancierTests
+{
+    [Fact]
+    public void UneEtapeAjouteePrendLeResteEtLeTotalFauxSuitLesModifications()
+    {
+        var etapes = new System.Collections.ObjectModel.ObservableCollection<EtapePaiement> { new() { Pourcentage = 30 } };
+        var ech = new DalsaLix.ViewModels.EcheancierEdition(etapes);
+        Assert.True(ech.TotalFaux);
+        ech.AjouterCommand.Execute(null);
+        Assert.Equal((70m, 100m, false), (etapes[1].Pourcentage, ech.Total, ech.TotalFaux));
+        var signale = new List<string?>();
+        ech.PropertyChanged += (_, a) => signale.Add(a.PropertyName);
+        etapes[0].Pourcentage = 20;
+        Assert.True(ech.TotalFaux);
+        Assert.Contains(nameof(ech.TotalFaux), signale);
+        ech.Choisie = etapes[1]; ech.SupprimerCommand.Execute(null);
+        Assert.Equal(20m, ech.Total);
+    }
+}
