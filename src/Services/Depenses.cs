@@ -23,9 +23,10 @@ public static class Depenses
         // The payments are materialised once because they are read twice.
         var regs = reglements.ToList();
         // A payment made on an invoice counts toward this order only for the order's share of that
-        // invoice, as computed by Donnees.MontantFacture.
+        // invoice, as computed by Donnees.MontantFacture. A deposit of this order passed to the
+        // invoice keeps its CommandeId and is already counted below.
         decimal facture = Donnees.MontantFacture(c, commandes, documents,
-                                                 f => regs.Where(r => r.FactureId == f.Id).Sum(r => r.Montant));
+                                                 f => regs.Where(r => r.FactureId == f.Id && r.CommandeId != c.Id).Sum(r => r.Montant));
         return regs.Where(r => r.CommandeId == c.Id).Sum(r => r.Montant) + facture;
     }
 

@@ -140,6 +140,8 @@ public static partial class LecturePdfLocale
             if (Nombre(texte) is not { } v) continue;
             var pourcent = texte.EndsWith('%');
             if (!pourcent && fin + 1 < c.Count && c[fin + 1].Texte == "%") { pourcent = true; fin++; }
+            // A currency sign in its own cell belongs to the amount, not to the designation.
+            else if (fin + 1 < c.Count && c[fin + 1].Texte is "€" or "$" or "£") fin++;
             chiffres.Add(new(v, !pourcent && Montant(texte) != null, pourcent, c[i].X, c[fin].Fin, i, fin));
             i = fin;
         }

@@ -32,6 +32,21 @@ public class AchatsTests
     }
 
     [Fact]
+    public void UnAcompteReporteSurLaFactureNeCompteQuUneFoisDansLeResteARegler()
+    {
+        try
+        {
+            var commande = Commande(1, 1000);
+            // The deposit of the order, passed to its invoice, keeps its order: it is one payment.
+            DonneesDeTest.Charger(commandes: [commande], documents: [Facture(10, 1000, 1, 1)], reglements:
+                [new Reglement { Id = 30, Sens = Sens.Fournisseur, TiersId = 1, CommandeId = 1, FactureId = 10, Montant = 500 },
+                 new Reglement { Id = 31, Sens = Sens.Fournisseur, TiersId = 1, FactureId = 10, Montant = 600 }]);
+            Assert.Equal(110m, new CommandeViewModel(commande).ResteARegler);
+        }
+        finally { DonneesDeTest.Charger(); }
+    }
+
+    [Fact]
     public void LesListesAReclamer_PaiementsSansFactureEtCommandesIncompletes_MettreAJourAligneLaCommande()
     {
         try

@@ -62,6 +62,58 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         Assert.Equal((false, $"F{DateTime.Today.Year}-{n:D4}", n + 1), (facture.Provisoire, facture.Numero, Donnees.Societe.CompteurFacture));
     }
 
+    [Fact]
+    public async Task DevisClientImporteDuPdfDuProgramme()
+    {
+        Donnees.Charger(1);
+        var client = Donnees.NouveauTiers(false);
+        (client.Societe, client.Nom, client.NumeroFiscal) = ("Moreau Jardins", "Paul Moreau", "B87654321");
+        Assert.True(Donnees.Enregistrer(client));
+        // A quote of another program's numbering, not in the base.
+        var devis = new Document { Type = TypeDocument.Devis, Sens = Sens.Client, TiersId = client.Id, Numero = "D2026-0702",
+            Date = DateTime.Today, Objet = "Peinture salon",
+            Lignes = [new Ligne { Designation = "Peinture murs salon", Quantite = 2, PrixUnitaire = 450m, TauxTva = 21 }] };
+        var chemin = Fichier(".pdf", DocumentPdf.Generer(ContenuPdf.De(devis, 0m)).Pdf);
+        try
+        {
+            var r = Assert.Single((await ImportPdf.Importer([chemin], TypeDocument.Devis, Sens.Client))!);
+            Assert.Equal("", r.Probleme);
+            var d = Assert.IsType<Document>(r.Fiche);
+            Assert.Equal((devis.Numero, client.Id, 900m, 1089m), (d.Numero, d.TiersId, d.TotalHT, d.TotalTTC));
+            // The amounts' currency signs stay out of the designation.
+            Assert.Equal(("Peinture murs salon", 2m, 450m), (d.Lignes[0].Designation, d.Lignes[0].Quantite, d.Lignes[0].PrixUnitaire));
+            Assert.Equal(d.Numero, ((Document)Stockage.Relire("document", d.Id)!).Numero);
+        }
+        finally { File.Delete(chemin); }
+    }
+
+    [Fact]
+    public async Task DevisAccepteSurUnChantierPoseLeSalarieAuPlanning_UneSeuleFois()
+    {
+        Donnees.Charger(1);
+        var client = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Villa Sol" };
+        var chantier = Donnees.NouveauChantier();
+        chantier.Nom = "Villa Sol";
+        var salarie = Donnees.NouveauSalarie();
+        salarie.Nom = "Pedro Lopez";
+        Assert.True(Donnees.Enregistrer(client, chantier, salarie));
+        var vm = new DocumentViewModel(Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client, client.Id)) { Chantier = chantier };
+        vm.AjouterOuvrageCommand.Execute(null);
+        vm.LigneSelectionnee!.Designation = "Carrelage";
+        vm.LigneSelectionnee.MainOeuvre.Add(new LigneMainOeuvre { SalarieId = salarie.Id, Heures = 16, TauxVente = 20 });
+
+        await vm.AccepterDevisCommand.ExecuteAsync(null);
+        var barres = Donnees.Plannings.Where(p => p.ChantierId == chantier.Id).ToList();
+        Assert.All(barres, b => Assert.Equal((salarie.Id, "Devis " + vm.Document.Numero), (b.SalarieId, b.Notes)));
+        Assert.Equal(16m, barres.Sum(b => JoursOuvres(b) * b.HeuresParJour));
+        Assert.Equal(16m, chantier.HeuresPrevues);
+        Assert.True(Donnees.Enregistrer(vm.Document));
+        Assert.Equal(barres.Count, Donnees.Plannings.Count(p => p.ChantierId == chantier.Id));
+    }
+
+    static int JoursOuvres(Planning p) => Enumerable.Range(0, (p.Au - p.Du).Days + 1)
+        .Count(i => p.Du.AddDays(i).DayOfWeek is not (DayOfWeek.Saturday or DayOfWeek.Sunday));
+
     /// Une facture fournisseur lisible : son émetteur, son numéro et son CIF.
     static string FactureFournisseur(string numero, string cif) => FacturePdf(
             (50, 800, "Construcciones Ruiz S.L."), (350, 800, "FACTURA"),
