@@ -124,8 +124,7 @@ public partial class Commande : ObservableObject
     /// Total réglé sur la commande : les acomptes saisis sur la commande plus les règlements saisis
     /// sur ses factures d'achat.
     /// </summary>
-    [JsonIgnore] public decimal DejaPaye => Regle + Donnees.MontantFacture(
-        this, Donnees.Commandes, Donnees.Documents, f => f.Regle);
+    [JsonIgnore] public decimal DejaPaye => Depenses.RegleCommande(this, Donnees.Commandes, Donnees.Documents, Donnees.Reglements);
 
     /// <summary>Part des acomptes déjà rapprochée.</summary>
     [JsonIgnore] public decimal Rapproche =>

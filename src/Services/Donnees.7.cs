@@ -197,7 +197,8 @@ public static partial class Donnees
 
     /// <summary>Reste dû sur une commande : son TTC moins le TTC facturé et les règlements qui lui sont rattachés.</summary>
     public static decimal ResteCommande(Commande c, IEnumerable<Commande> commandes, IEnumerable<Document> documents, IEnumerable<Reglement> reglements)
-        => c.TotalTTC - MontantFacture(c, commandes, documents, d => d.TotalTTC) - reglements.Where(r => r.CommandeId == c.Id).Sum(r => r.Montant);
+        // A deposit passed to an invoice is paid on that invoice, not on what the order still has to invoice.
+        => c.TotalTTC - MontantFacture(c, commandes, documents, d => d.TotalTTC) - reglements.Where(r => r.CommandeId == c.Id && r.FactureId is null).Sum(r => r.Montant);
 
     /// <summary>État d’une commande, comparé au montant HT des factures qui s’y rattachent.</summary>
     public static string EtatCommande(Commande c, IEnumerable<Commande> commandes, IEnumerable<Document> documents)

@@ -41,7 +41,7 @@ public class AchatsTests
             DonneesDeTest.Charger(commandes: [commande], documents: [Facture(10, 1000, 1, 1)], reglements:
                 [new Reglement { Id = 30, Sens = Sens.Fournisseur, TiersId = 1, CommandeId = 1, FactureId = 10, Montant = 500 },
                  new Reglement { Id = 31, Sens = Sens.Fournisseur, TiersId = 1, FactureId = 10, Montant = 600 }]);
-            Assert.Equal(110m, new CommandeViewModel(commande).ResteARegler);
+            Assert.Equal((110m, 1100m, 0m), (new CommandeViewModel(commande).ResteARegler, commande.DejaPaye, commande.ResteAPayer));
         }
         finally { DonneesDeTest.Charger(); }
     }

@@ -88,7 +88,7 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     }
 
     [Fact]
-    public async Task DevisAccepteSurUnChantierPoseLeSalarieAuPlanning_UneSeuleFois()
+    public void DevisAccepteSurUnChantierPoseLeSalarieAuPlanning_UneSeuleFois()
     {
         Donnees.Charger(1);
         var client = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Villa Sol" };
@@ -102,7 +102,9 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         vm.LigneSelectionnee!.Designation = "Carrelage";
         vm.LigneSelectionnee.MainOeuvre.Add(new LigneMainOeuvre { SalarieId = salarie.Id, Heures = 16, TauxVente = 20 });
 
-        await vm.AccepterDevisCommand.ExecuteAsync(null);
+        // What « Accepter le devis » does, without its save's questions (no dialog here).
+        vm.Document.Statut = "Accepté";
+        Assert.True(Donnees.Enregistrer(vm.Document));
         var barres = Donnees.Plannings.Where(p => p.ChantierId == chantier.Id).ToList();
         Assert.All(barres, b => Assert.Equal((salarie.Id, "Devis " + vm.Document.Numero), (b.SalarieId, b.Notes)));
         Assert.Equal(16m, barres.Sum(b => JoursOuvres(b) * b.HeuresParJour));
