@@ -9,6 +9,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Avalonia.Interactivity;
 using DalsaLix.Services;
 using DalsaLix.Services.AideEcran;
@@ -224,7 +225,17 @@ public partial class ShellWindow : Window
     }
 
     /// <summary>Rend visible la barre des menus de l'application.</summary>
-    public void MontrerBarreMenus() => BarreMenus.IsVisible = true;
+    public void MontrerBarreMenus()
+    {
+        BarreMenus.IsVisible = true;
+        // La barre gérée ne demande jamais ses sous-menus refaits (NeedsUpdate) : le menu est refait quand la
+        // souris arrive sur la barre fermée, pour que « Je suis » et Fenêtre suivent.
+        BarreMenus.PointerEntered += (_, _) =>
+        {
+            if (BarreMenus.GetVisualDescendants().OfType<MenuBase>().All(m => !m.IsOpen))
+                NativeMenu.SetMenu(this, Fenetres.Menu(this));
+        };
+    }
 
     /// <summary>La sidebar réduite au rail d'icônes. Le choix survit à la
     /// fermeture (Apparence > Shell).</summary>
