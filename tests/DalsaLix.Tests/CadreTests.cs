@@ -1,4 +1,13 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Input.Raw;
+using Avalonia.LogicalTree;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using DalsaLix.Views;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
@@ -67,5 +76,45 @@ public class OngletsTests
         Assert.DoesNotContain(onglet, shell.Onglets);
         Assert.Equal("Durand SA", tiers.Societe);
         Assert.Same(liste, shell.Actif);
+    }
+}
+
+/// <summary>Un PDF déposé sur une fiche lui est joint, sous l'onglet de ses pièces.</summary>
+[Collection("Donnees")]
+public class DepotTests
+{
+    [AvaloniaFact]
+    public async Task UnPdfDeposeSurUnReglementLuiEstJoint()
+    {
+        var pdf = Path.Combine(Directory.CreateTempSubdirectory().FullName, "facture.pdf");
+        File.WriteAllText(pdf, "%PDF-1.4");
+        var r = new Reglement { Id = 42, Montant = 100 };
+        // Le thème et les ressources du programme (icônes…) que la vue cherche à son chargement.
+        var app = new App();
+        app.Initialize();
+        var ressources = app.Resources;
+        app.Resources = new ResourceDictionary();
+        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        var theme = new Avalonia.Themes.Fluent.FluentTheme();
+        Application.Current.Styles.Add(theme);
+        try
+        {
+            DonneesDeTest.Charger(reglements: [r]);
+            var vue = new ReglementVue { DataContext = new ReglementViewModel(r) };
+            var fenetre = new Window { Content = vue, Width = 900, Height = 600 };
+            fenetre.Show();
+            Dispatcher.UIThread.RunJobs();
+            var fichier = await fenetre.StorageProvider.TryGetFileFromPathAsync(pdf);
+            var depot = new DataTransfer();
+            depot.Add(DataTransferItem.CreateFile(fichier!));
+            foreach (var etape in new[] { RawDragEventType.DragEnter, RawDragEventType.DragOver, RawDragEventType.Drop })
+                fenetre.DragDrop(new Point(450, 300), etape, depot, DragDropEffects.Copy, RawInputModifiers.None);
+            Dispatcher.UIThread.RunJobs();
+            fenetre.Close();
+
+            Assert.EndsWith("-facture.pdf", r.PiecesJointes.Single().Nom);
+            Assert.True(vue.GetLogicalDescendants().OfType<OngletLie>().Single(o => o.Tag is not null).IsSelected);
+        }
+        finally { Donnees.Abandonner(r); DonneesDeTest.Charger(); File.Delete(pdf); Application.Current.Resources.MergedDictionaries.Remove(ressources); Application.Current.Styles.Remove(theme); }
     }
 }
