@@ -28,7 +28,8 @@ public static partial class Fenetres
         // Sans fenêtre (au démarrage), le dialogue s'ouvre seul.
         var fin = new TaskCompletionSource<bool?>();
         vue.Terminee += reponse => fin.TrySetResult(reponse);
-        dialogue.Closed += (_, _) => fin.TrySetResult(null);
+        // FenetreDialogue se ferme avant que la réponse n'arrive ici : la fermeture ne compte pour Annuler qu'après elle.
+        dialogue.Closed += (_, _) => Dispatcher.UIThread.Post(() => fin.TrySetResult(null));
         dialogue.Show();
         return await fin.Task;
     }

@@ -1,11 +1,35 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
 
+[assembly: AvaloniaTestApplication(typeof(ServeurErp.Tests.ApplicationDeTest))]
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
+[assembly: AssemblyFixture(typeof(ServeurErp.Tests.SessionAvalonia))]
+
 namespace ServeurErp.Tests;
 
-/// <summary>Les affaires et les commandes fournisseur, menées par les écrans du programme
-/// (SignatureViewModel, PerteViewModel, CommandeViewModel) et enregistrées au serveur.</summary>
+/// <summary>La session sans écran démarre avant le serveur : le fil de l'interface reste le sien (Donnees le consulte).</summary>
+public sealed class SessionAvalonia
+{
+    public SessionAvalonia() => HeadlessUnitTestSession.GetOrStartForAssembly(typeof(SessionAvalonia).Assembly)
+        .Dispatch(() => { }, CancellationToken.None).GetAwaiter().GetResult();
+}
+
+/// <summary>L'application sans écran des tests qui passent par une question du programme (Fenetres) : sans fenêtre, elle vient dans la sienne.</summary>
+public static class ApplicationDeTest
+{
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+}
+
+/// <summary>Les affaires, les commandes fournisseur et les contacts, menés par les écrans du programme
+/// (SignatureViewModel, PerteViewModel, CommandeViewModel, Fenetres.Fusionner) et enregistrés au serveur.</summary>
 [Collection("Serveur")]
 public class AffairesCommandesTests(ServeurJetable serveur)
 {
@@ -99,5 +123,30 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         Assert.True(Stockage.Charger(1).Notes.Single(n => n.Id == note.Id).Cloturee);
         Assert.NotNull(suivante);
         Assert.Equal((client.Id, false, 5), (suivante.TiersId, suivante.Cloturee, suivante.JoursAvertissement));
+    }
+
+    [AvaloniaFact]
+    public async Task FusionnerReporteLesFichesSurLeContactGardeEtSupprimeLAutre()
+    {
+        Donnees.Charger(1);
+        var garde = Donnees.NouveauTiers(fournisseur: true);
+        garde.Societe = "Dupont";
+        var absorbe = Donnees.NouveauTiers(fournisseur: true);
+        absorbe.Societe = "Brico Depot";
+        var commande = Donnees.NouvelleCommande(absorbe.Id);
+        var note = Donnees.NouvelleNote(tiersId: absorbe.Id);
+        note.Texte = "Relancer";
+        Assert.True(Donnees.EnregistrerOuAnnuler(garde, absorbe, commande, note));
+
+        // La question « lequel garder ? » s'ouvre dans sa fenêtre et reçoit la réponse « Garder Dupont ».
+        using var reponse = Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
+            .OfType<Button>().FirstOrDefault(b => b.Content is string s && s.Contains("Dupont"))?.RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
+        await Fenetres.Fusionner(absorbe, garde);
+
+        var relu = Stockage.Charger(1);
+        Assert.Equal(garde.Id, relu.Commandes.Single(c => c.Id == commande.Id).TiersId);
+        Assert.Equal(garde.Id, relu.Notes.Single(n => n.Id == note.Id).TiersId);
+        Assert.DoesNotContain(relu.Tiers, t => t.Id == absorbe.Id);
+        Assert.Contains(relu.Tiers, t => t.Id == garde.Id);
     }
 }
