@@ -215,9 +215,9 @@ public static partial class Fenetres
     /// <summary>Les menus de l'application hors macOS (le menu d'aide, pendant l'aide à distance).</summary>
     public static IEnumerable<NativeMenuItemBase> MenusWindows() => Menu(Active()).Items;
 
-    /// <summary>« Je suis » : le responsable que ce poste représente, coché.</summary>
+    /// <summary>« Je suis » : le responsable que ce poste représente, coché ; l'en-tête du shell prend ses initiales.</summary>
     private static EntreeMenu Identite(string nom, int? id)
-        => new(nom, () => ReglagesCrm.MoiId = id) { ToggleType = MenuItemToggleType.Radio, IsChecked = id == ReglagesCrm.MoiId };
+        => new(nom, () => { ReglagesCrm.MoiId = id; shell?.Menus(RubriquesMenu()); }) { ToggleType = MenuItemToggleType.Radio, IsChecked = id == ReglagesCrm.MoiId };
 
     /// <summary>Une langue de l'interface : appliquée, retenue, et les menus refaits dans cette langue.</summary>
     private static EntreeMenu Langue(ChoixLangue langue) => new(langue.Nom, () =>
