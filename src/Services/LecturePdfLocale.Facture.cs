@@ -124,8 +124,9 @@ public static partial class LecturePdfLocale
 
     // ---------------------------------------------------------------- montants libellés
 
-    /// <summary>Les nombres d'une rangée. Un groupe de milliers écrit à part (« 1 234,56 ») et
-    /// un signe « % » détaché rejoignent leur nombre.</summary>
+    /// <summary>Les nombres d'une rangée. Un groupe de milliers écrit à part (« 1 234,56 »), à moins
+    /// d'une largeur de caractère du précédent (l'écart d'un texte composé comme d'un calque d'OCR),
+    /// et un signe « % » détaché rejoignent leur nombre.</summary>
     private static List<Chiffre> Chiffres(Rangee r)
     {
         var c = r.Cellules;
@@ -135,7 +136,7 @@ public static partial class LecturePdfLocale
             var texte = c[i].Texte;
             int fin = i;
             while (fin + 1 < c.Count && ReMilliers().IsMatch(texte) && ReGroupe().IsMatch(c[fin + 1].Texte)
-                   && c[fin + 1].X - c[fin].Fin < 4)
+                   && c[fin + 1].X - c[fin].Fin < (c[fin + 1].Fin - c[fin + 1].X) / c[fin + 1].Texte.Length)
                 texte += " " + c[++fin].Texte;
             if (Nombre(texte) is not { } v) continue;
             var pourcent = texte.EndsWith('%');

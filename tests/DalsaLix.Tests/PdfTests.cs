@@ -130,14 +130,16 @@ public class PdfTests
     [Fact]
     public async Task ScanLuParOcr()
     {
-        var scan = Scan("FACTURA 4711", "CEMENTO GRIS 125,00", "Total factura 151,25");
+        var scan = Scan("FACTURA 4711", "CEMENTO GRIS 125,00", "Total factura 1 151,25");
         string? rendu = null;
         try
         {
             Assert.True(LecturePdfLocale.EstImage(scan));
             rendu = await OcrLocal.Convertir(scan);
             Assert.NotNull(rendu);
-            Contient(Assert.Single(Pages(File.ReadAllBytes(rendu))), "FACTURA4711", "CEMENTOGRIS125,00", "Totalfactura151,25");
+            Contient(Assert.Single(Pages(File.ReadAllBytes(rendu))), "FACTURA4711", "CEMENTOGRIS125,00", "Totalfactura1151,25");
+            // Les mots du calque sont à l'écart de leur encre : le groupe de milliers rejoint son nombre.
+            Assert.Equal(1151.25m, LecturePdfLocale.Analyser(LecturePdfLocale.Rangees(rendu), null).TotalTTC);
         }
         finally
         {

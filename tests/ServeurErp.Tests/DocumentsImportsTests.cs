@@ -129,6 +129,42 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         finally { ImportReleves.TexteAutorise = false; File.Delete(chemin); }
     }
 
+    [Fact]
+    public async Task ToutImporter_LesDossiersCochesDonnentReleveDepenseEtBulletin()
+    {
+        Donnees.Charger(1);
+        var s = Donnees.NouveauSalarie();
+        (s.Nom, s.NumeroFiscal) = ("Martin Luis", "87654321X");
+        Assert.True(Donnees.EnregistrerOuAnnuler(s));
+        var racine = Directory.CreateTempSubdirectory("dalsalix-tout.").FullName;
+        void Poser(string source, string dossier)
+        {
+            Directory.CreateDirectory(Path.Combine(racine, dossier));
+            File.Move(source, Path.Combine(racine, dossier, Path.GetFileName(source)));
+        }
+        Poser(FacturePdf((50, 800, "ES12 2100 0418 4502 0005 1332 01.12.2026 - 12.12.2026 9.650,00"), (50, 784, "SALDO ANTERIOR 10.000,00"),
+            (50, 768, "03.12.2026 Transferencia emitida 250,00 9.750,00"), (50, 752, "05.12.2026 Recibo 100,00 9.650,00")), "Banco");
+        Poser(FactureFournisseur("F-2026-201", "B11223344"), "Gastos");
+        Poser(SalariesChantiersTests.Nomina("MARTIN LUIS", "87654321X", "noviembre 2026"), "Gastos/Nominas");
+        Poser(FactureFournisseur("F-2026-202", "B11223344"), "Ecartes");
+        try
+        {
+            // Chaque dossier qui a des fichiers est proposé, coché ; on en décoche un.
+            var vm = new ToutImporterViewModel(racine);
+            Assert.Equal(["Banco (1)", "Ecartes (1)", "Gastos (1)", "Gastos/Nominas (1)"], vm.Dossiers.Select(d => d.Libelle));
+            vm.Dossiers[1].Inclus = false;
+            var bilan = await ImportComplet.Executer(vm.Choisis);
+
+            Assert.Equal([-250m, -100m], Donnees.Mouvements.Where(m => m.Compte == "2100 0418 0200051332").Select(m => m.Montant));
+            Assert.Contains(Donnees.Documents, d => d.Numero == "F-2026-201");
+            Assert.DoesNotContain(Donnees.Documents, d => d.Numero == "F-2026-202");
+            Assert.Equal(1633m, Assert.Single(Donnees.Bulletins, b => b.SalarieId == s.Id).NetAPayer);
+            foreach (var titre in new[] { Langues.F(DalsaLix.T.Tout_TitreReleves, 1), Langues.F(DalsaLix.T.Tout_TitreDepenses, 2), Langues.F(DalsaLix.T.Tout_TitreBulletins, 1) })
+                Assert.Contains(titre, bilan);
+        }
+        finally { Directory.Delete(racine, true); }
+    }
+
     /// Un mail reçu par OVH, d'un expéditeur, avec le résultat DMARC et une facture en PDF.
     static MimeMessage Mail(string de, string dmarc, string pdf)
     {

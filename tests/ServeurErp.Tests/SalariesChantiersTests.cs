@@ -14,7 +14,7 @@ namespace ServeurErp.Tests;
 public class SalariesChantiersTests(ServeurJetable serveur)
 {
     /// <summary>Un bulletin de salaire espagnol d'une page, tel que le gestor l'envoie.</summary>
-    static string Nomina(string nom, string nif, string mois)
+    internal static string Nomina(string nom, string nif, string mois)
     {
         var doc = new PdfDocumentBuilder();
         var police = doc.AddStandard14Font(Standard14Font.Helvetica);
