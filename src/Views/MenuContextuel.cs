@@ -149,6 +149,8 @@ public abstract class MenuContextuel
                     : Langues.F(T.Banque_OuvrirDepenseDe,
                                 Langues.Affichage(d.Type, null), d.Numero, d.Tiers),
                     Icone("IconeVoir"), () => Fenetres.Ouvrir(d.Fiche))));
+                if (mb.Reglements.Count > 0)
+                    items.Add(Entree(T.Banque_OuvrirReglement, Icone("IconeVoir"), () => banque.OuvrirReglementCommand.Execute(null)));
                 items.Add(Entree(T.Banque_RapprocherLigne, null,
                     () => banque.Rapprocher(null, mb),
                     ViewModelBase.PeutEcrire && mb.Affecte == 0 && mb.Montant != 0));
