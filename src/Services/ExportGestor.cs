@@ -400,7 +400,7 @@ public static class ExportGestor
 
         Titre(L("Xls_Nominas"));
         Ecrire(resume, ++r, L("Xls_Bruto"), bulletins.Sum(b => b.Brut));
-        Ecrire(resume, ++r, L(""), bulletins.Sum(b => b.CotisationsSalariales));
+        Ecrire(resume, ++r, L("Xls_SsTrabajador"), bulletins.Sum(b => b.CotisationsSalariales));
         Ecrire(resume, ++r, L("Xls_Irpf"), bulletins.Sum(b => b.RetenueIrpf));
         Ecrire(resume, ++r, L("Xls_Neto"), bulletins.Sum(b => b.NetAPayer));
         Ecrire(resume, ++r, L("Xls_SsEmpresa"), bulletins.Sum(b => b.CotisationsPatronales));
@@ -418,7 +418,7 @@ public static class ExportGestor
         AjouterOnglet(L("Xls_Recibidas"), Entetes(L("Xls_Proveedor"), recibidas: true), facturesRecues.Select(d => Ligne(d, true)));
         AjouterOnglet(L("Xls_Emitidas"), Entetes(L("Xls_Cliente"), recibidas: false), facturesEmises.Select(d => Ligne(d, false)));
         AjouterOnglet(L("Xls_Nominas"),
-            [L("Xls_NumGestor"), L("Xls_Periodo"), L("Xls_Trabajador"), L("Xls_Bruto"), L(""), L("Xls_Irpf"), L("Xls_Neto"), L("Xls_SsEmpresa")],
+            [L("Xls_NumGestor"), L("Xls_Periodo"), L("Xls_Trabajador"), L("Xls_Bruto"), L("Xls_SsTrabajador"), L("Xls_Irpf"), L("Xls_Neto"), L("Xls_SsEmpresa")],
             bulletins.OrderBy(b => b.NumeroGestor).Select(b => new object[] { b.NumeroGestor, b.Periode, b.NomSalarie,
                 b.Brut, b.CotisationsSalariales, b.RetenueIrpf, b.NetAPayer, b.CotisationsPatronales }));
         AjouterOnglet(L("Xls_Impuestos"),

@@ -224,7 +224,16 @@ public partial class ShellWindow : Window
     }
 
     /// <summary>Rend visible la barre des menus de l'application.</summary>
-    public void MontrerBarreMenus() => BarreMenus.IsVisible = true;
+    public void MontrerBarreMenus()
+    {
+        BarreMenus.IsVisible = true;
+        // La barre dans la fenêtre n'annonce pas l'ouverture d'un sous-menu : on la signale, pour
+        // que les sous-menus refaits à chaque ouverture (Mes infos, Fenêtre) suivent.
+        BarreMenus.AddHandler(MenuItem.SubmenuOpenedEvent, (_, e) =>
+        {
+            if (e.Source is MenuItem { DataContext: NativeMenuItem { Menu: INativeMenuExporterEventsImplBridge m } }) m.RaiseNeedsUpdate();
+        });
+    }
 
     /// <summary>La sidebar réduite au rail d'icônes. Le choix survit à la
     /// fermeture (Apparence > Shell).</summary>
