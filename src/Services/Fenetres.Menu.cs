@@ -177,12 +177,22 @@ public static partial class Fenetres
     private static NativeMenuItem SousMenu(string libelle, Func<IEnumerable<NativeMenuItemBase>> items)
     {
         var sousMenu = SousMenu(libelle, [.. items()]);
-        sousMenu.Menu!.NeedsUpdate += (_, _) =>
+        void Refaire()
         {
-            sousMenu.Menu.Items.Clear();
+            sousMenu.Menu!.Items.Clear();
             foreach (var item in items()) sousMenu.Menu.Items.Add(item);
-        };
+        }
+        sousMenu.Menu!.NeedsUpdate += (_, _) => Refaire();
+        aRefaire.AddOrUpdate(sousMenu.Menu, Refaire);
         return sousMenu;
+    }
+
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<NativeMenu, Action> aRefaire = new();
+
+    /// <summary>Refait un sous-menu à son ouverture dans la barre de la fenêtre, qui ne le signale pas.</summary>
+    public static void RefaireSousMenu(NativeMenu menu)
+    {
+        if (aRefaire.TryGetValue(menu, out var refaire)) refaire();
     }
 
     /// <summary>

@@ -231,7 +231,7 @@ public partial class ShellWindow : Window
         // que les sous-menus refaits à chaque ouverture (Mes infos, Fenêtre) suivent.
         BarreMenus.AddHandler(MenuItem.SubmenuOpenedEvent, (_, e) =>
         {
-            if (e.Source is MenuItem { DataContext: NativeMenuItem { Menu: INativeMenuExporterEventsImplBridge m } }) m.RaiseNeedsUpdate();
+            if (e.Source is MenuItem { DataContext: NativeMenuItem { Menu: { } m } }) Fenetres.RefaireSousMenu(m);
         });
     }
 
