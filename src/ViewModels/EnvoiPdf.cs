@@ -55,8 +55,8 @@ namespace DalsaLix.ViewModels
 				var script = $"set the clipboard to (POSIX file \"{copie.Replace("\\", "\\\\").Replace("\"", "\\\"")}\")";
 				var copier = new ProcessStartInfo("osascript"); copier.ArgumentList.Add("-e"); copier.ArgumentList.Add(script);
 				// The clipboard must hold the file before WhatsApp opens, so the script is awaited
-				// first.
-				Process.Start(copier)?.WaitForExit();
+				// first; osascript exists only on macOS, elsewhere the link opens without the copy.
+				if (OperatingSystem.IsMacOS()) Process.Start(copier)?.WaitForExit();
 				Plateforme.OuvrirUrl(Whatsapp.Lien(numero, message, a));
 				// Nothing confirms delivery, so the user's answer is the only result.
 				return await Fenetres.Confirmer(Plateforme.AvecCmd(T.Wa_AsTuEnvoye), T.Wa_Envoye);
