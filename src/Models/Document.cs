@@ -11,7 +11,7 @@ public partial class Document : ObservableObject
     public int Id { get; set; }
     public int Version { get; set; }
     public TypeDocument Type { get; set; }
-    public Sens Sens { get; set; }
+    [ObservableProperty] private Sens sens;   // notifié : une facture fournisseur devenue client change ses statuts
     [ObservableProperty] private string numero = "";
     [ObservableProperty] private DateTime? date = DateTime.Today;
     [ObservableProperty] private DateTime? echeance;

@@ -106,6 +106,9 @@ public partial class DocumentViewModel : ViewModelBase, IAccepteLesPdf, IAvecDem
     {
         if (e.PropertyName == nameof(Models.Document.TotalTtcDocument)) TotauxChanges();
         else if (e.PropertyName == nameof(Models.Document.Numero)) OnPropertyChanged(nameof(Titre));
+        // A supplier invoice turned into a client invoice changes its list of statuses: the status
+        // box must offer the new one, or it would write back an empty status.
+        else if (e.PropertyName == nameof(Models.Document.Sens)) OnPropertyChanged(nameof(Statuts));
     }
 
     private void TotauxChanges()

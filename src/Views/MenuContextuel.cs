@@ -228,9 +228,9 @@ public abstract class MenuContextuel
                         Entree(x.Libelle, null, x.Faire, ViewModelBase.PeutEcrire)));
                 }
             }
-            // Transformer une facture en impot, en frais ou en facture client.
+            // Transformer une facture fournisseur en impot, en frais ou en facture client.
             if (fiche is Document facture && facture.Type == TypeDocument.Facture
-                && facture.Sens == Sens.Client && !facture.Provisoire && !surLigneDepliee
+                && facture.Sens == Sens.Fournisseur && !facture.Provisoire && !surLigneDepliee
                 && f.DataContext is not PropositionRapprochementViewModel)
             {
                 items.Add(Entree(T.Ipt_TransformerMenu, null,
