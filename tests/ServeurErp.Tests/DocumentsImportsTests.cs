@@ -172,4 +172,111 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         }
         finally { File.Delete(pdf); }
     }
+
+    [Fact]
+    public void FacturesFournisseurPasseesEnImpotEnFraisEtEnFactureClient()
+    {
+        Donnees.Charger(1);
+        var frais = Donnees.NouveauChantier(TypeChantier.FraisGeneraux);
+        frais.Nom = "Frais généraux";
+        Assert.True(Donnees.Enregistrer(frais));
+        Document Facture(string fournisseur)
+        {
+            var t = Donnees.NouveauTiers(true);
+            t.Nom = fournisseur;
+            var d = Donnees.NouveauDocument(TypeDocument.Facture, Sens.Fournisseur, t.Id);
+            d.Lignes.Add(new Ligne { Designation = "Montant", PrixUnitaire = 100m });
+            Assert.True(Donnees.EnregistrerOuAnnuler(t, d));
+            return d;
+        }
+        var (ibi, commission, travaux) = (Facture("Ayuntamiento de Alicante"), Facture("Banco Sabadell"), Facture("Reformas Lopez"));
+
+        var impot = Donnees.TransformerEnImpot(ibi)!;
+        var bancaire = Donnees.TransformerEnImpot(commission, "Banque")!;
+        var client = Donnees.NouveauTiers();
+        client.Nom = "Garcia Hogar";
+        Assert.True(Donnees.TransformerEnFactureClient(travaux, client));
+
+        // Relu du serveur : deux impôts à payer, les factures et les fournisseurs vidés partis,
+        // la troisième facture est au client créé avec elle, émise, sur les frais généraux.
+        Donnees.Charger(1);
+        Assert.Equal([("Ayuntamiento", -121m), ("Banque", -121m)],
+            Donnees.Impots.Where(i => i.Id == impot.Id || i.Id == bancaire.Id).OrderBy(i => i.Id).Select(i => (i.Organisme, i.Montant)));
+        Assert.DoesNotContain(Donnees.Documents, d => d.Id == ibi.Id || d.Id == commission.Id);
+        Assert.DoesNotContain(Donnees.TousLesTiers, t => t.Id == ibi.TiersId || t.Id == travaux.TiersId && t.Fournisseur);
+        var relue = Donnees.Documents.Single(d => d.Id == travaux.Id);
+        Assert.Equal((Sens.Client, "Garcia Hogar", "Émise", frais.Id), (relue.Sens, Donnees.Tiers(relue.TiersId)?.Nom, relue.Statut, relue.ChantierId));
+    }
+
+    [Fact]
+    public void LePdfJointDUnDevisRenommeEstRelu()
+    {
+        Donnees.Charger(1);
+        var devis = Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client);
+        Assert.True(Donnees.Enregistrer(devis));
+        var piece = Donnees.JoindrePdfGenere(devis, [.. "%PDF-1.4 essai"u8]);
+        piece.Designation = "Devis signé";
+        Donnees.Charger(1);
+        Assert.Equal("Devis signé", Donnees.Documents.Single(d => d.Id == devis.Id).PiecesJointes.Single().Designation);
+    }
+
+    /// Un serveur SMTP d'un seul message, qui accepte toute authentification ; rend le message reçu.
+    static async Task<MimeMessage> RecevoirUnMessage(System.Net.Sockets.TcpListener ecoute)
+    {
+        using var client = await ecoute.AcceptTcpClientAsync();
+        using var flux = client.GetStream();
+        using var lecteur = new StreamReader(flux);
+        using var ecrivain = new StreamWriter(flux) { NewLine = "\r\n", AutoFlush = true };
+        await ecrivain.WriteLineAsync("220 puits");
+        while (await lecteur.ReadLineAsync() is { } ligne)
+        {
+            var commande = ligne.Split(' ')[0].ToUpperInvariant();
+            if (commande == "EHLO") await ecrivain.WriteLineAsync("250-puits\r\n250 AUTH PLAIN");
+            else if (commande == "AUTH") await ecrivain.WriteLineAsync("235 ok");
+            else if (commande == "DATA")
+            {
+                await ecrivain.WriteLineAsync("354 suite");
+                var texte = new System.Text.StringBuilder();
+                while (await lecteur.ReadLineAsync() is { } l && l != ".") texte.Append(l.StartsWith("..") ? l[1..] : l).Append("\r\n");
+                await ecrivain.WriteLineAsync("250 ok");
+                return MimeMessage.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(texte.ToString())));
+            }
+            else await ecrivain.WriteLineAsync("250 ok");
+        }
+        throw new InvalidOperationException("pas de message");
+    }
+
+    [Fact]
+    public async Task DevisEnvoyeParCourrielAuClientAvecSonPdf_SansDestinataireRienNePart()
+    {
+        var ecoute = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        ecoute.Start();
+        var port = ((System.Net.IPEndPoint)ecoute.LocalEndpoint).Port;
+        await using (var c = new Npgsql.NpgsqlConnection(serveur.Chaine + "telvavel"))
+        {
+            await c.OpenAsync();
+            await new Npgsql.NpgsqlCommand($"""
+                UPDATE societe SET smtp_serveur = '127.0.0.1', smtp_port = {port}, smtp_identifiant = 'puits', smtp_expediteur = 'bureau@essai.es' WHERE id = 1;
+                INSERT INTO parametres_secrets (societe_id, cle, valeur) VALUES (1, 'smtp_mot_de_passe', 'x') ON CONFLICT DO NOTHING;
+                """, c).ExecuteNonQueryAsync();
+        }
+        Donnees.Charger(1);
+        var devis = Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client);
+        Assert.True(Donnees.Enregistrer(devis));
+        var piece = Donnees.JoindrePdfGenere(devis, [.. "%PDF-1.4 essai"u8]);
+        var moi = new Responsable { Nom = "Alice Martin", Email = "alice@essai.es" };
+        var envoi = new EnvoiPdfViewModel(devis, piece.Nom, moi, "durand@client.es", "fr");
+
+        // Le champ « À » vidé : aucun destinataire, EnvoiPdf.ParEmail s'arrête là.
+        Assert.Empty(new EnvoiPdfViewModel(devis, piece.Nom, moi, " ; ", "fr").Destinataires ?? []);
+        var recu = RecevoirUnMessage(ecoute);
+        await Task.Run(() => CourrielServeur.Envoyer(1, envoi.Expediteur, envoi.Destinataires!, envoi.Objet, envoi.Corps,
+            [new PieceJointe(envoi.NomPiece, File.ReadAllBytes(Donnees.FichierPieceJointe(piece.Nom)))]));
+        using var m = await recu.WaitAsync(TimeSpan.FromSeconds(30));
+        ecoute.Stop();
+        Assert.Equal(("alice@essai.es", "durand@client.es", $"Devis {devis.Numero} — {Donnees.Societe.Nom}"),
+            (m.From.Mailboxes.Single().Address, m.To.Mailboxes.Single().Address, m.Subject));
+        var pdf = Assert.Single(m.Attachments.OfType<MimePart>());
+        Assert.Equal(($"{devis.Numero}.pdf", "%PDF-1.4 essai"), (pdf.FileName, new StreamReader(pdf.Content.Open()).ReadToEnd()));
+    }
 }
