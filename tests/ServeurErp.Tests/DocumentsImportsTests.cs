@@ -145,7 +145,8 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         Poser(FacturePdf((50, 800, "ES12 2100 0418 4502 0005 1332 01.12.2026 - 12.12.2026 9.650,00"), (50, 784, "SALDO ANTERIOR 10.000,00"),
             (50, 768, "03.12.2026 Transferencia emitida 250,00 9.750,00"), (50, 752, "05.12.2026 Recibo 100,00 9.650,00")), "Banco");
         Poser(FactureFournisseur("F-2026-201", "B11223344"), "Gastos");
-        Poser(SalariesChantiersTests.Nomina("MARTIN LUIS", "87654321X", "noviembre 2026"), "Gastos/Nominas");
+        // Un bulletin ancien : ses charges, échues, ne se posent pas (le test des bulletins compte celles du mois).
+        Poser(SalariesChantiersTests.Nomina("MARTIN LUIS", "87654321X", "enero 2024"), "Gastos/Nominas");
         Poser(FactureFournisseur("F-2026-202", "B11223344"), "Ecartes");
         try
         {
