@@ -29,3 +29,27 @@ public class CongesTests
         Assert.Equal(5.5m, Conges.Solde(s, absences, 2026, new DateTime(2026, 1, 31)).Solde);
     }
 }
+
+/// <summary>Un salarié parti : plus de nouvelle absence ; une absence hors de sa présence, à l'envers ou
+/// qui en chevauche une autre ne s'enregistre pas.</summary>
+[Collection("Donnees")]
+public class AbsencesRefuseesTests
+{
+    [Fact]
+    public void SalariePartiEtAbsencesHorsPresenceOuChevauchees()
+    {
+        var parti = new Salarie { Id = 1, Nom = "Garcia", DateSortie = new DateTime(2026, 11, 30) };
+        Assert.Equal(T.Inc_AbsenceSalarieParti, Conges.RefusNouvelleAbsence(parti, new DateTime(2026, 12, 13)));
+        Assert.Null(Conges.RefusNouvelleAbsence(parti, new DateTime(2026, 11, 30)));
+        Assert.Null(Conges.RefusNouvelleAbsence(new Salarie { Id = 2 }, new DateTime(2026, 12, 13)));
+        try
+        {
+            DonneesDeTest.Charger(salaries: [parti], absences: [new() { Id = 1, SalarieId = 1, Du = new(2026, 11, 2), Au = new(2026, 11, 6) }]);
+            string? Refus(int mDu, int jDu, int mAu, int jAu) =>
+                Donnees.Incomplet(new Absence { Id = 9, SalarieId = 1, Du = new(2026, mDu, jDu), Au = new(2026, mAu, jAu) });
+            Assert.Equal([T.Inc_AbsenceSalarieParti, T.Inc_AbsenceApresSortie, T.Inc_AbsenceChevauche, T.Inc_AbsenceDates, null],
+                [Refus(12, 1, 12, 3), Refus(11, 27, 12, 2), Refus(11, 5, 11, 9), Refus(11, 20, 11, 16), Refus(11, 16, 11, 20)]);
+        }
+        finally { DonneesDeTest.Charger(); }
+    }
+}

@@ -122,4 +122,34 @@ public class SalariesChantiersTests(ServeurJetable serveur)
         }
         finally { Base.Connecter("alice", ServeurJetable.MotDePasse); }
     }
+
+    /// <summary>La file des photos hors connexion : déposée d'abord, gardée tant que le serveur ne répond
+    /// pas, envoyée une seule fois quand il revient, même rejouée.</summary>
+    [Fact]
+    public async Task PhotoEnAttenteGardeeHorsConnexionPuisEnvoyeeUneFois()
+    {
+        Donnees.Charger(Stockage.Charger(1));
+        var ch = Donnees.NouveauChantier(TypeChantier.Interne);
+        ch.Nom = "Chantier photos";
+        Assert.True(Donnees.EnregistrerOuAnnuler(ch));
+        var racine = Directory.CreateTempSubdirectory("photos-attente.").FullName;
+        var file = new PhotosEnAttente(racine, (p, o, m) => Stockage.AjouterPhoto(p.SocieteId, p.Fiche, p.FicheId, o, p.Format, m,
+            p.Annotation, p.PriseLe, p.Identifiant));
+        var photo = file.Deposer(1, "alice", Proprietaire.Chantier, ch.Id, [1, 2, 3], "jpg", [4], "mur", DateTime.Today);
+        int Compte() => Stockage.CompterPhotos(1, [(Proprietaire.Chantier, ch.Id)]);
+        var adresse = Api.Adresse;
+        try
+        {
+            Api.Adresse = new Uri("http://127.0.0.1:1/");
+            Assert.Equal((0, 1), (await file.Envoyer("alice"), file.Nombre));
+        }
+        finally { Api.Adresse = adresse; }
+        // Un autre compte n'envoie pas les photos d'alice.
+        Assert.Equal((0, 1, 0), (await file.Envoyer("bob"), file.Nombre, Compte()));
+        Assert.Equal((1, 0, 1), (await file.Envoyer("alice"), file.Nombre, Compte()));
+        // Un envoi rejoué (plantage avant l'effacement du dossier) ne double pas la photo.
+        Stockage.AjouterPhoto(1, Proprietaire.Chantier, ch.Id, [1, 2, 3], "jpg", [4], "mur", DateTime.Today, photo.Identifiant);
+        Assert.Equal(1, Compte());
+        Directory.Delete(racine, true);
+    }
 }
