@@ -149,6 +149,8 @@ public abstract class MenuContextuel
                     : Langues.F(T.Banque_OuvrirDepenseDe,
                                 Langues.Affichage(d.Type, null), d.Numero, d.Tiers),
                     Icone("IconeVoir"), () => Fenetres.Ouvrir(d.Fiche))));
+                if (mb.Reglements.Count > 0)
+                    items.Add(Entree(T.Banque_OuvrirReglement, Icone("IconeVoir"), () => banque.OuvrirReglementCommand.Execute(null)));
                 items.Add(Entree(T.Banque_RapprocherLigne, null,
                     () => banque.Rapprocher(null, mb),
                     ViewModelBase.PeutEcrire && mb.Affecte == 0 && mb.Montant != 0));
@@ -228,9 +230,9 @@ public abstract class MenuContextuel
                         Entree(x.Libelle, null, x.Faire, ViewModelBase.PeutEcrire)));
                 }
             }
-            // Transformer une facture en impot, en frais ou en facture client.
+            // Transformer une facture fournisseur en impot, en frais ou en facture client.
             if (fiche is Document facture && facture.Type == TypeDocument.Facture
-                && facture.Sens == Sens.Client && !facture.Provisoire && !surLigneDepliee
+                && facture.Sens == Sens.Fournisseur && !facture.Provisoire && !surLigneDepliee
                 && f.DataContext is not PropositionRapprochementViewModel)
             {
                 items.Add(Entree(T.Ipt_TransformerMenu, null,
