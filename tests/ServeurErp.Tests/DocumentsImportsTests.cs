@@ -103,8 +103,9 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         vm.LigneSelectionnee.MainOeuvre.Add(new LigneMainOeuvre { SalarieId = salarie.Id, Heures = 16, TauxVente = 20 });
 
         // What « Accepter le devis » does, without its save's questions (no dialog here).
+        // The site goes with it: the hours then land on it without asking the screens.
         vm.Document.Statut = "Accepté";
-        Assert.True(Donnees.Enregistrer(vm.Document));
+        Assert.True(Donnees.Enregistrer(vm.Document, chantier));
         var barres = Donnees.Plannings.Where(p => p.ChantierId == chantier.Id).ToList();
         Assert.All(barres, b => Assert.Equal((salarie.Id, "Devis " + vm.Document.Numero), (b.SalarieId, b.Notes)));
         Assert.Equal(16m, barres.Sum(b => JoursOuvres(b) * b.HeuresParJour));
