@@ -57,7 +57,8 @@ public static class Courriels
         try
         {
             await client.ConnectAsync(smtp.Serveur, smtp.Port, SecureSocketOptions.Auto);
-            if (smtp.Identifiant != "") await client.AuthenticateAsync(smtp.Identifiant, motDePasse);
+            if (smtp.Identifiant != "" && client.Capabilities.HasFlag(SmtpCapabilities.Authentication))
+                await client.AuthenticateAsync(smtp.Identifiant, motDePasse);
             await client.SendAsync(message);
             await client.DisconnectAsync(true);
         }

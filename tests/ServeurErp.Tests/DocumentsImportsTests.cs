@@ -312,8 +312,9 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         Assert.Equal("Devis signé", Donnees.Documents.Single(d => d.Id == devis.Id).PiecesJointes.Single().Designation);
     }
 
-    /// Un serveur SMTP d'un seul message, qui accepte toute authentification ; rend le message reçu.
-    static async Task<MimeMessage> RecevoirUnMessage(System.Net.Sockets.TcpListener ecoute)
+    /// Un serveur SMTP d'un seul message, qui offre (ou non) l'authentification et accepte toute
+    /// authentification ; rend le message reçu.
+    static async Task<MimeMessage> RecevoirUnMessage(System.Net.Sockets.TcpListener ecoute, bool auth)
     {
         using var client = await ecoute.AcceptTcpClientAsync();
         using var flux = client.GetStream();
@@ -323,7 +324,7 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         while (await lecteur.ReadLineAsync() is { } ligne)
         {
             var commande = ligne.Split(' ')[0].ToUpperInvariant();
-            if (commande == "EHLO") await ecrivain.WriteLineAsync("250-puits\r\n250 AUTH PLAIN");
+            if (commande == "EHLO") await ecrivain.WriteLineAsync(auth ? "250-puits\r\n250 AUTH PLAIN" : "250 puits");
             else if (commande == "AUTH") await ecrivain.WriteLineAsync("235 ok");
             else if (commande == "DATA")
             {
@@ -338,8 +339,9 @@ public class DocumentsImportsTests(ServeurJetable serveur)
         throw new InvalidOperationException("pas de message");
     }
 
-    [Fact]
-    public async Task DevisEnvoyeParCourrielAuClientAvecSonPdf_SansDestinataireRienNePart()
+    /// Un identifiant rempli ne fait s'authentifier que là où le serveur SMTP le propose (le puits de README).
+    [Theory, InlineData(true), InlineData(false)]
+    public async Task DevisEnvoyeParCourrielAuClientAvecSonPdf_SansDestinataireRienNePart(bool auth)
     {
         var ecoute = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         ecoute.Start();
@@ -361,7 +363,7 @@ public class DocumentsImportsTests(ServeurJetable serveur)
 
         // Le champ « À » vidé : aucun destinataire, EnvoiPdf.ParEmail s'arrête là.
         Assert.Empty(new EnvoiPdfViewModel(devis, piece.Nom, moi, " ; ", "fr").Destinataires ?? []);
-        var recu = RecevoirUnMessage(ecoute);
+        var recu = RecevoirUnMessage(ecoute, auth);
         await Task.Run(() => CourrielServeur.Envoyer(1, envoi.Expediteur, envoi.Destinataires!, envoi.Objet, envoi.Corps,
             [new PieceJointe(envoi.NomPiece, File.ReadAllBytes(Donnees.FichierPieceJointe(piece.Nom)))]));
         using var m = await recu.WaitAsync(TimeSpan.FromSeconds(30));
