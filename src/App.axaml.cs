@@ -14,6 +14,7 @@ public partial class App : Application
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime bureau)
         {
             Langues.Appliquer(PreferencesLangue.Lire());
+            ApparenceShell.Appliquer(ReglagesShell.Lire());
             var connexion = new ConnexionViewModel();
             bureau.MainWindow = Fenetres.Connexion(connexion);
             _ = connexion.ConnexionAuto();
