@@ -194,7 +194,7 @@ public static partial class Fenetres
         var fichier = SousMenu(T.Menu_Fichier,
             Article(T.Menu_ChangerSociete, () => _ = Proteger(ChangerDeSociete)),
             Article(T.Menu_MaSociete, () => Afficher(new SocieteViewModel())),
-            Article(T.Menu_EmailsSmtp, () => Afficher(new SocieteViewModel())),
+            Article(T.Menu_EmailsSmtp, () => Afficher(new SocieteViewModel { Onglet = SocieteViewModel.OngletEmails })),
             SousMenu(T.Menu_JeSuis, () => [Identite(T.Menu_AucunResponsable, null),
                 .. Donnees.Responsables.Select(r => Identite(r.ToString() ?? "", r.Id))]),
             SousMenu(T.Menu_Langue, () => ConnexionViewModel.ChoixLangues.Select(Langue)),
