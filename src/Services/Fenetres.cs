@@ -422,7 +422,7 @@ public static partial class Fenetres
     }
 
     /// <summary>Quitte l'application.</summary>
-    private static Task Quitter()
+    internal static Task Quitter()
     {
         Bureau?.TryShutdown();
         return Task.CompletedTask;

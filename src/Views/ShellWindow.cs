@@ -96,6 +96,11 @@ public partial class ShellWindow : Window
         // CYCLE DES ONGLETS
         Raccourci(mac ? "Meta+Shift+OemOpenBrackets" : "Ctrl+Shift+Tab", () => OngletVoisin(-1));
         Raccourci(mac ? "Meta+Shift+OemCloseBrackets" : "Ctrl+Tab", () => OngletVoisin(1));
+        // Réglages et Quitter : sur macOS le menu natif les porte ; ailleurs la barre gérée ne fait
+        // qu'afficher leurs raccourcis.
+        if (mac) return;
+        Raccourci("Ctrl+OemComma", () => _ = Fenetres.AfficherReglages());
+        Raccourci("Ctrl+Q", () => _ = Fenetres.Proteger(Fenetres.Quitter));
     }
 
     /// <summary>RAMÈNE L'ONGLET ACTIF EN TÊTE DE LA BANDE S'IL N'Y EST PAS ENTIÈREMENT VISIBLE, PUIS REMET LE
