@@ -56,9 +56,10 @@ public static partial class Fenetres
             if (Bureau is { } bureau) bureau.ShutdownRequested += (_, _) => { RetenirSession(); enArret = true; };
             // Un import reçu par courriel s'annonce aussitôt par son compte rendu.
             Donnees.ImportsEmail += () => Dispatcher.UIThread.Post(() => Afficher(new ImportsEmailViewModel()));
-            // La mise à jour se cherche à l'ouverture, puis toutes les 30 minutes.
+            // La mise à jour se cherche à l'ouverture, puis toutes les 30 minutes ; ses feuilles
+            // attendent que l'écran de connexion ait cédé la place au shell.
             MiseAJour.Surveiller();
-            _ = MiseAJour.AuLancement();
+            Dispatcher.UIThread.Post(() => _ = MiseAJour.AuLancement());
         }
         if (shell is null)
         {

@@ -188,7 +188,9 @@ public static class MiseAJour
         Directory.CreateDirectory(Path.GetDirectoryName(FichierVersionVue)!);
         File.WriteAllText(FichierVersionVue, Actuelle.ToString());
 
-        var depuis = vue ?? new Version(Actuelle.Major, Actuelle.Minor, Math.Max(0, Actuelle.Build - 1));
+        var depuis = vue ?? (Actuelle.Build > 0
+            ? new Version(Actuelle.Major, Actuelle.Minor, Actuelle.Build - 1)
+            : new Version(Actuelle.Major, Actuelle.Minor));
 
         var notes = Nouveautes.Lire(Nouveautes.Embarquees(), depuis, Actuelle, Langue);
 
