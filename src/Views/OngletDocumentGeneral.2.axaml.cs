@@ -419,6 +419,7 @@ public partial class OngletDocumentGeneral : OngletFiche
         racine.Children.Add(Libelle("Commun_Statut"));
         var statut = new ComboBox();
         statut.Bind(ItemsControl.ItemsSourceProperty, Lien("Statuts"));
+        statut.ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<string>((code, _) => new TextBlock { Text = Services.Langues.Affichage(code) });
         statut.Bind(SelectingItemsControl.SelectedItemProperty, Lien("Document.Statut"));
         racine.Children.Add(statut);
 
