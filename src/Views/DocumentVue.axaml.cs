@@ -1,4 +1,5 @@
 using Avalonia;
+using Avalonia.Data;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using DalsaLix.ViewModels;
@@ -95,6 +96,9 @@ namespace DalsaLix.Views
             // Retient les hauteurs en quittant une fiche en client
             DetachedFromVisualTree += (_, _) =>
             {
+                // La page quittée n'est jamais remontée (un retour en crée une neuve) : sa grille lâche
+                // LigneSelectionnee, sinon elle y renverrait sa propre sélection, vide, à chaque choix.
+                BindingOperations.GetBindingExpressionBase(GrilleOuvrages, DataGrid.SelectedItemProperty)?.Dispose();
                 // Saving only with Salariés visible keeps a zero height for row 3 from being
                 // stored, which would fail the all-positive check and block every later restore.
                 if (DataContext is DocumentViewModel { EstClient: true }
