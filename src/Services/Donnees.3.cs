@@ -182,11 +182,11 @@ public static partial class Donnees
         }
     }
 
-    /// <summary>Vrai pour une fiche jamais enregistrée (version 0) mais présente en mémoire ; un
-    /// document provisoire n'en est pas une.</summary>
+    /// <summary>Vrai pour une fiche jamais enregistrée (version 0) mais présente en mémoire ; une
+    /// facture client neuve, provisoire, en est une.</summary>
     public static bool EstNeuve(object fiche) => fiche switch
     {
-        Document d => d.Version == 0 && !d.Provisoire && Documents.Contains(d),
+        Document d => d.Version == 0 && Documents.Contains(d),
         Tiers t => t.Version == 0 && TousLesTiers.Contains(t),
         Commande c => c.Version == 0 && Commandes.Contains(c),
         Reglement r => r.Version == 0 && Reglements.Contains(r),

@@ -63,6 +63,23 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     }
 
     [Fact]
+    public async Task UneFactureClientNeuveFermeeAussitotDemandeEtAbandonnerLaRetire()
+    {
+        Donnees.Charger(1);
+        var chantier = Donnees.NouveauChantier(TypeChantier.FraisGeneraux);
+        Assert.True(Donnees.Enregistrer(chantier));
+        var facture = Donnees.NouveauDocument(TypeDocument.Facture, Sens.Client);
+        facture.ChantierId = chantier.Id;
+        var shell = new ShellViewModel();
+        // Ctrl+W sur l'onglet de la facture neuve, provisoire : la question vient, Abandonner la retire.
+        var fermeture = shell.Fermer(shell.Ouvrir(new DocumentViewModel(facture)));
+        Assert.NotNull(shell.Boite);
+        shell.Repondre(ChoixModifications.Abandonner);
+        Assert.True(await fermeture);
+        Assert.DoesNotContain(facture, Donnees.Documents);
+    }
+
+    [Fact]
     public async Task DevisClientImporteDuPdfDuProgramme()
     {
         Donnees.Charger(1);
