@@ -17,6 +17,9 @@ public abstract partial class ViewModelBase : ObservableObject
 
     private string? photo;
 
+    /// <summary>La version de l'élément photographié.</summary>
+    private int versionPhoto;
+
     /// <summary>Titre de l'onglet.</summary>
     public abstract string Titre { get; }
 
@@ -234,6 +237,7 @@ public abstract partial class ViewModelBase : ObservableObject
         // The snapshot is the JSON of the tracked element using its runtime type, so properties of
         // derived types are compared as well; a null element gives a null snapshot.
         photo = Serialiser(Suivi);
+        versionPhoto = Suivi is { } element ? Stockage.Version(element) : 0;
         Modifie = false;
     }
 
@@ -282,6 +286,10 @@ public abstract partial class ViewModelBase : ObservableObject
             Modifie = integree.Modifie;
             return;
         }
+        // Enregistré depuis la photo (dans un autre onglet, que celui-ci, caché, n'a pas entendu) : la
+        // photo reprend l'état enregistré.
+        if (photo != null && Suivi is { } suivi && Stockage.Version(suivi) != versionPhoto)
+            Photographier();
         // A form never photographed is never reported as modified, whatever its content. Otherwise
         // the serialized element is compared to the snapshot, and a new unsaved element always
         // counts as modified even when it matches it.

@@ -80,6 +80,24 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     }
 
     [Fact]
+    public async Task LeVoletDesDevisSuitLeDevisEnregistreDansSonOnglet()
+    {
+        Donnees.Charger(1);
+        var client = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Durand" };
+        var devis = Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client, client.Id);
+        devis.Objet = "Cuisine";
+        Assert.True(Donnees.Enregistrer(client, devis));
+        var liste = new DevisClientsViewModel { DevisFiltre = devis };
+        var onglet = new DocumentViewModel(devis);
+        onglet.Photographier();
+        devis.Objet = "Cuisine moderne";
+        Assert.True(await onglet.EnregistrerSansQuestion());
+        // L'onglet de la liste, caché pendant l'enregistrement, ne tient plus le devis pour modifié.
+        liste.VerifierModifie();
+        Assert.False(liste.Modifie);
+    }
+
+    [Fact]
     public async Task DevisClientImporteDuPdfDuProgramme()
     {
         Donnees.Charger(1);
