@@ -66,10 +66,7 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     public async Task UneFactureClientNeuveFermeeAussitotDemandeEtAbandonnerLaRetire()
     {
         Donnees.Charger(1);
-        var chantier = Donnees.NouveauChantier(TypeChantier.FraisGeneraux);
-        Assert.True(Donnees.Enregistrer(chantier));
         var facture = Donnees.NouveauDocument(TypeDocument.Facture, Sens.Client);
-        facture.ChantierId = chantier.Id;
         var shell = new ShellViewModel();
         // Ctrl+W sur l'onglet de la facture neuve, provisoire : la question vient, Abandonner la retire.
         var fermeture = shell.Fermer(shell.Ouvrir(new DocumentViewModel(facture)));
