@@ -63,6 +63,38 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     }
 
     [Fact]
+    public async Task UneFactureClientNeuveFermeeAussitotDemandeEtAbandonnerLaRetire()
+    {
+        Donnees.Charger(1);
+        var facture = Donnees.NouveauDocument(TypeDocument.Facture, Sens.Client);
+        var shell = new ShellViewModel();
+        // Ctrl+W sur l'onglet de la facture neuve, provisoire : la question vient, Abandonner la retire.
+        var fermeture = shell.Fermer(shell.Ouvrir(new DocumentViewModel(facture)));
+        Assert.NotNull(shell.Boite);
+        shell.Repondre(ChoixModifications.Abandonner);
+        Assert.True(await fermeture);
+        Assert.DoesNotContain(facture, Donnees.Documents);
+    }
+
+    [Fact]
+    public async Task LeVoletDesDevisSuitLeDevisEnregistreDansSonOnglet()
+    {
+        Donnees.Charger(1);
+        var client = new Tiers { Id = Stockage.NouvelId("tiers"), Nom = "Durand" };
+        var devis = Donnees.NouveauDocument(TypeDocument.Devis, Sens.Client, client.Id);
+        devis.Objet = "Cuisine";
+        Assert.True(Donnees.Enregistrer(client, devis));
+        var liste = new DevisClientsViewModel { DevisFiltre = devis };
+        var onglet = new DocumentViewModel(devis);
+        onglet.Photographier();
+        devis.Objet = "Cuisine moderne";
+        Assert.True(await onglet.EnregistrerSansQuestion());
+        // L'onglet de la liste, caché pendant l'enregistrement, ne tient plus le devis pour modifié.
+        liste.VerifierModifie();
+        Assert.False(liste.Modifie);
+    }
+
+    [Fact]
     public async Task DevisClientImporteDuPdfDuProgramme()
     {
         Donnees.Charger(1);
