@@ -243,8 +243,10 @@ public partial class AffairesViewModel(ListeAffaires liste = ListeAffaires.ASuiv
         // La nouvelle affaire doit paraître dans la liste : on lève les filtres
         Recherche = "";
         MesAffaires = false;
-        // Setting Liste refreshes only when the value changes, through OnListeChanged.
+        // Setting Liste refreshes only when the value changes, through OnListeChanged, so the list
+        // is rebuilt here as well: the grid can only select a deal it holds.
         Liste = ListeAffaires.ASuivre;
+        Rafraichir();
         AffaireFiltre = affaire;
         Selection = affaire;
     }

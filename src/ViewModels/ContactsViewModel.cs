@@ -268,10 +268,11 @@ public partial class ContactsViewModel : ViewModelBase
     private void Nouveau()
     {
         var statut = Donnees.NouveauTiers();
-        // The search is cleared and the list set to all first, so the new blank account is in the
-        // table when it gets selected.
+        // The search is cleared and the list set to all first, then the table is rebuilt even when
+        // neither changed, so the new blank account is in the table when it gets selected.
         Recherche = "";
         Liste = ListeContacts.Tous;
+        Rafraichir();
         TiersFiltre = statut;
         Selection = statut;
     }

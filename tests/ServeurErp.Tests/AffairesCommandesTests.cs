@@ -149,4 +149,30 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         Assert.DoesNotContain(relu.Tiers, t => t.Id == absorbe.Id);
         Assert.Contains(relu.Tiers, t => t.Id == garde.Id);
     }
+
+    /// <summary>« Nouveau » pendant que le volet montre une affaire ou un contact : la fiche vierge entre dans
+    /// la liste, sans quoi la grille retombe sur l'ancienne ligne et demande d'enregistrer la vierge.</summary>
+    [AvaloniaFact]
+    public void NouveauVoletOuvertLaFicheViergeEstDansLaListe()
+    {
+        Donnees.Charger(1);
+        var client = Donnees.NouveauTiers();
+        client.Nom = "Roux";
+        var affaire = Donnees.NouvelleAffaire(client.Id);
+        Assert.True(Donnees.EnregistrerOuAnnuler(client, affaire));
+
+        var affaires = new AffairesViewModel();
+        affaires.Rafraichir();
+        affaires.Selection = affaire;
+        affaires.NouveauCommand.Execute(null);
+        Assert.Contains(affaires.AffaireFiltre!, affaires.Affaires);
+        Assert.True(Donnees.EstNeuve(affaires.Fiche!.Element!));
+
+        var contacts = new ContactsViewModel();
+        contacts.Rafraichir();
+        contacts.Selection = client;
+        contacts.NouveauCommand.Execute(null);
+        Assert.Contains(contacts.TiersFiltre!, contacts.Tiers!);
+        Assert.True(Donnees.EstNeuve(contacts.Fiche!.Element!));
+    }
 }
