@@ -43,7 +43,7 @@ public partial class BulletinViewModel : ViewModelBase, IAccepteLesPdf {
                 // again after being forgotten.
                 RechargerSalaries();
             }
-            foreach (var n in new[] { "Titre", "NomSalarie", "ChoixSalarie", "SalariePropose" })
+            foreach (var n in new[] { "Salarie", "Titre", "NomSalarie", "ChoixSalarie", "SalariePropose" })
                 OnPropertyChanged(n);
         }
     }
