@@ -287,15 +287,15 @@ public static partial class Donnees
         /// </summary>
         private static object[] AvecFacturesSociales(object[] fiches)
         {
-            // Only bulletins not yet saved trigger the recalculation.
-            var bulletins = fiches.OfType<BulletinSalaire>().Where(b => Stockage.Version(b) == 0).ToList();
+            // Every bulletin of the batch counts, new or saved and edited.
+            var bulletins = fiches.OfType<BulletinSalaire>().ToList();
             if (bulletins.Count == 0) return fiches;
             // Un bulletin qui déménage arrive seul : il faut recalculer les deux mois
             try
             {
-                // This filter keeps bulletins already saved, while the list above holds only
-                // unsaved ones, so here it yields no months.
-                var mois = bulletins.Where(b => Stockage.Version(b) > 0).Select(b => b.Periode).OfType<DateTime>();
+                // A saved bulletin also brings the month it is stored under, which it may leave.
+                var mois = bulletins.Where(b => Stockage.Version(b) > 0)
+                    .Select(b => (Stockage.Relire("bulletin", b.Id) as BulletinSalaire)?.Periode).OfType<DateTime>();
                 var touchés = bulletins.Select(b => b.Periode).OfType<DateTime>().Concat(mois);
                 // The saved list minus the bulletins in this batch, plus their new values, gives
                 // the payroll as it will be after the save, and that is what the amounts are
