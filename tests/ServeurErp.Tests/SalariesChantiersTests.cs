@@ -1,6 +1,11 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using DalsaLix;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
+using DalsaLix.Views;
 using Npgsql;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
@@ -59,6 +64,16 @@ public class SalariesChantiersTests(ServeurJetable serveur)
             Assert.Equal(1633m, Assert.Single(relu.Reglements, r => r.BulletinId == b.Id).Montant);
             Assert.Equal([("SS", -767m), ("111", -240m)], (relu.Impots ?? []).Where(i => i.Calcule)
                 .OrderByDescending(i => i.Modele, StringComparer.Ordinal).Select(i => (i.Modele, i.Montant)));
+
+            // Retouché, puis passé au mois suivant, le bulletin enregistré remet à jour les charges de ses mois.
+            decimal Charge(string modele, DateTime x) => -Stockage.Charger(1).Impots!.Single(i => i.Calcule && i.Modele == modele
+                && i.Periode == (modele == "SS" ? FacturesSociales.PeriodeImpotSs(x) : FacturesSociales.PeriodeImpotIrpf(x))).Montant;
+            b.RetenueIrpf = 300m;
+            await vm.EnregistrerCommand.ExecuteAsync(null);
+            Assert.Equal(300m, Charge("111", mois));
+            b.Periode = mois.AddMonths(1);
+            await vm.EnregistrerCommand.ExecuteAsync(null);
+            Assert.Equal((0m, 767m), (Charge("SS", mois), Charge("SS", mois.AddMonths(1))));
 
             // L'import groupé nomme le salarié qu'il ne trouve pas, et n'en crée pas.
             var lus = await ImportBulletins.Importer([lopez]);
@@ -151,5 +166,40 @@ public class SalariesChantiersTests(ServeurJetable serveur)
         Stockage.AjouterPhoto(1, Proprietaire.Chantier, ch.Id, [1, 2, 3], "jpg", [4], "mur", DateTime.Today, photo.Identifiant);
         Assert.Equal(1, Compte());
         Directory.Delete(racine, true);
+    }
+
+    /// <summary>Couper au planning une barre dont la fiche est ouverte dans un autre onglet : la fiche prend la
+    /// coupe pour état enregistré, et ne remet pas les anciennes dates en abandonnant.</summary>
+    [AvaloniaFact]
+    public void BarreCoupeeSaFicheOuverteSuitLaCoupe()
+    {
+        Donnees.Charger(Stockage.Charger(1));
+        var s = Donnees.NouveauSalarie();
+        s.Nom = "Coupe";
+        var ch = Donnees.NouveauChantier(TypeChantier.Interne);
+        ch.Nom = "Chantier coupé";
+        var lundi = new DateTime(2026, 3, 2);
+        var barre = Donnees.NouveauPlanning(s.Id, ch.Id, lundi, lundi.AddDays(11));
+        Assert.True(Donnees.EnregistrerOuAnnuler(s, ch, barre));
+        // Le thème et les ressources du programme, que le shell cherche à sa construction.
+        var app = new App();
+        app.Initialize();
+        var ressources = app.Resources;
+        app.Resources = new ResourceDictionary();
+        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        var shell = (ShellWindow)Fenetres.Ouvrir(barre)!;
+        var fiche = shell.Shell.Actif!.Vm;
+        // Le planning s'ouvre dans un autre onglet, devant la fiche, et la barre y est coupée.
+        var planning = new PlanningFenetreViewModel(true);
+        Fenetres.Afficher(planning);
+        try
+        {
+            planning.Planning.Couper(barre, lundi.AddDays(2));
+            fiche.VerifierModifie();
+            Assert.False(fiche.Modifie);
+            fiche.AbandonnerModifications();
+            Assert.Equal(lundi.AddDays(2), barre.Au);
+        }
+        finally { shell.Shell.FermerLesFiches(_ => true); shell.Close(); Application.Current.Resources.MergedDictionaries.Remove(ressources); }
     }
 }
