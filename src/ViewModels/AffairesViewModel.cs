@@ -247,8 +247,13 @@ public partial class AffairesViewModel(ListeAffaires liste = ListeAffaires.ASuiv
         // is rebuilt here as well: the grid can only select a deal it holds.
         Liste = ListeAffaires.ASuivre;
         Rafraichir();
-        AffaireFiltre = affaire;
-        Selection = affaire;
+        // The new deal's data signal has the open tab re-read, and its grid is put back on the old
+        // row once laid out: the deal is opened after that, or that row would ask to save it.
+        Dispatcher.UIThread.Post(() =>
+        {
+            AffaireFiltre = affaire;
+            Selection = affaire;
+        }, DispatcherPriority.Background);
     }
 
     /// <summary>Impression de la liste, pas du dossier</summary>

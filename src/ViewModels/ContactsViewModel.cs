@@ -273,8 +273,13 @@ public partial class ContactsViewModel : ViewModelBase
         Recherche = "";
         Liste = ListeContacts.Tous;
         Rafraichir();
-        TiersFiltre = statut;
-        Selection = statut;
+        // The new account's data signal has the open tab re-read, and its table is put back on the
+        // old row once laid out: the account is opened after that, or that row would ask to save it.
+        Dispatcher.UIThread.Post(() =>
+        {
+            TiersFiltre = statut;
+            Selection = statut;
+        }, DispatcherPriority.Background);
     }
 
     protected override string HtmlImpression() =>

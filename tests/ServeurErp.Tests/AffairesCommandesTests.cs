@@ -5,9 +5,11 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
+using DalsaLix;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
+using DalsaLix.Views;
 
 [assembly: AvaloniaTestApplication(typeof(ServeurErp.Tests.ApplicationDeTest))]
 [assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
@@ -150,29 +152,44 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         Assert.Contains(relu.Tiers, t => t.Id == garde.Id);
     }
 
-    /// <summary>« Nouveau » pendant que le volet montre une affaire ou un contact : la fiche vierge entre dans
-    /// la liste, sans quoi la grille retombe sur l'ancienne ligne et demande d'enregistrer la vierge.</summary>
+    /// <summary>« Nouveau » pendant que le volet montre une affaire ou un contact : la fiche vierge s'ouvre dans le
+    /// volet et sa ligne, sans que la grille revienne à l'ancienne ligne et demande d'enregistrer la vierge.</summary>
     [AvaloniaFact]
-    public void NouveauVoletOuvertLaFicheViergeEstDansLaListe()
+    public void NouveauVoletOuvertOuvreLaFicheViergeSansQuestion()
     {
         Donnees.Charger(1);
         var client = Donnees.NouveauTiers();
         client.Nom = "Roux";
         var affaire = Donnees.NouvelleAffaire(client.Id);
         Assert.True(Donnees.EnregistrerOuAnnuler(client, affaire));
-
-        var affaires = new AffairesViewModel();
-        affaires.Rafraichir();
-        affaires.Selection = affaire;
-        affaires.NouveauCommand.Execute(null);
-        Assert.Contains(affaires.AffaireFiltre!, affaires.Affaires);
-        Assert.True(Donnees.EstNeuve(affaires.Fiche!.Element!));
-
-        var contacts = new ContactsViewModel();
-        contacts.Rafraichir();
-        contacts.Selection = client;
-        contacts.NouveauCommand.Execute(null);
-        Assert.Contains(contacts.TiersFiltre!, contacts.Tiers!);
-        Assert.True(Donnees.EstNeuve(contacts.Fiche!.Element!));
+        // Le thème et les ressources du programme, que les vues cherchent à leur chargement.
+        var app = new App();
+        app.Initialize();
+        var ressources = app.Resources;
+        app.Resources = new ResourceDictionary();
+        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        var (affaires, contacts) = (new AffairesViewModel(), new ContactsViewModel());
+        Window[] fenetres = [new() { Content = new AffairesVue { DataContext = affaires } }, new() { Content = new ContactsVue { DataContext = contacts } }];
+        var questions = 0;
+        try
+        {
+            foreach (var f in fenetres) f.Show();
+            affaires.Rafraichir();
+            contacts.Rafraichir();
+            (affaires.Selection, contacts.Selection) = (affaire, client);
+            Dispatcher.UIThread.RunJobs();
+            using (Window.WindowOpenedEvent.AddClassHandler<Window>((_, _) => questions++))
+            {
+                affaires.NouveauCommand.Execute(null);
+                contacts.NouveauCommand.Execute(null);
+                Dispatcher.UIThread.RunJobs();
+            }
+            Assert.Equal(0, questions);
+            Assert.True(Donnees.EstNeuve(affaires.AffaireFiltre!) && affaires.Affaires.Contains(affaires.AffaireFiltre!));
+            Assert.Same(affaires.AffaireFiltre, affaires.Selection);
+            Assert.True(Donnees.EstNeuve(contacts.TiersFiltre!) && contacts.Tiers!.Contains(contacts.TiersFiltre!));
+            Assert.Same(contacts.TiersFiltre, contacts.Selection);
+        }
+        finally { foreach (var f in fenetres) f.Close(); Application.Current.Resources.MergedDictionaries.Remove(ressources); }
     }
 }
