@@ -243,10 +243,17 @@ public partial class AffairesViewModel(ListeAffaires liste = ListeAffaires.ASuiv
         // La nouvelle affaire doit paraître dans la liste : on lève les filtres
         Recherche = "";
         MesAffaires = false;
-        // Setting Liste refreshes only when the value changes, through OnListeChanged.
+        // Setting Liste refreshes only when the value changes, through OnListeChanged, so the list
+        // is rebuilt here as well: the grid can only select a deal it holds.
         Liste = ListeAffaires.ASuivre;
-        AffaireFiltre = affaire;
-        Selection = affaire;
+        Rafraichir();
+        // The new deal's data signal has the open tab re-read, and its grid is put back on the old
+        // row once laid out: the deal is opened after that, or that row would ask to save it.
+        Dispatcher.UIThread.Post(() =>
+        {
+            AffaireFiltre = affaire;
+            Selection = affaire;
+        }, DispatcherPriority.Background);
     }
 
     /// <summary>Impression de la liste, pas du dossier</summary>

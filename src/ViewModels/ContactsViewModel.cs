@@ -268,12 +268,18 @@ public partial class ContactsViewModel : ViewModelBase
     private void Nouveau()
     {
         var statut = Donnees.NouveauTiers();
-        // The search is cleared and the list set to all first, so the new blank account is in the
-        // table when it gets selected.
+        // The search is cleared and the list set to all first, then the table is rebuilt even when
+        // neither changed, so the new blank account is in the table when it gets selected.
         Recherche = "";
         Liste = ListeContacts.Tous;
-        TiersFiltre = statut;
-        Selection = statut;
+        Rafraichir();
+        // The new account's data signal has the open tab re-read, and its table is put back on the
+        // old row once laid out: the account is opened after that, or that row would ask to save it.
+        Dispatcher.UIThread.Post(() =>
+        {
+            TiersFiltre = statut;
+            Selection = statut;
+        }, DispatcherPriority.Background);
     }
 
     protected override string HtmlImpression() =>

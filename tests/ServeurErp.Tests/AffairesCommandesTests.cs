@@ -5,9 +5,11 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
+using DalsaLix;
 using DalsaLix.Models;
 using DalsaLix.Services;
 using DalsaLix.ViewModels;
+using DalsaLix.Views;
 
 [assembly: AvaloniaTestApplication(typeof(ServeurErp.Tests.ApplicationDeTest))]
 [assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
@@ -148,5 +150,46 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         Assert.Equal(garde.Id, relu.Notes.Single(n => n.Id == note.Id).TiersId);
         Assert.DoesNotContain(relu.Tiers, t => t.Id == absorbe.Id);
         Assert.Contains(relu.Tiers, t => t.Id == garde.Id);
+    }
+
+    /// <summary>« Nouveau » pendant que le volet montre une affaire ou un contact : la fiche vierge s'ouvre dans le
+    /// volet et sa ligne, sans que la grille revienne à l'ancienne ligne et demande d'enregistrer la vierge.</summary>
+    [AvaloniaFact]
+    public void NouveauVoletOuvertOuvreLaFicheViergeSansQuestion()
+    {
+        Donnees.Charger(1);
+        var client = Donnees.NouveauTiers();
+        client.Nom = "Roux";
+        var affaire = Donnees.NouvelleAffaire(client.Id);
+        Assert.True(Donnees.EnregistrerOuAnnuler(client, affaire));
+        // Le thème et les ressources du programme, que les vues cherchent à leur chargement.
+        var app = new App();
+        app.Initialize();
+        var ressources = app.Resources;
+        app.Resources = new ResourceDictionary();
+        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        var (affaires, contacts) = (new AffairesViewModel(), new ContactsViewModel());
+        Window[] fenetres = [new() { Content = new AffairesVue { DataContext = affaires } }, new() { Content = new ContactsVue { DataContext = contacts } }];
+        var questions = 0;
+        try
+        {
+            foreach (var f in fenetres) f.Show();
+            affaires.Rafraichir();
+            contacts.Rafraichir();
+            (affaires.Selection, contacts.Selection) = (affaire, client);
+            Dispatcher.UIThread.RunJobs();
+            using (Window.WindowOpenedEvent.AddClassHandler<Window>((_, _) => questions++))
+            {
+                affaires.NouveauCommand.Execute(null);
+                contacts.NouveauCommand.Execute(null);
+                Dispatcher.UIThread.RunJobs();
+            }
+            Assert.Equal(0, questions);
+            Assert.True(Donnees.EstNeuve(affaires.AffaireFiltre!) && affaires.Affaires.Contains(affaires.AffaireFiltre!));
+            Assert.Same(affaires.AffaireFiltre, affaires.Selection);
+            Assert.True(Donnees.EstNeuve(contacts.TiersFiltre!) && contacts.Tiers!.Contains(contacts.TiersFiltre!));
+            Assert.Same(contacts.TiersFiltre, contacts.Selection);
+        }
+        finally { foreach (var f in fenetres) f.Close(); Application.Current.Resources.MergedDictionaries.Remove(ressources); }
     }
 }
