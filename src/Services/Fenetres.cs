@@ -201,13 +201,6 @@ public static partial class Fenetres
         return VuesOuvertes().Where(vm => vm.Concerne(fiches)).Any(vm => { vm.VerifierModifie(); return vm.Modifie; });
     }
 
-    /// <summary>Les vues ouvertes qui portent cet élément le reprennent comme état enregistré.</summary>
-    public static void Photographier(object fiche)
-    {
-        object[] fiches = [fiche];
-        foreach (var vm in VuesOuvertes().Where(vm => vm.Concerne(fiches))) vm.Photographier();
-    }
-
     /// <summary>Vrai quand une vue ouverte montre cet élément.</summary>
     public static bool Affichee(object fiche)
     {

@@ -88,11 +88,7 @@ public partial class PlanningViewModel : ViewModelBase
             Fenetres.Informer(T.Plan_EnregistrerAvantCoupe);
             return;
         }
-        if (!Donnees.CouperPlanning(barre, dernierJour)) return;
-        // A form of the bar left open takes the cut as its saved state, so it neither asks about
-        // it nor puts the old dates back.
-        Fenetres.Photographier(barre);
-        Rafraichir();
+        if (Donnees.CouperPlanning(barre, dernierJour)) Rafraichir();
     }
 
     /// <summary>La grille cesse de suivre les données (onglet ou volet fermé).</summary>
