@@ -150,9 +150,11 @@ public static partial class Fenetres
         vm.FiltreVoisins = actuel.FiltreVoisins;
         if (shell?.Shell.Remplacer(actuel, vm) != true)
         {
-            // Hors du shell : la fenêtre garde sa vue, qui reçoit la fiche voisine.
-            if (Autonomes().FirstOrDefault(w => w.DataContext == actuel) is not { } fenetre) return;
-            fenetre.DataContext = vm;
+            // Hors du shell : la fiche voisine s'ouvre dans sa propre fenêtre, à la place de celle-ci.
+            if (Autonomes().FirstOrDefault(w => w.DataContext == actuel) is not { } fenetre || AfficherEnFenetre(vm) is not { } voisine) return;
+            (voisine.Position, voisine.Width, voisine.Height, voisine.WindowState) = (fenetre.Position, fenetre.Width, fenetre.Height, fenetre.WindowState);
+            fenetre.DataContext = null;
+            fenetre.Close();
         }
         actuel.Ferme();
     }

@@ -545,6 +545,7 @@ public abstract partial class ViewModelBase : ObservableObject
             ? T.VM_FactureClientAttention : "";
         if (!await Fenetres.Confirmer(Langues.F(T.VM_SupprimerPlusieurs, possibles.Count, LignesSuppression(libelles, possibles.Count), facture, bilan) + T.Sup_Definitive))
             return;
+        var supprimes = new List<object>();
         foreach (var element in possibles)
         {
             EnvoiRdv? depart = null;
@@ -560,11 +561,14 @@ public abstract partial class ViewModelBase : ObservableObject
                 break;
             if (element is NoteSuivi n && await RendezVousEnvoi.Envoyer(n, depart, photoDepart) is { } echec)
                 await Fenetres.Informer(echec);
-            Fenetres.FermerFiches(element);
+            supprimes.Add(element);
         }
         Selections = [];
         SelectionOnglet = null;
         Rafraichir();
+        // Après la relecture, qui retire la fiche supprimée du volet : l'écran lui-même n'est plus concerné.
+        foreach (var element in supprimes)
+            Fenetres.FermerFiches(element);
     }
 
     /// <summary>Les lignes d'une grille sélectionnées ensemble, dans l'ordre de l'affichage ; vide par défaut.</summary>

@@ -4,6 +4,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Input.Raw;
+using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Platform.Storage;
 using Avalonia.Threading;
@@ -116,5 +117,84 @@ public class DepotTests
             Assert.True(vue.GetLogicalDescendants().OfType<OngletLie>().Single(o => o.Tag is not null).IsSelected);
         }
         finally { Donnees.Abandonner(r); DonneesDeTest.Charger(); File.Delete(pdf); Application.Current.Resources.MergedDictionaries.Remove(ressources); Application.Current.Styles.Remove(theme); }
+    }
+}
+
+/// <summary>Les ressources et les styles du programme (icônes, thèmes, CelluleNombre…) que ses vues cherchent à
+/// leur chargement, le temps d'un test.</summary>
+sealed class ThemeDuProgramme : IDisposable
+{
+    readonly IResourceDictionary ressources;
+    readonly List<Avalonia.Styling.IStyle> styles;
+
+    public ThemeDuProgramme()
+    {
+        var app = new App();
+        app.Initialize();
+        (ressources, app.Resources) = (app.Resources, new ResourceDictionary());
+        styles = [.. app.Styles];
+        app.Styles.Clear();
+        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        Application.Current.Styles.AddRange(styles);
+    }
+
+    public void Dispose()
+    {
+        Application.Current!.Resources.MergedDictionaries.Remove(ressources);
+        foreach (var style in styles) Application.Current.Styles.Remove(style);
+    }
+}
+
+/// <summary>Les fiches dans leur propre fenêtre : la navigation, la suppression depuis une liste.</summary>
+[Collection("Donnees")]
+public class FichesEnFenetreTests
+{
+    static IEnumerable<FenetreEcran> Fenetres_() => ((Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!).Windows.OfType<FenetreEcran>();
+
+    [AvaloniaFact]
+    public void LeSuivantDUneFicheDetacheeSeMontreEtSeModifieDansSaPropreVue()
+    {
+        using var theme = new ThemeDuProgramme();
+        Tiers a = new() { Id = 1, Version = 1, Societe = "Alpha" }, b = new() { Id = 2, Version = 1, Societe = "Beta" };
+        DonneesDeTest.Charger(tiers: [a, b]);
+        try
+        {
+            var fiche = new TiersViewModel(a) { Voisins = [a, b] };
+            Fenetres.AfficherEnFenetre(fiche);
+            Dispatcher.UIThread.RunJobs();
+            fiche.SuivantCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+
+            var societe = Fenetres_().Single().GetLogicalDescendants().OfType<TextBox>().First();
+            Assert.Equal("Beta", societe.Text);
+            societe.Text = "Beta SA";
+            Assert.Equal(("Alpha", "Beta SA"), (a.Societe, b.Societe));
+        }
+        finally { Fenetres.FermerFiches(b); DonneesDeTest.Charger(); }
+    }
+
+    [AvaloniaFact]
+    public async Task SupprimerDeuxClientsDeLaListeLaLaisseOuverte()
+    {
+        using var theme = new ThemeDuProgramme();
+        Tiers a = new() { Id = 1, Societe = "Alpha" }, b = new() { Id = 2, Societe = "Beta" };
+        DonneesDeTest.Charger(tiers: [a, b]);
+        var liste = new ListesViewModel(Sens.Client);
+        var fenetre = Fenetres.AfficherEnFenetre(liste)!;
+        try
+        {
+            Dispatcher.UIThread.RunJobs();
+            // Le volet montre Beta ; les deux lignes sont choisies, et la question reçoit « OK ».
+            liste.Selection = b;
+            liste.Selections = [a, b];
+            using var oui = Window.WindowOpenedEvent.AddClassHandler<FenetreDialogue>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
+                .OfType<Button>().First(o => o.Classes.Contains("accent")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
+            await liste.SupprimerCommand.ExecuteAsync(null);
+
+            Assert.Empty(Donnees.TousLesTiers);
+            Assert.Null(liste.Fiche);
+            Assert.Same(fenetre, Fenetres_().Single());
+        }
+        finally { fenetre.Close(); DonneesDeTest.Charger(); }
     }
 }
