@@ -357,13 +357,16 @@ public static partial class Fenetres
     /// </summary>
     private static void SocieteOuverte()
     {
+        // Lue avant les fermetures, qui retiennent la session sous le numéro de la nouvelle société.
+        var sessions = SessionFenetres.Lire();
         foreach (var fenetre in Autonomes().ToList()) FermerSansQuestion(fenetre);
         var s = Shell();
         s.Shell.FermerLesFiches(_ => true);
         s.Menus(RubriquesMenu());
         s.Activate();
-        if (SessionFenetres.Lire().TryGetValue(Donnees.SocieteId, out var entrees))
+        if (sessions.TryGetValue(Donnees.SocieteId, out var entrees))
             SessionFenetres.Restaurer(entrees);
+        RetenirSession();
     }
 
     /// <summary>L'écran de connexion ; la société ouverte, il cède la place au shell (le démarrage

@@ -120,37 +120,10 @@ public class DepotTests
     }
 }
 
-/// <summary>Les ressources et les styles du programme (icônes, thèmes, CelluleNombre…) que ses vues cherchent à
-/// leur chargement, le temps d'un test.</summary>
-sealed class ThemeDuProgramme : IDisposable
-{
-    readonly IResourceDictionary ressources;
-    readonly List<Avalonia.Styling.IStyle> styles;
-
-    public ThemeDuProgramme()
-    {
-        var app = new App();
-        app.Initialize();
-        (ressources, app.Resources) = (app.Resources, new ResourceDictionary());
-        styles = [.. app.Styles];
-        app.Styles.Clear();
-        Application.Current!.Resources.MergedDictionaries.Add(ressources);
-        Application.Current.Styles.AddRange(styles);
-    }
-
-    public void Dispose()
-    {
-        Application.Current!.Resources.MergedDictionaries.Remove(ressources);
-        foreach (var style in styles) Application.Current.Styles.Remove(style);
-    }
-}
-
 /// <summary>Les fiches dans leur propre fenêtre : la navigation, la suppression depuis une liste.</summary>
 [Collection("Donnees")]
 public class FichesEnFenetreTests
 {
-    static IEnumerable<FenetreEcran> Fenetres_() => ((Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!).Windows.OfType<FenetreEcran>();
-
     [AvaloniaFact]
     public void LeSuivantDUneFicheDetacheeSeMontreEtSeModifieDansSaPropreVue()
     {
@@ -165,7 +138,7 @@ public class FichesEnFenetreTests
             fiche.SuivantCommand.Execute(null);
             Dispatcher.UIThread.RunJobs();
 
-            var societe = Fenetres_().Single().GetLogicalDescendants().OfType<TextBox>().First();
+            var societe = BureauDeTest.Ouvertes.OfType<FenetreEcran>().Single().GetLogicalDescendants().OfType<TextBox>().First();
             Assert.Equal("Beta", societe.Text);
             societe.Text = "Beta SA";
             Assert.Equal(("Alpha", "Beta SA"), (a.Societe, b.Societe));
@@ -193,7 +166,7 @@ public class FichesEnFenetreTests
 
             Assert.Empty(Donnees.TousLesTiers);
             Assert.Null(liste.Fiche);
-            Assert.Same(fenetre, Fenetres_().Single());
+            Assert.Same(fenetre, BureauDeTest.Ouvertes.OfType<FenetreEcran>().Single());
         }
         finally { fenetre.Close(); DonneesDeTest.Charger(); }
     }

@@ -13,17 +13,11 @@ using DalsaLix.Views;
 namespace DalsaLix.Tests;
 
 /// <summary>L'application sans écran des tests de contrôles, dessinée par Skia pour que les
-/// captures (l'aide à l'écran) aient de vrais pixels. Elle a le bureau classique du programme, où Fenetres
-/// trouve ses fenêtres ; AppBuilder ne le pose qu'avec son démarrage, d'où son champ.</summary>
+/// captures (l'aide à l'écran) aient de vrais pixels.</summary>
 public static class ApplicationDeTest
 {
-    public static AppBuilder BuildAvaloniaApp()
-    {
-        var builder = AppBuilder.Configure<Application>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
-        typeof(AppBuilder).GetField("_lifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
-            .SetValue(builder, new Avalonia.Controls.ApplicationLifetimes.ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown });
-        return builder;
-    }
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<Application>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).AvecBureau();
 }
 
 /// <summary>La session sans écran démarre avant tout test : le fil de l'interface reste le sien,

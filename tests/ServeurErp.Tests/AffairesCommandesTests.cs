@@ -7,7 +7,10 @@ using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using DalsaLix.Models;
 using DalsaLix.Services;
+using DalsaLix.Tests;
 using DalsaLix.ViewModels;
+using DalsaLix.Views;
+using Npgsql;
 
 [assembly: AvaloniaTestApplication(typeof(ServeurErp.Tests.ApplicationDeTest))]
 [assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
@@ -25,7 +28,7 @@ public sealed class SessionAvalonia
 /// <summary>L'application sans écran des tests qui passent par une question du programme (Fenetres) : sans fenêtre, elle vient dans la sienne.</summary>
 public static class ApplicationDeTest
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).AvecBureau();
 }
 
 /// <summary>Les affaires, les commandes fournisseur et les contacts, menés par les écrans du programme
@@ -148,5 +151,43 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         Assert.Equal(garde.Id, relu.Notes.Single(n => n.Id == note.Id).TiersId);
         Assert.DoesNotContain(relu.Tiers, t => t.Id == absorbe.Id);
         Assert.Contains(relu.Tiers, t => t.Id == garde.Id);
+    }
+}
+
+/// <summary>Le changement de société, mené par Fenetres comme depuis l'en-tête du shell.</summary>
+[Collection("Serveur")]
+public class SocietesTests(ServeurJetable serveur)
+{
+    [AvaloniaFact]
+    public async Task PasserDeLiraAOtraEtRevenirRendAChacuneSesOnglets()
+    {
+        await using (var c = new NpgsqlConnection(serveur.Chaine + "telvavel"))
+        {
+            await c.OpenAsync();
+            await new NpgsqlCommand("INSERT INTO societe (client_id, nom) SELECT client_id, 'Otra' FROM societe WHERE id = 1", c).ExecuteNonQueryAsync();
+        }
+        SessionFenetres.Fichier = Path.Combine(Directory.CreateTempSubdirectory().FullName, "session.json");
+        var societes = Base.Societes();
+        Societe lira = societes.Single(s => s.Id == 1), otra = societes.Single(s => s.Id != 1);
+        ViewModelBase[] Onglets() => [.. BureauDeTest.Ouvertes.OfType<ShellWindow>().Single().Shell.Onglets.Select(o => o.Vm)];
+        using var theme = new ThemeDuProgramme();
+        try
+        {
+            await Fenetres.ChangerDeSociete(lira);
+            Fenetres.Afficher(new UnitesViewModel());
+            await Fenetres.ChangerDeSociete(otra);
+            Fenetres.Afficher(new CategoriesViewModel());
+
+            await Fenetres.ChangerDeSociete(lira);
+            Assert.IsType<UnitesViewModel>(Assert.Single(Onglets()));
+            await Fenetres.ChangerDeSociete(otra);
+            Assert.IsType<CategoriesViewModel>(Assert.Single(Onglets()));
+        }
+        finally
+        {
+            Ecoute.Arreter();
+            foreach (var shell in BureauDeTest.Ouvertes.OfType<ShellWindow>().ToList())
+                shell.FermerSansControle();
+        }
     }
 }
