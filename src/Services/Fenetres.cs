@@ -151,9 +151,11 @@ public static partial class Fenetres
         vm.FiltreVoisins = actuel.FiltreVoisins;
         if (shell?.Shell.Remplacer(actuel, vm) != true)
         {
-            // Hors du shell : la fenêtre garde sa vue, qui reçoit la fiche voisine.
-            if (Autonomes().FirstOrDefault(w => w.DataContext == actuel) is not { } fenetre) return;
-            fenetre.DataContext = vm;
+            // Hors du shell : la fiche voisine s'ouvre dans sa propre fenêtre, à la place de celle-ci.
+            if (Autonomes().FirstOrDefault(w => w.DataContext == actuel) is not { } fenetre || AfficherEnFenetre(vm) is not { } voisine) return;
+            (voisine.Position, voisine.Width, voisine.Height, voisine.WindowState) = (fenetre.Position, fenetre.Width, fenetre.Height, fenetre.WindowState);
+            fenetre.DataContext = null;
+            fenetre.Close();
         }
         actuel.Ferme();
     }
@@ -356,13 +358,16 @@ public static partial class Fenetres
     /// </summary>
     private static void SocieteOuverte()
     {
+        // Lue avant les fermetures, qui retiennent la session sous le numéro de la nouvelle société.
+        var sessions = SessionFenetres.Lire();
         foreach (var fenetre in Autonomes().ToList()) FermerSansQuestion(fenetre);
         var s = Shell();
         s.Shell.FermerLesFiches(_ => true);
         s.Menus(RubriquesMenu());
         s.Activate();
-        if (SessionFenetres.Lire().TryGetValue(Donnees.SocieteId, out var entrees))
+        if (sessions.TryGetValue(Donnees.SocieteId, out var entrees))
             SessionFenetres.Restaurer(entrees);
+        RetenirSession();
     }
 
     /// <summary>L'écran de connexion ; la société ouverte, il cède la place au shell (le démarrage

@@ -17,7 +17,7 @@ namespace DalsaLix.Tests;
 public static class ApplicationDeTest
 {
     public static AppBuilder BuildAvaloniaApp() =>
-        AppBuilder.Configure<Application>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+        AppBuilder.Configure<Application>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).AvecBureau();
 }
 
 /// <summary>La session sans écran démarre avant tout test : le fil de l'interface reste le sien,
