@@ -42,39 +42,28 @@ public class ImportMailTests
     [AvaloniaFact]
     public void LaCorbeilleEtLeClicDroitRetirentLeFichierChoisi()
     {
-        // Le thème et les ressources du programme (icônes…) que la vue cherche à son chargement.
-        var app = new App();
-        app.Initialize();
-        var ressources = app.Resources;
-        app.Resources = new ResourceDictionary();
-        Application.Current!.Resources.MergedDictionaries.Add(ressources);
-        var theme = new Avalonia.Themes.Fluent.FluentTheme();
-        Application.Current.Styles.Add(theme);
-        try
-        {
-            var vm = new ImportMailViewModel();
-            foreach (var nom in new[] { "a.pdf", "b.pdf", "c.pdf" }) vm.Fichiers.Add(new(nom, 1000));
-            // Le shell bâtit une vue neuve à chaque retour sur l'onglet ; la précédente reste liée au modèle.
-            var fenetre = new Window { Content = new ImportMailVue { DataContext = vm }, Width = 900, Height = 600 };
-            fenetre.Show();
-            Dispatcher.UIThread.RunJobs();
-            var vue = new ImportMailVue { DataContext = vm };
-            fenetre.Content = vue;
-            Dispatcher.UIThread.RunJobs();
-            var grille = vue.GetLogicalDescendants().OfType<DataGrid>().Single();
-            var corbeille = vue.GetLogicalDescendants().OfType<Button>().Single(b => AutomationProperties.GetName(b) == T.Imail_Retirer);
+        using var theme = new ThemeDuProgramme();
+        var vm = new ImportMailViewModel();
+        foreach (var nom in new[] { "a.pdf", "b.pdf", "c.pdf" }) vm.Fichiers.Add(new(nom, 1000));
+        // Le shell bâtit une vue neuve à chaque retour sur l'onglet ; la précédente reste liée au modèle.
+        var fenetre = new Window { Content = new ImportMailVue { DataContext = vm }, Width = 900, Height = 600 };
+        fenetre.Show();
+        Dispatcher.UIThread.RunJobs();
+        var vue = new ImportMailVue { DataContext = vm };
+        fenetre.Content = vue;
+        Dispatcher.UIThread.RunJobs();
+        var grille = vue.GetLogicalDescendants().OfType<DataGrid>().Single();
+        var corbeille = vue.GetLogicalDescendants().OfType<Button>().Single(b => AutomationProperties.GetName(b) == T.Imail_Retirer);
 
-            grille.SelectedItem = vm.Fichiers[1];
-            Dispatcher.UIThread.RunJobs();
-            corbeille.Command!.Execute(corbeille.CommandParameter);
-            // Le clic droit rejoue le même bouton.
-            grille.SelectedItem = vm.Fichiers[0];
-            Dispatcher.UIThread.RunJobs();
-            MenuContextuel.Rejouer(corbeille, vue);
-            fenetre.Close();
+        grille.SelectedItem = vm.Fichiers[1];
+        Dispatcher.UIThread.RunJobs();
+        corbeille.Command!.Execute(corbeille.CommandParameter);
+        // Le clic droit rejoue le même bouton.
+        grille.SelectedItem = vm.Fichiers[0];
+        Dispatcher.UIThread.RunJobs();
+        MenuContextuel.Rejouer(corbeille, vue);
+        fenetre.Close();
 
-            Assert.Equal(["c.pdf"], vm.Fichiers.Select(f => f.Nom));
-        }
-        finally { Application.Current.Resources.MergedDictionaries.Remove(ressources); Application.Current.Styles.Remove(theme); }
+        Assert.Equal(["c.pdf"], vm.Fichiers.Select(f => f.Nom));
     }
 }
