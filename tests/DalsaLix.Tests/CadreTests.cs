@@ -91,13 +91,7 @@ public class DepotTests
         File.WriteAllText(pdf, "%PDF-1.4");
         var r = new Reglement { Id = 42, Montant = 100 };
         // Le thème et les ressources du programme (icônes…) que la vue cherche à son chargement.
-        var app = new App();
-        app.Initialize();
-        var ressources = app.Resources;
-        app.Resources = new ResourceDictionary();
-        Application.Current!.Resources.MergedDictionaries.Add(ressources);
-        var theme = new Avalonia.Themes.Fluent.FluentTheme();
-        Application.Current.Styles.Add(theme);
+        using var theme = new ThemeDuProgramme();
         try
         {
             DonneesDeTest.Charger(reglements: [r]);
@@ -116,7 +110,7 @@ public class DepotTests
             Assert.EndsWith("-facture.pdf", r.PiecesJointes.Single().Nom);
             Assert.True(vue.GetLogicalDescendants().OfType<OngletLie>().Single(o => o.Tag is not null).IsSelected);
         }
-        finally { Donnees.Abandonner(r); DonneesDeTest.Charger(); File.Delete(pdf); Application.Current.Resources.MergedDictionaries.Remove(ressources); Application.Current.Styles.Remove(theme); }
+        finally { Donnees.Abandonner(r); DonneesDeTest.Charger(); File.Delete(pdf); }
     }
 }
 

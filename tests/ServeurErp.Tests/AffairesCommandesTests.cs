@@ -165,11 +165,7 @@ public class AffairesCommandesTests(ServeurJetable serveur)
         var affaire = Donnees.NouvelleAffaire(client.Id);
         Assert.True(Donnees.EnregistrerOuAnnuler(client, affaire));
         // Le thème et les ressources du programme, que les vues cherchent à leur chargement.
-        var app = new App();
-        app.Initialize();
-        var ressources = app.Resources;
-        app.Resources = new ResourceDictionary();
-        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        using var theme = new ThemeDuProgramme();
         var (affaires, contacts) = (new AffairesViewModel(), new ContactsViewModel());
         Window[] fenetres = [new() { Content = new AffairesVue { DataContext = affaires } }, new() { Content = new ContactsVue { DataContext = contacts } }];
         var questions = 0;
@@ -192,7 +188,7 @@ public class AffairesCommandesTests(ServeurJetable serveur)
             Assert.True(Donnees.EstNeuve(contacts.TiersFiltre!) && contacts.Tiers!.Contains(contacts.TiersFiltre!));
             Assert.Same(contacts.TiersFiltre, contacts.Selection);
         }
-        finally { foreach (var f in fenetres) f.Close(); Application.Current.Resources.MergedDictionaries.Remove(ressources); }
+        finally { foreach (var f in fenetres) f.Close(); }
     }
 }
 

@@ -4,6 +4,7 @@ using Avalonia.Headless.XUnit;
 using DalsaLix;
 using DalsaLix.Models;
 using DalsaLix.Services;
+using DalsaLix.Tests;
 using DalsaLix.ViewModels;
 using DalsaLix.Views;
 using Npgsql;
@@ -182,11 +183,7 @@ public class SalariesChantiersTests(ServeurJetable serveur)
         var barre = Donnees.NouveauPlanning(s.Id, ch.Id, lundi, lundi.AddDays(11));
         Assert.True(Donnees.EnregistrerOuAnnuler(s, ch, barre));
         // Le thème et les ressources du programme, que le shell cherche à sa construction.
-        var app = new App();
-        app.Initialize();
-        var ressources = app.Resources;
-        app.Resources = new ResourceDictionary();
-        Application.Current!.Resources.MergedDictionaries.Add(ressources);
+        using var theme = new ThemeDuProgramme();
         var shell = (ShellWindow)Fenetres.Ouvrir(barre)!;
         var fiche = shell.Shell.Actif!.Vm;
         // Le planning s'ouvre dans un autre onglet, devant la fiche, et la barre y est coupée.
@@ -200,6 +197,6 @@ public class SalariesChantiersTests(ServeurJetable serveur)
             fiche.AbandonnerModifications();
             Assert.Equal(lundi.AddDays(2), barre.Au);
         }
-        finally { shell.Shell.FermerLesFiches(_ => true); shell.Close(); Application.Current.Resources.MergedDictionaries.Remove(ressources); }
+        finally { shell.Shell.FermerLesFiches(_ => true); shell.Close(); }
     }
 }
