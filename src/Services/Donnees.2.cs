@@ -289,7 +289,14 @@ public static partial class Donnees
             }
             else p.SetValue(vers, p.GetValue(depuis));
         }
+        // les propriétés des modèles ne préviennent pas d'elles-mêmes : l'élément annonce tout changé,
+        // et les écrans qui s'y lient relisent ses valeurs
+        if (vers is CommunityToolkit.Mvvm.ComponentModel.ObservableObject) ToutChange.Invoke(vers, [new System.ComponentModel.PropertyChangedEventArgs(string.Empty)]);
     }
+
+    /// <summary>L'annonce « toutes les propriétés ont changé » d'un modèle observable.</summary>
+    private static readonly MethodInfo ToutChange = typeof(CommunityToolkit.Mvvm.ComponentModel.ObservableObject)
+        .GetMethod("OnPropertyChanged", BindingFlags.NonPublic | BindingFlags.Instance, [typeof(System.ComponentModel.PropertyChangedEventArgs)])!;
 
     private static void Ajouter(object fiche)
     {

@@ -108,11 +108,13 @@ public static partial class Plateforme
     // Ouvre l'explorateur / Finder avec le fichier sélectionné
     public static void MontrerDansDossier(string chemin)
     {
-        // Outside Windows this always calls open -R, which only exists on macOS.
+        // Windows and macOS select the file; elsewhere xdg-open opens the folder that holds it.
         if (OperatingSystem.IsWindows())
             Process.Start(new ProcessStartInfo("explorer.exe") { Arguments = $"/select,\"{chemin}\"" });
-        else
+        else if (OperatingSystem.IsMacOS())
             Process.Start("open", ["-R", chemin]);
+        else
+            Ouvrir(Path.GetDirectoryName(Path.GetFullPath(chemin))!);
     }
 
     // ── Trousseau ──────────────────────────────────────────────

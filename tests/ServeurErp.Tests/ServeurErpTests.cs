@@ -1,5 +1,14 @@
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
 using DalsaLix.Models;
 using DalsaLix.Services;
+using DalsaLix.Tests;
+using DalsaLix.ViewModels;
+using DalsaLix.Views;
 using Npgsql;
 
 namespace ServeurErp.Tests;
@@ -47,6 +56,42 @@ public partial class ServeurErpTests(ServeurJetable serveur)
 
         var perime = new Tiers { Id = tiers.Id, Version = 1, Nom = "Périmé" };
         Assert.Same(perime, Assert.Throws<ConflitException>(() => Stockage.Enregistrer(1, [perime], SansParent)).Fiche);
+    }
+
+    /// <summary>Un autre poste écrit le client pendant la saisie : « Recharger » met ses valeurs dans la fiche ouverte.</summary>
+    [AvaloniaFact]
+    public async Task RechargerApresUnConflitMontreLesValeursDuServeurDansLaFicheOuverte()
+    {
+        Donnees.Charger(1);
+        var client = Donnees.NouveauTiers();
+        (client.Nom, client.NumeroFiscal) = ("Luis Solana", "B11111111");
+        Assert.True(Donnees.EnregistrerOuAnnuler(client));
+        using var theme = new ThemeDuProgramme();
+        var fiche = new TiersViewModel(client);
+        var fenetre = Fenetres.AfficherEnFenetre(fiche)!;
+        try
+        {
+            Dispatcher.UIThread.RunJobs();
+            var numero = fenetre.GetLogicalDescendants().OfType<TextBox>().First(t => t.Text == "B11111111");
+            numero.Focus();
+            numero.SelectAll();
+            fenetre.KeyTextInput("B33333333");
+            Assert.Equal("B33333333", client.NumeroFiscal);
+            await using (var c = new NpgsqlConnection(serveur.Chaine + "telvavel"))
+            {
+                await c.OpenAsync();
+                await new NpgsqlCommand("UPDATE tiers SET numero_fiscal = 'B22222222', version = version + 1 WHERE id = @id", c)
+                    { Parameters = { new("id", client.Id) } }.ExecuteNonQueryAsync();
+            }
+            using var recharger = Window.WindowOpenedEvent.AddClassHandler<FenetreDialogue>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
+                .OfType<Button>().First(o => o.Classes.Contains("accent")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
+            await fiche.EnregistrerCommand.ExecuteAsync(null);
+            for (var i = 0; i < 100 && client.NumeroFiscal != "B22222222"; i++) { Dispatcher.UIThread.RunJobs(); await Task.Delay(20); }
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.Equal(("B22222222", "B22222222"), (client.NumeroFiscal, numero.Text));
+        }
+        finally { Fenetres.FermerFiches(client); }
     }
 
     [Fact]
