@@ -86,7 +86,6 @@ public partial class ServeurErpTests(ServeurJetable serveur)
             using var recharger = Window.WindowOpenedEvent.AddClassHandler<FenetreDialogue>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
                 .OfType<Button>().First(o => o.Classes.Contains("accent")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
             await fiche.EnregistrerCommand.ExecuteAsync(null);
-            for (var i = 0; i < 100 && client.NumeroFiscal != "B22222222"; i++) { Dispatcher.UIThread.RunJobs(); await Task.Delay(20); }
             Dispatcher.UIThread.RunJobs();
 
             Assert.Equal(("B22222222", "B22222222"), (client.NumeroFiscal, numero.Text));
