@@ -1,10 +1,11 @@
 using System.Text.Json.Serialization;
 using DalsaLix.Services;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
 /// <summary>Une absence du salarié, d'une date à l'autre.</summary>
-public class Absence
+public class Absence : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

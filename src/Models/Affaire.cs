@@ -29,9 +29,12 @@ public partial class Affaire : ObservableObject
     [ObservableProperty, NotifyPropertyChangedFor(nameof(Libelle), nameof(Titre), nameof(SousTitre))]
     private string _intitule = ""; // Intitulé
     public DateTime DateCreation { get; set; } = DateTime.Today; // DateAff
-    public string Adresse { get; set; } = "";
-    public string CodePostal { get; set; } = "";
-    public string Ville { get; set; } = "";
+    [ObservableProperty]
+    private string _adresse = "";
+    [ObservableProperty]
+    private string _codePostal = "";
+    [ObservableProperty]
+    private string _ville = "";
 
     /// Le client de l'affaire : un Tiers du carnet.
     [ObservableProperty, NotifyPropertyChangedFor(nameof(Libelle), nameof(NomContact), nameof(SousTitre))]

@@ -1,7 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace DalsaLix.Models;
 
 /// <summary>Une catégorie du récapitulatif d'un chantier.</summary>
-public class Categorie
+public class Categorie : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Text.Json.Serialization;
 using DalsaLix.Services;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
@@ -21,7 +22,7 @@ public static class TypeChantierTexte
 /// A worksite: its type, dates, budget and sale figures. Its deals, orders and invoices are looked
 /// up in Donnees on every read.
 /// </summary>
-public class Chantier
+public class Chantier : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

@@ -8,7 +8,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
-public class Responsable
+public class Responsable : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }
@@ -40,7 +40,7 @@ public class Responsable
     public override string ToString() => Nom;
 }
 
-public class OrigineContact
+public class OrigineContact : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }
@@ -52,7 +52,7 @@ public class OrigineContact
 
 // Unité de travail (heures, forfait, m3…) : ne concerne que les PV de régie,
 // les devis et factures ont chacun leur propre unité.
-public class Unite
+public class Unite : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }
@@ -61,7 +61,7 @@ public class Unite
 }
 
 // Corps de métier : référentiel, comme les origines de contact et les unités
-public class CorpsMetier
+public class CorpsMetier : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

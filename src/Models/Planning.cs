@@ -1,10 +1,11 @@
 using System.Text.Json.Serialization;
 using DalsaLix.Services;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
 /// <summary>Un salarié affecté à un chantier sur une période.</summary>
-public class Planning
+public class Planning : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

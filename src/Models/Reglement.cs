@@ -1,11 +1,12 @@
 using System.Collections.ObjectModel;
 using System.Text.Json.Serialization;
 using DalsaLix.Services;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
 /// <summary>Un règlement, pointé sur le relevé du compte, avec des pièces jointes optionnelles.</summary>
-public partial class Reglement
+public partial class Reglement : ObservableObject
 {
     /// <summary>Un règlement se rattache à au plus un document.</summary>
     int? facture;

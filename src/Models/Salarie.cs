@@ -1,11 +1,12 @@
 using System.Collections.ObjectModel;
 using System.Text.Json.Serialization;
 using DalsaLix.Services;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
 /// <summary>Un salarié : la fiche que reprennent ses bulletins de paie.</summary>
-public class Salarie
+public class Salarie : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

@@ -1,10 +1,11 @@
 using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DalsaLix.Models;
 
 /// <summary>Un scénario de trésorerie : des hypothèses appliquées ensemble aux mouvements prévus
 /// (voir Services.Simulation).</summary>
-public class Scenario
+public class Scenario : ObservableObject
 {
     public int Id { get; set; }
     public int Version { get; set; }

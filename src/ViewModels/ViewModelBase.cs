@@ -241,6 +241,14 @@ public abstract partial class ViewModelBase : ObservableObject
         Modifie = false;
     }
 
+    /// <summary>L'élément a été relu ou enregistré : les champs propres de la fiche (et de sa fiche embarquée)
+    /// relisent ses valeurs.</summary>
+    public void Relire()
+    {
+        FicheIntegree?.Relire();
+        OnPropertyChanged(string.Empty);
+    }
+
     /// <summary>Photographie la fiche si elle ne l'a pas encore été.</summary>
     public void PhotographierSiBesoin()
     {

@@ -221,12 +221,15 @@ public sealed class ComportementsFiche(ContentControl hote, IHoteFiche porteur)
 	/// <summary>Remet le focus sur la fiche.</summary>
 	public void ValiderSaisie() => hote.Focus();
 
-	/// <summary>Refixe le moment de référence des fiches que la prochaine sortie montrera modifiées.</summary>
+	/// <summary>Refixe le moment de référence des fiches que la prochaine sortie montrera modifiées, et leur fait relire l'élément.</summary>
 	private void Photographier(IReadOnlyCollection<object> fiches)
 	{
 		// Only a fiche concerned by the saved set gets a new reference point.
 		if (hote.DataContext is ViewModelBase vm && vm.Concerne(fiches))
+		{
 			vm.Photographier();
+			vm.Relire();
+		}
 	}
 
 	/// <summary>Relit la fiche en gardant l'état de ses grilles.</summary>

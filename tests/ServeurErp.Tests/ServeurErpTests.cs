@@ -58,39 +58,49 @@ public partial class ServeurErpTests(ServeurJetable serveur)
         Assert.Same(perime, Assert.Throws<ConflitException>(() => Stockage.Enregistrer(1, [perime], SansParent)).Fiche);
     }
 
-    /// <summary>Un autre poste écrit le client pendant la saisie : « Recharger » met ses valeurs dans la fiche ouverte.</summary>
+    /// <summary>Un autre poste écrit la fiche pendant la saisie : « Recharger » met ses valeurs dans la fiche ouverte,
+    /// celle d'un client comme celle d'un salarié (champs du modèle et champs de la fiche).</summary>
     [AvaloniaFact]
     public async Task RechargerApresUnConflitMontreLesValeursDuServeurDansLaFicheOuverte()
     {
         Donnees.Charger(1);
         var client = Donnees.NouveauTiers();
         (client.Nom, client.NumeroFiscal) = ("Luis Solana", "B11111111");
-        Assert.True(Donnees.EnregistrerOuAnnuler(client));
+        var salarie = Donnees.NouveauSalarie();
+        (salarie.Nom, salarie.Poste) = ("Ana Ruiz", "Peón");
+        Assert.True(Donnees.EnregistrerOuAnnuler(client) && Donnees.EnregistrerOuAnnuler(salarie));
         using var theme = new ThemeDuProgramme();
-        var fiche = new TiersViewModel(client);
-        var fenetre = Fenetres.AfficherEnFenetre(fiche)!;
-        try
+        using var recharger = Window.WindowOpenedEvent.AddClassHandler<FenetreDialogue>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
+            .OfType<Button>().First(o => o.Classes.Contains("accent")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
+
+        async Task<(TextBox, Window)> Recharger(ViewModelBase fiche, string avant, string saisie, string modification, int id)
         {
+            var fenetre = Fenetres.AfficherEnFenetre(fiche)!;
             Dispatcher.UIThread.RunJobs();
-            var numero = fenetre.GetLogicalDescendants().OfType<TextBox>().First(t => t.Text == "B11111111");
-            numero.Focus();
-            numero.SelectAll();
-            fenetre.KeyTextInput("B33333333");
-            Assert.Equal("B33333333", client.NumeroFiscal);
+            var boite = fenetre.GetLogicalDescendants().OfType<TextBox>().First(t => t.Text == avant);
+            boite.Focus();
+            boite.SelectAll();
+            fenetre.KeyTextInput(saisie);
             await using (var c = new NpgsqlConnection(serveur.Chaine + "telvavel"))
             {
                 await c.OpenAsync();
-                await new NpgsqlCommand("UPDATE tiers SET numero_fiscal = 'B22222222', version = version + 1 WHERE id = @id", c)
-                    { Parameters = { new("id", client.Id) } }.ExecuteNonQueryAsync();
+                await new NpgsqlCommand(modification, c) { Parameters = { new("id", id) } }.ExecuteNonQueryAsync();
             }
-            using var recharger = Window.WindowOpenedEvent.AddClassHandler<FenetreDialogue>((w, _) => Dispatcher.UIThread.Post(() => w.GetLogicalDescendants()
-                .OfType<Button>().First(o => o.Classes.Contains("accent")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent))));
             await fiche.EnregistrerCommand.ExecuteAsync(null);
             Dispatcher.UIThread.RunJobs();
-
-            Assert.Equal(("B22222222", "B22222222"), (client.NumeroFiscal, numero.Text));
+            return (boite, fenetre);
         }
-        finally { Fenetres.FermerFiches(client); }
+        try
+        {
+            var (numero, _) = await Recharger(new TiersViewModel(client), "B11111111", "B33333333",
+                "UPDATE tiers SET numero_fiscal = 'B22222222', version = version + 1 WHERE id = @id", client.Id);
+            Assert.Equal(("B22222222", "B22222222"), (client.NumeroFiscal, numero.Text));
+
+            var (poste, fenetre) = await Recharger(new SalarieViewModel(salarie), "Peón", "Capataz",
+                "UPDATE salarie SET poste = 'Encargado de obra', taux_horaire = 21.50, version = version + 1 WHERE id = @id", salarie.Id);
+            Assert.Equal(("Encargado de obra", 21.50m), (poste.Text, fenetre.GetLogicalDescendants().OfType<NumericUpDown>().First().Value));
+        }
+        finally { Fenetres.FermerFiches(client); Fenetres.FermerFiches(salarie); }
     }
 
     [Fact]
