@@ -207,7 +207,7 @@ public partial class NoteSuivi : ObservableObject
     {
         // Si l'alerte se rapproche de nouveau, il y a quelque chose à lui
         // dire encore — un rendez-vous déplacé, une action reportée.
-        if (oldValue != newValue)
+        if (oldValue is not null && oldValue != newValue)
         {
             AvertiLe = null;
             RappelEnvoyeLe = null;
@@ -220,12 +220,12 @@ public partial class NoteSuivi : ObservableObject
     /// </summary>
     partial void OnHeureRdvChanged(TimeSpan? oldValue, TimeSpan? newValue)
     {
-        if (oldValue != newValue) RappelEnvoyeLe = null;
+        if (oldValue is not null && oldValue != newValue) RappelEnvoyeLe = null;
     }
 
     partial void OnDureeRdvChanged(decimal? oldValue, decimal? newValue)
     {
-        if (oldValue != newValue) RappelEnvoyeLe = null;
+        if (oldValue is not null && oldValue != newValue) RappelEnvoyeLe = null;
     }
 }
 

@@ -43,6 +43,14 @@ public partial class ServeurErpTests
         Assert.Equal(("garcia@exemple.es", "Recordatorio: cita el 15/11/2025 a las 10:00 — Essai"), (envois[0].A, envois[0].Objet));
         Assert.Contains("El 15/11/2025 a las 10:00 (duración: 1 h 30)", envois[0].Corps);
         Assert.Empty(Rappeler(Vendredi));
+        // La fiche du rendez-vous, modifiée puis abandonnée, garde son rappel : enregistrée, il ne repart pas.
+        Donnees.Charger(1);
+        var vm = new DalsaLix.ViewModels.NoteSuiviViewModel(Donnees.Notes.Single(n => n.Id == samedi));
+        vm.Photographier();
+        vm.Note.Texte = "Visite du chantier";
+        vm.AbandonnerModifications();
+        Assert.True(Donnees.EnregistrerOuAnnuler(vm.Note));
+        Assert.Empty(Rappeler(Vendredi));
         Assert.Equal([passe], Avertissements.CloturerPasses(c, 1, Vendredi));
     }
 
