@@ -43,14 +43,14 @@ public partial class Ligne : ObservableObject
     /// <summary>Empreinte de l'ensemble des photos — détecte leur ajout, retrait ou remplacement à l'enregistrement,
     /// sans sérialiser les octets. Les éléments sont des tableaux déjà en mémoire, inchangés une fois créés.</summary>
     public string EmpreintePhotos => string.Join(",", Photos.Select(RuntimeHelpers.GetHashCode));
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(TotalHT), nameof(TotalTTC))]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(TotalHT), nameof(TotalTva), nameof(TotalTTC))]
     public partial decimal Quantite { get; set; } = 1m;
 
     /// <summary>Prix unitaire forcé par l'utilisateur (total de tous les éléments) ; <see langword="null"/> = prix calculé du détail.</summary>
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(PrixApplique), nameof(TotalHT), nameof(TotalTTC))]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(PrixApplique), nameof(TotalHT), nameof(TotalTva), nameof(TotalTTC))]
     public partial decimal? PrixUnitaire { get; set; }
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(TotalTTC))]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(TotalTva), nameof(TotalTTC))]
     public partial decimal TauxTva { get; set; } = 21m;
 
     [ObservableProperty, NotifyPropertyChangedFor(nameof(NomCategorie))]
@@ -235,8 +235,8 @@ public partial class Ligne : ObservableObject
 
     private void DetailChange()
     {
-        // TotalTva is not raised here, though it also depends on the detail; only TotalTTC is.
-        foreach (var p in new[] { nameof(AvecDetail), nameof(PrixCalcule), nameof(PrixApplique), nameof(TotalHT), nameof(TotalTTC) })
+        // TotalTva also depends on the detail, so it is raised along with TotalTTC.
+        foreach (var p in new[] { nameof(AvecDetail), nameof(PrixCalcule), nameof(PrixApplique), nameof(TotalHT), nameof(TotalTva), nameof(TotalTTC) })
         {
             OnPropertyChanged(p);
         }
