@@ -76,7 +76,7 @@ public static class Affectations
         foreach (var s in salaries)
         {
             // Per day, hours already covered for this employee: planned days counted by
-            // JoursComptes plus real hours logged between DebutHeures and today. Example: 3h
+            // JoursComptes plus real hours logged without a planning between DebutHeures and today. Example: 3h
             // planned and 2h logged on one day give 5h, so a remainder of 3h.
             var pointees = p.Where(
                     x => x.SalarieId == s.Id)
@@ -84,6 +84,7 @@ public static class Affectations
                     .Select(j => (Jour: j, Heures: x.HeuresParJour)))
                 .Concat(h.Where(
                         x => x.SalarieId == s.Id
+                            && x.PlanningId is null
                             && x.Date is { } hDate
                             && hDate.Date >= DebutHeures
                             && hDate.Date <= DateTime.Today)

@@ -61,4 +61,14 @@ public class PlanningTests
         Assert.All(AvecFeries(() => CalculsPlanning.LignesAReporter(Lundi, Lundi.AddDays(30), Lundi.AddDays(4), 6,
             barres, salaries, Absences, heures, chantiers)), l => Assert.Equal(12, l.Barre.Id));
     }
+
+    [Fact]
+    public void JoursSansPlanning_LesHeuresPointeesDUneBarreNeComptentQuUneFois()
+    {
+        // 4 h pointées devenues une barre de 4 h (Affectations.AffecterHeures) laissent 4 h à planifier, pas 0.
+        var jeudi = new DateTime(2026, 1, 8);
+        Planning[] barres = [new() { Id = 20, SalarieId = 1, ChantierId = 5, Du = jeudi, Au = jeudi, HeuresParJour = 4 }];
+        HeuresChantier[] heures = [new() { SalarieId = 1, ChantierId = 5, Date = jeudi, Heures = 4, PlanningId = 20 }];
+        Assert.Equal([(1, jeudi, jeudi, 1, 4m)], Affectations.JoursSansPlanning(jeudi, jeudi, [Ana], barres, [], heures, []));
+    }
 }
