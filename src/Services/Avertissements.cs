@@ -314,7 +314,7 @@ public static class Avertissements
             if (c.Execute("UPDATE note_suivi SET rappel_envoye_le = @maintenant WHERE id = @Id AND version = @Version AND rappel_envoye_le IS NULL",
                 new { maintenant, r.Id, r.Version }) != 1) continue;
             // Empty parts are dropped: no street, postcode "75001" and no town give "75001".
-            var lieu = string.Join(", ", new[] { r.Adresse, (r.CodePostal + " " + r.Ville).Trim() }.Where(x => x.Trim() != ""));
+            var lieu = string.Join(", ", new[] { r.Adresse, (r.CodePostal + " " + r.Ville).Trim() }.Where(x => !string.IsNullOrWhiteSpace(x)));
             // Signature lines come from the first responsable by name, one per line, skipping
             // blanks.
             var signataire = string.Join("\n", new[] { r.NomResponsable.Trim(), r.TelephoneResponsable.Trim(), r.EmailResponsable.Trim() }.Where(x => x != ""));
