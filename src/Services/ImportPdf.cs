@@ -630,14 +630,14 @@ public static partial class ImportPdf
         return "avoir d'après le nom du fichier : montants lus en positif, passés en négatif";
     }
 
-    [GeneratedRegex(@"\bavoir\b", RegexOptions.IgnoreCase)] private static partial Regex ReAvoir();
-    [GeneratedRegex(@"[\s_-]*\bpay[ée]e?[\s_-]*perso\b.*$", RegexOptions.IgnoreCase)] private static partial Regex RePayePerso();
+    [GeneratedRegex(@"(?<![\p{L}\p{N}])avoir(?![\p{L}\p{N}])", RegexOptions.IgnoreCase)] private static partial Regex ReAvoir();
+    [GeneratedRegex(@"[\s_-]*(?<![\p{L}\p{N}])pay[ée]e?[\s_-]*perso(?![\p{L}\p{N}]).*$", RegexOptions.IgnoreCase)] private static partial Regex RePayePerso();
     /// <summary>
     /// A reference of up to three letters then at least four digits, an optional one- or two-digit
     /// index, then the name up to the next dash or underscore: "20251231_REF10535_FOURNISSEUR_00"
     /// gives "REF10535" as the reference and "FOURNISSEUR" as the name.
     /// </summary>
-    [GeneratedRegex(@"^\s*[A-Za-z]{0,3}\d{4,}(?:\s*[-_]\s*\d{1,2}(?=\s*[-_]))?\s*[-_]\s*([^-_]+)")] private static partial Regex ReNomFichier();
+    [GeneratedRegex(@"^\s*(?:20\d{6}\s*[-_]\s*)?[A-Za-z]{0,3}\d{4,}(?:\s*[-_]\s*\d{1,2}(?=\s*[-_]))?\s*[-_]\s*([^-_]+)")] private static partial Regex ReNomFichier();
 
     /// <summary>Diagnostic d'une lecture ; vide s'il n'y a rien à vérifier.</summary>
     public static List<string> Problemes(Document d, DonneesPdf p)

@@ -166,6 +166,8 @@ public class DocumentsImportsTests(ServeurJetable serveur)
     {
         Donnees.Charger(1);
         var chemin = FactureFournisseur("F-2026-031", "B11223344");
+        string[] nommes = [Path.Combine(Path.GetTempPath(), "20260315_F2026032_Construcciones Ruiz_payee_perso.pdf"),
+                           Path.Combine(Path.GetTempPath(), "20260316_A2026033_Construcciones Ruiz_avoir.pdf")];
         try
         {
             var r = Assert.Single((await ImportPdf.Importer([chemin], TypeDocument.Facture, Sens.Fournisseur))!);
@@ -182,8 +184,17 @@ public class DocumentsImportsTests(ServeurJetable serveur)
             Assert.Same(d, encore.Fiche);
             Assert.Contains("F-2026-031", encore.Probleme);
             Assert.Equal((tiers, documents), (Donnees.TousLesTiers.Count, Donnees.Documents.Count));
+
+            // Nommés au format du dossier (date_référence_fournisseur) : le nom du fichier ne remplace pas
+            // le tiers lu qu'il nomme, « payee_perso » solde la facture et « avoir » la passe en négatif.
+            File.Move(FactureFournisseur("F-2026-032", "B55667788"), nommes[0]);
+            File.Move(FactureFournisseur("F-2026-033", "B11223344"), nommes[1]);
+            var (perso, avoir) = ((Document)(await ImportPdf.Importer([nommes[0]], TypeDocument.Facture, Sens.Fournisseur))![0].Fiche!,
+                                  (Document)(await ImportPdf.Importer([nommes[1]], TypeDocument.Facture, Sens.Fournisseur))![0].Fiche!);
+            Assert.Equal(("Construcciones Ruiz S.L.", "B55667788", 0m), (Donnees.Tiers(perso.TiersId)!.ToString(), Donnees.Tiers(perso.TiersId)!.NumeroFiscal, perso.Reste));
+            Assert.Equal((d.TiersId, -151.25m), (avoir.TiersId, avoir.TotalTTC));
         }
-        finally { File.Delete(chemin); }
+        finally { foreach (var f in nommes.Append(chemin)) File.Delete(f); }
     }
 
     [Fact]
