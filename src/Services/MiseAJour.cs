@@ -243,6 +243,7 @@ public static class MiseAJour
                     : Langues.F(T.MAJ_TailleSeule, recu / 1048576);
             }
 
+            await cible.DisposeAsync();
             File.Move(partiel, destination, overwrite: true);
         }
         catch (Exception exception)
