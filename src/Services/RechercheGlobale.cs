@@ -175,11 +175,12 @@ public static class RechercheGlobale
         static string Noms( IEnumerable<PdfJoint> pieces ) =>
             string.Join( " ", pieces.Select( p => Donnees.NomOrigine( p.Nom ) + " " + p.Designation ) );
 
-        // A payment whose third party is a supplier follows the Suppliers module; any other,
-        // including one with no third party or one tied to an employee, follows the Customers
-        // module.
+        // A payment tied to an employee follows the Employees module; one whose third party is a
+        // supplier follows the Suppliers module; any other, including one with no third party,
+        // follows the Customers module.
         static bool ModuleOuvert( Reglement r ) =>
-            Modules.Ouvert( Donnees.Tiers( r.TiersId )?.Fournisseur ?? false ? Module.Fournisseurs : Module.Clients );
+            Modules.Ouvert( r.SalarieId is not null ? Module.Salaries
+                : Donnees.Tiers( r.TiersId )?.Fournisseur ?? false ? Module.Fournisseurs : Module.Clients );
 
         static string NomTiers( int? id ) =>
             id is { } i ? Donnees.Tiers( i )?.ToString() ?? "" : "";
