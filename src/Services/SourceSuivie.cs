@@ -35,6 +35,7 @@ public sealed class SourceSuivie : IDisposable
             if (_courante is null || c != _derniere || j != _dernierJeton)
             {
                 _courante?.Dispose();
+                _courante = null;
                 _courante = NpgsqlDataSource.Create(c);
                 _derniere = c;
                 _dernierJeton = j;
