@@ -200,6 +200,9 @@ public partial class CommandeViewModel : ViewModelBase, IAccepteLesPdf
     void LierFacture()
     {
         if (FactureALier is not { } f) return;
+        // An unsaved order has no usable Id for the invoice to point at, so saving comes first.
+        if (Donnees.EstNeuve(Commande))
+        { _ = Fenetres.Informer(T.CVM_EnregistrezCommande); return; }
         // The link is added before saving so that the save includes it; if the save is refused,
         // the link is removed again so the invoice stays as it was.
         f.CommandeIds.Add(Commande.Id);
