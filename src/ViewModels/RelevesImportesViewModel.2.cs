@@ -4,7 +4,7 @@ namespace DalsaLix.ViewModels;
 /// Relevés importés : types proposés, liste des relevés,
 /// résumé et relevé sélectionné.
 /// </summary>
-public sealed class RelevesImportesViewModel : ObservableObject
+public sealed partial class RelevesImportesViewModel : ObservableObject
 {
 	/// <summary>Types de relevé disponibles pour l'import.</summary>
 	public string[] Types { get; } = ["Principal", "Épargne medicale", "CCP"];
