@@ -142,8 +142,9 @@ public partial class ShellViewModel : ObservableObject
                 if (!egal.Modifie) return Remplacer(egal, vm);
                 // Not awaited: the user's answer arrives later, and meanwhile the existing tab is
                 // brought to the front.
+                Actif = egal;
                 RemplacerApresControle(egal, vm);
-                return Actif = egal;
+                return Actif!;
             }
         }
         if (onglet is null)
@@ -201,6 +202,7 @@ public partial class ShellViewModel : ObservableObject
     {
         // A tab with an open sheet closes without the save check.
         if (onglet.Feuille is null && !await ControlerModifications([onglet])) return false;
+        onglet.Feuille?.Fin.TrySetResult(null);
         Retirer(onglet);
         Fermee(onglet.Vm);
         return true;
@@ -210,6 +212,7 @@ public partial class ShellViewModel : ObservableObject
     public async Task<bool> Detacher(OngletShell onglet, Action<ViewModelBase> ouvrirEnFenetre)
     {
         if (onglet.Feuille is null && !await ControlerModifications([onglet])) return false;
+        onglet.Feuille?.Fin.TrySetResult(null);
         Retirer(onglet);
         ouvrirEnFenetre(onglet.Vm);
         return true;
@@ -347,6 +350,7 @@ public partial class ShellViewModel : ObservableObject
     {
         // Opening a second sheet on the same tab replaces the reference to the first one.
         var feuille = onglet.Feuille = new FeuilleShell(contenu);
+        OnPropertyChanged(nameof(FeuilleOuverte));
         try
         {
             return await feuille.Fin.Task;

@@ -77,6 +77,11 @@ public class OngletsTests
         Assert.DoesNotContain(onglet, shell.Onglets);
         Assert.Equal("Durand SA", tiers.Societe);
         Assert.Same(liste, shell.Actif);
+
+        // Fermé pendant qu'une feuille s'y montre, l'onglet la rend : qui l'attendait reprend.
+        var feuille = shell.MontrerFeuille(liste, "question");
+        Assert.True(await shell.Fermer(liste));
+        Assert.True(feuille.IsCompleted);
     }
 }
 
