@@ -223,7 +223,9 @@ public partial class SocieteViewModel : ViewModelBase
     {
         var path = await Fenetres.ChoisirImage();
         if (path == null) return;
-        var octets = await File.ReadAllBytesAsync(path);
+        byte[] octets;
+        try { octets = await File.ReadAllBytesAsync(path); }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { await Fenetres.Informer(ex.Message); return; }
         // The limit is 2 MiB, or 2,097,152 bytes. A file of 3,250,585 bytes is reported as "3.1".
         if (octets.Length > 2 * 1024 * 1024)
         { await Fenetres.Informer(Langues.F(T.Inc_LogoTropLourd, ((decimal)octets.Length / (1024 * 1024)).ToString("0.0"))); return; }
