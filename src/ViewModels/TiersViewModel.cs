@@ -359,18 +359,29 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
         Fenetres.Ouvrir(Donnees.NouvelleNote(null, Tiers.Id, null), Portee);
     }
 
-    [RelayCommand] private void NouvelleCommande() => Fenetres.Ouvrir(Donnees.NouvelleCommande(Tiers.Id), Portee);
+    [RelayCommand]
+    private async Task NouvelleCommande()
+    {
+        if (Tiers.Version == 0 && !await EnregistreeAvant()) return;
+        Fenetres.Ouvrir(Donnees.NouvelleCommande(Tiers.Id), Portee);
+    }
 
     /// <summary>Une facture fournisseur, rattachée d'emblée à ce fournisseur.</summary>
-    [RelayCommand] private void NouvelleFacture()
+    [RelayCommand] private async Task NouvelleFacture()
     {
         // The command does nothing for a customer record; customer invoices are not created from
         // this screen.
-        if (EstFournisseur) Fenetres.Ouvrir(Donnees.NouveauDocument(TypeDocument.Facture, Sens.Fournisseur, Tiers.Id), Portee);
+        if (!EstFournisseur || Tiers.Version == 0 && !await EnregistreeAvant()) return;
+        Fenetres.Ouvrir(Donnees.NouveauDocument(TypeDocument.Facture, Sens.Fournisseur, Tiers.Id), Portee);
     }
 
     /// <summary>Un règlement rattaché d'emblée à ce tiers, dans le sens de ses documents.</summary>
-    [RelayCommand] private void NouveauReglement() => Fenetres.Ouvrir(Donnees.NouveauReglement(SensDocuments, Tiers.Id), Portee);
+    [RelayCommand]
+    private async Task NouveauReglement()
+    {
+        if (Tiers.Version == 0 && !await EnregistreeAvant()) return;
+        Fenetres.Ouvrir(Donnees.NouveauReglement(SensDocuments, Tiers.Id), Portee);
+    }
 
     /// <summary>Comme pour la fiche d'un document : identité, coordonnées, les grilles du contact,
     /// puis les notes.</summary>
