@@ -147,7 +147,7 @@ public abstract partial class BarreActions : StackPanel
                 // CanExecute is checked again here because a KeyBinding does not go through the
                 // button's own enabled state.
                 if (bouton.Command?.CanExecute(null) == true) bouton.Command.Execute(null);
-            }),
+            }, () => bouton.IsEffectivelyVisible && bouton.IsEffectivelyEnabled),
         };
         // The binding lives on the window, not on the bar, so the shortcut works wherever focus
         // is; it is added on each attach and removed on each detach, so it is never registered
