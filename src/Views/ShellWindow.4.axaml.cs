@@ -291,7 +291,7 @@ public partial class ShellWindow : Window
             {
                 Spacing = 2,
                 Width = LargeurMenu,
-                Children = { titreSection, entrees },
+                Children = { entrees },
             },
         };
         return titreSection;
