@@ -152,7 +152,7 @@ public static class ImportReleves
                 + Langues.F(T.Fen_ReleveSolde, Impression.Euro(r.SoldeFinal));
         }
         // Nothing is saved unless the whole journal is written; a refusal returns an empty result
-        // with no message, and the ids and in-memory movements added above stay as they are.
+        // with no message; the refusal itself takes the new movements, never saved, back out of memory.
         if (!Donnees.EnregistrerOuAnnuler([.. journal])) return new(fichier, null, "", "");
         // Un échec de l'enregistrement des soldes n'annule pas l'import déjà enregistré.
         try

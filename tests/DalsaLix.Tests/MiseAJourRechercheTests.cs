@@ -2,7 +2,7 @@ using DalsaLix.Services;
 
 namespace DalsaLix.Tests;
 
-/// <summary>Règles de l'issue 17 : la comparaison des versions publiées et la recherche globale.</summary>
+/// <summary>La comparaison des versions publiées et la recherche globale.</summary>
 public class MiseAJourRechercheTests
 {
     [Fact]

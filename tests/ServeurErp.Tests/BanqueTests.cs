@@ -3,7 +3,7 @@ using DalsaLix.Services;
 
 namespace ServeurErp.Tests;
 
-/// <summary>La banque (issue 15) par le code du programme, enregistrée par le serveur de remplacement.</summary>
+/// <summary>La banque par le code du programme, enregistrée par le serveur de remplacement.</summary>
 [Collection("Serveur")]
 public class BanqueTests(ServeurJetable serveur)
 {

@@ -8,7 +8,7 @@ using UglyToad.PdfPig.Writer;
 
 namespace ServeurErp.Tests;
 
-/// <summary>Les devis et factures (issue 10) et les imports (issue 14) par le code du programme,
+/// <summary>Les devis et factures et les imports par le code du programme,
 /// enregistrés par le serveur de remplacement.</summary>
 [Collection("Serveur")]
 public class DocumentsImportsTests(ServeurJetable serveur)

@@ -4,7 +4,7 @@ using DalsaLix.Services;
 
 namespace ServeurErp.Tests;
 
-/// <summary>L'export Gestor du mois (issue 16) par le code du programme, marqué par le serveur de remplacement.</summary>
+/// <summary>L'export Gestor du mois par le code du programme, marqué par le serveur de remplacement.</summary>
 [Collection("Serveur")]
 public class ExportGestorTests(ServeurJetable serveur)
 {
