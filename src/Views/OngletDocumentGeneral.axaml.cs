@@ -6,7 +6,7 @@ using DalsaLix.ViewModels;
 namespace DalsaLix.Views;
 
 /// <summary>
-/// The tab is built in code by the constructor of OngletDocumentGeneral.2.axaml.cs; this piece holds
+/// The tab is built in code by the constructor of OngletDocumentGeneral.Construction.cs; this piece holds
 /// its handlers.
 /// </summary>
 public partial class OngletDocumentGeneral : OngletFiche

@@ -1,5 +1,0 @@
-namespace DalsaLix.Services;
-
-public static partial class Donnees
-{
-}

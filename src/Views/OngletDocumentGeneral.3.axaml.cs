@@ -1,5 +1,0 @@
-namespace DalsaLix.Views;
-
-public partial class OngletDocumentGeneral : OngletFiche
-{
-}
