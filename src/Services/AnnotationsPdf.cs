@@ -11,7 +11,7 @@ using PdfRectangle = UglyToad.PdfPig.Core.PdfRectangle;
 
 namespace DalsaLix.Services;
 
-/// <summary>Annotations dans les PDF (relevés bancaires, M-CO.1).</summary>
+/// <summary>Annotations dans les PDF (relevés bancaires).</summary>
 public static class AnnotationsPdf
 {
     /// <summary>Rouge, la couleur des numéros portés sur les relevés.</summary>

@@ -11,7 +11,7 @@ namespace DalsaLix.Services;
 
 /// <summary>
 /// Politique d’affichage de la surface des fenêtres : transparence, verre, thème imposés par
-/// l’utilisateur (GUIDE.md §III.25, décret n° 44). Point unique : c’est lui qui applique les
+/// l’utilisateur. Point unique : c’est lui qui applique les
 /// réglages lus à l’ouverture de la base, et à chaque changement dans la fenêtre Réglages.
 /// </summary>
 public static class ApparenceShell
@@ -27,7 +27,7 @@ public static class ApparenceShell
     /// Si l’utilisateur a demandé la réduction des animations dans le système (macOS :
     /// défauts <c>com.apple.universalaccess reduceMotion</c>). Avalonia ne détecte pas ce
     /// réglage, qui n’existe pas chez tous les systèmes ; on le lit une fois au démarrage
-    /// puis on le respecte sans l’imposer (décret n° 44). Hors macOS ou en cas d’erreur : non.
+    /// puis on le respecte sans l’imposer. Hors macOS ou en cas d’erreur : non.
     /// </summary>
     public static bool AnimationsReduitesParLeSysteme()
     {
@@ -38,7 +38,7 @@ public static class ApparenceShell
     /// Si l’utilisateur a demandé la réduction de la transparence dans le système (macOS :
     /// défauts <c>com.apple.universalaccess reduceTransparency</c> à 1). Avalonia ne détecte pas
     /// ce réglage ; on le lit au <see cref="Appliquer"/> et on le rallie — le choix de
-    /// l’utilisateur dans TelvaVel, lui, n’est jamais écrasé (décret n° 44). Hors macOS ou en cas
+    /// l’utilisateur dans TelvaVel, lui, n’est jamais écrasé. Hors macOS ou en cas
     /// d’erreur : non.
     /// </summary>
     public static bool TransparenceReduiteParLeSysteme()
@@ -70,7 +70,7 @@ public static class ApparenceShell
 
     /// <summary>L’effet de verre est actif sauf si l’utilisateur ou le système demande de
     /// réduire la transparence, et seulement sur macOS ou sous Windows 11 (build 22000 et
-    /// plus) — même politique au démarrage et au rechargement de la feuille (décret n° 44),
+    /// plus) — même politique au démarrage et au rechargement de la feuille,
     /// d’où cette décision commune.</summary>
     public static bool VerreActif(bool reduireReglage, bool reduireSysteme)
     {
@@ -82,8 +82,7 @@ public static class ApparenceShell
                 || (OperatingSystem.IsWindows() && Environment.OSVersion.Version.Build >= 22000));
     }
 
-    /// <summary>Niveaux d’essai dans l’ordre de préférence ; sans verre, opaque seul (GUIDE.md
-    /// §III.28, décret n° 44).</summary>
+    /// <summary>Niveaux d’essai dans l’ordre de préférence ; sans verre, opaque seul.</summary>
     public static System.Collections.Generic.IReadOnlyList<Avalonia.Controls.WindowTransparencyLevel> Niveaux(bool verre)
     {
         // Without glass the list holds only None, so the window never tries a transparent level.
@@ -95,11 +94,11 @@ public static class ApparenceShell
     }
 
     /// <summary>Le verre retenu à l’instant : les réglages hors base restent le foyer unique
-    /// quand la base est fermée (décret n° 44).</summary>
+    /// quand la base est fermée.</summary>
     public static bool VerreCourant() => VerreActif(ReglagesShell.Lire().ReduireTransparence, TransparenceReduiteParLeSysteme());
 
     /// <summary>Mapping du thème choisi vers la variante Avalonia ; « suivre le système » rend
-    /// le thème de la plateforme (GUIDE.md §III.27, décret n° 44).</summary>
+    /// le thème de la plateforme.</summary>
     public static Avalonia.Styling.ThemeVariant Variante(ThemeShell theme)
     {
         return theme switch
@@ -111,8 +110,7 @@ public static class ApparenceShell
     }
 
     /// <summary>Applique le thème choisi et fait suivre au cadre la surface retenue, verre ou
-    /// opaque. Le thème et la transparence sont imposés par l’utilisateur, pas par le système
-    /// (décret n° 44).</summary>
+    /// opaque. Le thème et la transparence sont imposés par l’utilisateur, pas par le système.</summary>
     public static void Appliquer(ReglagesShell.Valeurs v)
     {
         // Without a running application there is nothing to apply to, so the call does nothing.
@@ -120,8 +118,7 @@ public static class ApparenceShell
         app.RequestedThemeVariant = Variante(v.Theme);
         bool verre = VerreActif(v.ReduireTransparence, TransparenceReduiteParLeSysteme());
         // Le filet sous l’ardoise suit la surface : chaque dictionnaire de thème, y compris ceux
-        // chargés par un <ResourceInclude>, reçoit la variante du cadre qui convient (GUIDE.md
-        // §III.28, décret n° 44).
+        // chargés par un <ResourceInclude>, reçoit la variante du cadre qui convient.
         var dictionnaires = Themes(app)
             .SelectMany(t => t.Values)
             .OfType<Avalonia.Controls.ResourceDictionary>();
@@ -154,7 +151,7 @@ public static class ApparenceShell
     }
 
     /// <summary>Dit si, pour la variante donnée, un dictionnaire de thème fait renvoyer le
-    /// <c>Cadre</c> au <c>CadreVerre</c> (décret n° 65, §III.23). Le filet diff ne montre la vitre
+    /// <c>Cadre</c> au <c>CadreVerre</c>. Le filet diff ne montre la vitre
     /// que derrière un cadre fondé sur elle. Faux hors application, ou si la ressource n’est pas
     /// résolue.</summary>
     public static bool CadreEnVerre(Avalonia.Styling.ThemeVariant variante)

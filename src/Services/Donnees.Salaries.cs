@@ -11,7 +11,7 @@ namespace DalsaLix.Services;
 public static partial class Donnees
 {
     // ---------------------------------------------------------------------
-    // 17. Salariés, plannings et heures pour chantier — v43–48
+    // Salariés, plannings et heures pour chantier
     //
     // Relevé chantier par chantier : qui travaille où, quand, et combien
     // d'heures reporter sur chaque chantier.
@@ -53,7 +53,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // Reporter les plannings dans la saisie d'heures chantier — v46
+    // Reporter les plannings dans la saisie d'heures chantier
     //
     // « Vous avez mis un salarié sur un chantier du lundi au mardi à 8 h :
     // ces heures vont porter sur ce chantier ? » — on confirme, on choisit.
@@ -114,7 +114,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 39. Absences et congés — v93
+    // Absences et congés
     // ---------------------------------------------------------------------
 
     /// <summary>Une absence pour le salarié, à remplir sur place.</summary>
@@ -128,7 +128,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 40. Corps de métier — v94
+    // Corps de métier
     // ---------------------------------------------------------------------
 
     /// <summary>Un corps de métier, à compléter sur place.</summary>
@@ -141,7 +141,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 27. Demandes de prix — v65
+    // Demandes de prix
     // ---------------------------------------------------------------------
 
     /// <summary>Une demande de prix, rattachée ou non à une affaire.</summary>
@@ -155,7 +155,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 28. Comptes courants associés — v66
+    // Comptes courants associés
     // ---------------------------------------------------------------------
 
     /// <summary>Une ligne de compte courant vide, datée d'aujourd'hui.</summary>
@@ -168,7 +168,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 34. Santé financière — v88
+    // Santé financière
     // ---------------------------------------------------------------------
 
     /// <summary>Une ligne de suivi vide, datée d'aujourd'hui.</summary>
@@ -181,7 +181,7 @@ public static partial class Donnees
     }
 
     /// <summary>
-    /// Transforme une facture en suivi de paiement — v88.
+    /// Transforme une facture en suivi de paiement.
     /// <para>
     /// Pour le cas courant : une facture reçue que vous voulez voir dans le
     /// tableau « santé financière », parmi les autres.
@@ -260,7 +260,7 @@ public static partial class Donnees
     }
 
     /// <summary>
-    /// Transforme le document en facture client — v87.
+    /// Transforme le document en facture client.
     /// <para>
     /// Pour le cas courant : des travaux saisis en facture fournisseur puis
     /// découverts comme étant une vente. Une seule opération pour ne pas avoir
@@ -318,7 +318,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 41. Affaires — v95
+    // Affaires
     //
     // Le dossier lui-même : devis et facture s'y portent.
     // ---------------------------------------------------------------------
@@ -441,7 +441,7 @@ public static partial class Donnees
     }
 
     /// <summary>
-    /// Un dossier perdu qu'on relance — v137.
+    /// Un dossier perdu qu'on relance.
     /// <para>
     /// L'affaire repart : devis envoyé si une version a été envoyée ou
     /// refusée, en préparation sinon. Une note close garde la trace de la
@@ -465,7 +465,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 36. Salariés, plannings et heures pour chantier — v90
+    // Salariés, plannings et heures pour chantier
     //
     // Une ligne salarié + chantier + jour.
     // ---------------------------------------------------------------------
@@ -507,7 +507,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 24. Données salariés — v62
+    // Données salariés
     //
     // Les ouvriers aussi sont des tiers, mais on n'installe pas tout le module
     // Tiers pour une fiche de prix de revient et deux numéros.
@@ -550,7 +550,7 @@ public static partial class Donnees
     }
 
     /// <summary>
-    /// Le même salarié vu d'un bulletin ou d'un contrat — v123.
+    /// Le même salarié vu d'un bulletin ou d'un contrat.
     /// <para>
     /// Même nom et même date d'entrée suffisent ; sinon le numéro de sécurité
     /// sociale, puis le numéro fiscal tranchent, et à défaut le nom seul.
@@ -579,7 +579,7 @@ public static partial class Donnees
     }
 
     // ---------------------------------------------------------------------
-    // 25. Bulletins de salaire, recadrés — v63
+    // Bulletins de salaire, recadrés
     //
     // Chaque ouvrier a son bulletin du mois : versé ou pas, cela reste un
     // paiement de salaire, pas un simple document comptable.

@@ -6,7 +6,7 @@ namespace DalsaLix.Services;
 public sealed record ContactEmail(string Nom, string? Role, string? Telephone, string? Email);
 
 /// <summary>
-/// Les données d’un message (GUIDE.md §5.4, §5.4.6, §12) : le sujet avec ses contacts et son
+/// Les données d’un message : le sujet avec ses contacts et son
 /// genre.
 /// </summary>
 public sealed record SujetEmail(
@@ -17,13 +17,13 @@ public sealed record SujetEmail(
     List<ContactEmail> Contacts,
     GenreSujet Genre = GenreSujet.Affaire);
 
-/// <summary>Un responsable à notifier ; sans email, non notifiable (GUIDE.md §12).
+/// <summary>Un responsable à notifier ; sans email, non notifiable.
 /// <c>Langue</c> choisit le modèle de son jeu ; « fr » par défaut.</summary>
 public sealed record ResponsableEmail(string Nom, string? Email, string Langue = "fr");
 
-/// <summary>Une action candidate avec son sujet (GUIDE.md §5.2, §5.4.6) : le jeu d’un bloc, le
+/// <summary>Une action candidate avec son sujet : le jeu d’un bloc, le
 /// sujet d’un message. <c>Responsables</c> : les responsables de fiche du sujet, part du jeu
-/// fixe de ses envois (GUIDE.md §7.3).</summary>
+/// fixe de ses envois.</summary>
 public sealed record ActionCandidate(
     int Id,
     int Version,

@@ -2,11 +2,11 @@ using DalsaLix.Models;
 
 namespace DalsaLix.Services;
 
-/// <summary>Écriture du rouge sur le relevé : numéros Gestor (M-CO.2) et mentions des pièces hors dossier (M-CO.9).</summary>
+/// <summary>Écriture du rouge sur le relevé : numéros Gestor et mentions des pièces hors dossier.</summary>
 public static class RougeReleve
 {
     /// <summary>
-    /// Ce que l'écriture attribuera au relevé (M-CO.9) : les pièces des règlements du mouvement,
+    /// Ce que l'écriture attribuera au relevé : les pièces des règlements du mouvement,
     /// dans leur ordre. Celles qui ont déjà un numéro le donnent à la mention ; les autres en
     /// reçoivent un nouveau, rendu dans `aDonner`.
     /// Rend la mention du rouge : les numéros joints par "+", ou "" s'il n'y a rien.

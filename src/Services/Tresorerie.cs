@@ -21,7 +21,7 @@ public static partial class Tresorerie
         s.LesAffaires.Where(a => a.Ouverte || a.Etape == EtapeAffaire.Signee);
 
     /// <summary>Solde de départ. Le saisi fait foi s'il est aussi récent que les corrections de
-    /// rapprochement — la revue CB travaille par-dessus, sans l'effacer (DECISIONS). L'origine dit
+    /// rapprochement — la revue CB travaille par-dessus, sans l'effacer. L'origine dit
     /// d'où vient le chiffre, affichée à côté du solde puisque c'est la seule base du prévisionnel.</summary>
     public static (decimal Montant, DateTime? Date, bool Saisi) Depart(IEnumerable<SoldeBancaire> soldes)
     {

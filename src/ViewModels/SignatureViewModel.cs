@@ -68,7 +68,7 @@ public partial class SignatureViewModel : ObservableObject
     public List<Chantier> Chantiers { get; }
 
     /// <summary>
-    /// Le chantier des travaux — un devis n'en ayant pas (§ 4.4) : l'existant,
+    /// Le chantier des travaux — un devis n'en ayant pas : l'existant,
     /// un nouveau créé en même temps que l'affaire gagnée, ou aucun (un quart
     /// d'intervention devenu gros chantier s'y rattache plus tard).
     /// </summary>

@@ -5,7 +5,7 @@ using DalsaLix;
 namespace DalsaLix.Views;
 
 /// <summary>
-/// La bande « Version de développement » (layout.md §7).
+/// La bande « Version de développement ».
 /// </summary>
 public partial class BandeauDev : Border
 {

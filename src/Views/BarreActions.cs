@@ -16,7 +16,7 @@ using CommunityToolkit.Mvvm.Input;
 namespace DalsaLix.Views;
 
 /// <summary>
-/// Le composant « barre des actions » (layout.md §4), partagé par toutes les vues.
+/// Le composant « barre des actions », partagé par toutes les vues.
 /// On pose <c>&lt;ns:BarreActionsFiche/&gt;</c> ou <c>&lt;ns:BarreActionsListe/&gt;</c> et ses
 /// boutons sont déjà là, câblés aux commandes du ViewModel par leur nom.
 ///
@@ -98,7 +98,7 @@ public abstract partial class BarreActions : StackPanel
     protected static Geometry? Dessin(string cle) =>
         Application.Current?.FindResource(cle) as Geometry;
 
-    // Un bouton portant le nom de l'action en regard de son dessin (layout.md §9).
+    // Un bouton portant le nom de l'action en regard de son dessin.
     protected Button Principal(string nom, string icone, string commande,
         StyledProperty<string?> tip)
     {
@@ -126,7 +126,7 @@ public abstract partial class BarreActions : StackPanel
         return b;
     }
 
-    // Le raccourci de clavier d'un bouton, rattaché à la fenêtre où il vit (§4) — le câblage
+    // Le raccourci de clavier d'un bouton, rattaché à la fenêtre où il vit — le câblage
     // commun à l'enregistrement et à l'impression.
     protected void Raccourci(Button bouton, Key touche)
     {
@@ -309,7 +309,7 @@ public class BarreActionsFiche : BarreActions
 
 /// <summary>
 /// La barre d'une LISTE : «Nouveau» est l'action principale, donc sous forme de bouton
-/// pilule avec son nom (layout.md §9) — on crée depuis la liste, le libellé dit quoi.
+/// pilule avec son nom — on crée depuis la liste, le libellé dit quoi.
 /// </summary>
 public class BarreActionsListe : BarreActions
 {

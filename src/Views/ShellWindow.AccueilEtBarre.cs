@@ -20,7 +20,7 @@ namespace DalsaLix.Views;
 public partial class ShellWindow : Window
 {
     /// <summary>
-    /// L'accueil sans dossier (DESIGN.md, motif 7) : un accueil vivant —
+    /// L'accueil sans dossier : un accueil vivant —
     /// aperçu de l'activité, accès rapides — plutôt qu'un bloc centré vide.
     /// </summary>
     private void ConstruireAccueil(IReadOnlyList<DalsaLix.Services.Fenetres.RubriqueMenu> rubriques)
@@ -71,8 +71,8 @@ public partial class ShellWindow : Window
             AccesRapides.Children.Add(acces);
         }
 
-        // Les rubriques reprennent les sections de la barre latérale
-        // (DESIGN.md §5.2) : chaque carte ouvre la première entrée active
+        // Les rubriques reprennent les sections de la barre latérale :
+        // chaque carte ouvre la première entrée active
         // de sa rubrique.
         RubriquesAccueil.Items.Clear();
         foreach (var rubriqueMenu in rubriques)
@@ -84,7 +84,7 @@ public partial class ShellWindow : Window
 
             Border badge = new()
             {
-                // Le badge suit le thème pied-de-barre (DESIGN.md §4.3.1) :
+                // Le badge suit le thème pied-de-barre :
                 // l'icône d'ivoire tomberait dans une pastille d'ivoire sur
                 // l'accueil clair.
                 Classes = { "pastilleIcone" },
@@ -393,7 +393,7 @@ public partial class ShellWindow : Window
         if (vm == null)
             // L'aperçu est relu à chaque retour à l'accueil.
             MajApercu();
-        BandeOnglets.IsVisible = shell.Onglets.Count > 0;          // DESIGN.md §4.9
+        BandeOnglets.IsVisible = shell.Onglets.Count > 0;
         ListeOnglets.IsVisible = shell.Onglets.Count > 1;
         // Le fil d'Ariane suit l'onglet.
         MajFilAriane();
@@ -435,7 +435,7 @@ public partial class ShellWindow : Window
 
     /// <summary>Une feuille (compte, kit de lancement, PDF, réglages) occupe
     /// le fond atténué et la carte blanche de son contenu ; fermée, le fond
-    /// s'efface (DESIGN.md §5.5, §5.8).</summary>
+    /// s'efface.</summary>
     private void MajFeuille()
     {
         var f = shell.Actif?.Feuille;

@@ -10,7 +10,7 @@ using DalsaLix.ViewModels;
 
 namespace DalsaLix.Views;
 
-/// <summary>Projection de trésorerie (S32). La grille fige le libellé et fait défiler
+/// <summary>Projection de trésorerie. La grille fige le libellé et fait défiler
 /// les périodes ; les colonnes sont bâties à partir du tableau produit côté service.</summary>
 public partial class TresorerieVue : FicheVue
 {
@@ -73,7 +73,7 @@ public partial class TresorerieVue : FicheVue
         }
     }
 
-    // -- Choix d'une case (S32 - Q19) ---------------------------------------
+    // -- Choix d'une case ---------------------------------------
 
     private void CaseChoisie(object? sender, DataGridCellPointerPressedEventArgs e)
     {
