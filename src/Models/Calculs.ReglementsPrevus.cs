@@ -7,7 +7,7 @@ public static partial class Calculs
 /// hors banque ni pointés sur le relevé. Le reste de la facture, que rien ne règle encore, n'en
 /// fait pas partie.
 /// </summary>
-public static IEnumerable<(DateTime Date, decimal Montant)> ReglementsPrevusMj(Document facture, DateTime depart, IEnumerable<Reglement> reglements)
+public static IEnumerable<(DateTime Date, decimal Montant)> ReglementsPrevus(Document facture, DateTime depart, IEnumerable<Reglement> reglements)
     => facture.Type != TypeDocument.Facture ? []
         : reglements.Where(r => r.FactureId == facture.Id && !Services.Tresorerie.Sorti(r, depart))
             .Select(r => (r.Date!.Value, r.Montant));

@@ -243,11 +243,9 @@ public partial class Document : ObservableObject
                 trouves.Add(prec);
             }
         }
-        var liste = new List<string>();
         // Distinct keeps the first occurrence of each number, so the order of the text is kept and
         // the first number can become the principal one.
-        liste.AddRange(trouves.Distinct());
-        return liste;
+        return trouves.Distinct().ToList();
     }
 
     /// <summary>Un numéro d'une lettre et six chiffres dont les deux premiers font 26 ou plus a perdu

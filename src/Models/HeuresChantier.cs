@@ -22,7 +22,7 @@ public partial class HeuresChantier : ObservableObject
     /// <summary>Marge en % du coût : ce qui est facturé = coût × (1 + Marge/100). 0 = pas de marge.</summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(CoutFacturable))] private decimal marge;
     [ObservableProperty] private string notes = "";
-    /// Lien vers le pointage de badge (PlanningEvent) — sert à dédupliquer les imports.
+    /// Lien vers le planning (Planning) — sert à dédupliquer les imports.
     public int? PlanningId { get; set; }
     /// <summary>
     /// Rounded to 2 decimals, e.g. 7.5 h × 23.333 = 174.9975 → 175.00; CoutFacturable then applies

@@ -133,16 +133,16 @@ public class MouvementBancaire
     {
         // Without a match or with an impossible date (31-02-2024), the line is left exactly as it
         // was, account included.
-        Match de = ReAchatCarte.Match(m.Libelle);
-        if (!de.Success
-            || !DateTime.TryParseExact($"{de.Groups[1].Value}-{de.Groups[2].Value}-{de.Groups[3].Value}",
+        Match achat = ReAchatCarte.Match(m.Libelle);
+        if (!achat.Success
+            || !DateTime.TryParseExact($"{achat.Groups[1].Value}-{achat.Groups[2].Value}-{achat.Groups[3].Value}",
                 "dd-MM-yyyy", null, DateTimeStyles.None, out DateTime date)) return;
         // The bank date must be saved into DateValeur before Date is overwritten, or it is lost.
         m.DateValeur = m.Date;
         m.Date = date;
         // Drops the whole matched prefix, trailing spaces included: "Fecha de operación:
         // 05-03-2024 SHOP" gives date 5 March 2024 and label "SHOP".
-        m.Libelle = m.Libelle[de.Length..].Trim();
+        m.Libelle = m.Libelle[achat.Length..].Trim();
         m.Compte = CompteCarte;
     }
 

@@ -16,7 +16,7 @@ public class Planning : ObservableObject
     /// <summary>
     /// The daily hours default to a full day of 8.
     /// </summary>
-    public decimal HeuresParJour { get; set; } = 8;
+    public decimal HeuresParJour { get; set; } = CalculsHeures.HeuresParJour;
     public string Notes { get; set; } = "";
     /// <summary>Le salarié travaille aussi le samedi et le dimanche sur cette
     /// période.</summary>

@@ -146,5 +146,5 @@ public partial class Reglement : ObservableObject
     }
 
     /// <summary>Les modes de règlement proposés.</summary>
-    public static readonly string[] Modes = ["Virement", "Chèque", "Espèces", "Carte bancaire", "Prélèvement", "Payé perso"];
+    public static readonly string[] Modes = ["Virement", "Chèque", Especes, "Carte bancaire", "Prélèvement", PayePerso];
 }

@@ -63,7 +63,7 @@ public static class AnnotationsPdf
             new PdfReal(x), new PdfReal(y), new PdfReal(x + largeur), new PdfReal(y + hauteur));
         // The /DA entry repeats the font and red of the appearance stream for readers that rebuild
         // the look from it.
-        annotation.Elements.SetString("/DA", "/HeBo " + N(taille) + " Tf 1 0 0 rg");
+        annotation.Elements.SetString("/DA", "/HeBo " + N(taille) + " Tf " + Rouge);
         annotation.Elements.SetInteger("/F", 4); // PdfAnnotationFlags.Print : trace sur papier
         annotation.Elements["/Border"] = new PdfArray(doc, new PdfInteger(0), new PdfInteger(0), new PdfInteger(0));
         PdfDictionary ap = new PdfDictionary(doc);

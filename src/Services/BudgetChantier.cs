@@ -25,7 +25,7 @@ public static class BudgetChantier
         var noms = categories.ToDictionary(c => c.Id, c => c.Nom);
 
         string NomCategorie(int? id) => id is int i && noms.TryGetValue(i, out var nom)
-            ? nom : "Sans catégorie";
+            ? nom : Depenses.SansCategorie;
 
         // Postes budgétaires du chantier.
         var budget = lignes.Where(b => b.ChantierId == ch.Id).ToList();
@@ -70,7 +70,7 @@ public static class BudgetChantier
                 { SansBudget = budget.Count == 0 };
             })
             .OrderBy(p => p.Categorie != T.Chantier_AchatBien)
-            .ThenBy(p => p.Categorie == "Sans catégorie") // « Sans catégorie » en fin de liste
+            .ThenBy(p => p.Categorie == Depenses.SansCategorie) // « Sans catégorie » en fin de liste
             .ThenBy(p => p.Categorie, StringComparer.CurrentCultureIgnoreCase)
             .ToList();
 

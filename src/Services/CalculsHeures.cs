@@ -107,8 +107,8 @@ public static class CalculsHeures
         var bs = bulletins.ToList();
         // Months come from both sources, so a month with hours but no payslip, or a payslip but no
         // hours, still gets a row. Null dates and periods are dropped by OfType.
-        var mois = hs.Where(h => h.SalarieId == salarieId).Select(h => (DateTime?)h.Date)
-            .Concat(bs.Where(b => b.SalarieId == salarieId && !b.PagaExtra).Select(b => (DateTime?)b.Periode))
+        var mois = hs.Where(h => h.SalarieId == salarieId).Select(h => h.Date)
+            .Concat(bs.Where(b => b.SalarieId == salarieId && !b.PagaExtra).Select(b => b.Periode))
             .OfType<DateTime>()
             .Select(Mois)
             .Distinct()
@@ -138,15 +138,15 @@ public static class CalculsHeures
             .OrderByDescending(b => b.Periode).ToList();
         // Periods are sorted newest first, so this is the latest monthly payslip; without one no
         // cost can be derived and null is returned.
-        var mois = ordres.FirstOrDefault(b => !b.PagaExtra);
-        if (mois == null) return null;
+        var mensuel = ordres.FirstOrDefault(b => !b.PagaExtra);
+        if (mensuel == null) return null;
         // The most recent extra payslip, of any month, counts twice a year; with none the extra
         // term is zero.
-        var juillet = ordres.FirstOrDefault(b => b.PagaExtra);
+        var extra = ordres.FirstOrDefault(b => b.PagaExtra);
         return new CoutRevient(
-            Math.Round((mois.CoutTotal * 12 + (juillet?.CoutTotal ?? 0) * 2) / HeuresPayeesParAn, 2,
+            Math.Round((mensuel.CoutTotal * 12 + (extra?.CoutTotal ?? 0) * 2) / HeuresPayeesParAn, 2,
                 MidpointRounding.AwayFromZero),
-            mois, juillet);
+            mensuel, extra);
     }
 
     // ------------------------------------------------------------------

@@ -63,9 +63,9 @@ public static class ChoixSocieteImport
     /// </summary>
     public static string? NifNormalise(string? nif)
     {
-        var famille = new string((nif ?? "").Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
+        var normalise = new string((nif ?? "").Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
         // The prefix is dropped only when more than nine characters remain, so a nine-character
         // number that itself begins with ES is kept whole.
-        return famille.StartsWith("ES") && famille.Length > 9 ? famille[2..] : famille;
+        return normalise.StartsWith("ES") && normalise.Length > 9 ? normalise[2..] : normalise;
     }
 }

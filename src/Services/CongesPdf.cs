@@ -47,18 +47,16 @@ public static class CongesPdf
         string Nombre(decimal x) => x.ToString("0.#", culture);
         string Signe(decimal x) => x.ToString("+0.#;-0.#;0", culture);
 
-        var s0 = s;
-        var annee0 = annee;
-        var jour = Conges.DateDuSolde(s0, aujourdhui ?? DateTime.Today);
+        var jour = Conges.DateDuSolde(s, aujourdhui ?? DateTime.Today);
         // The entitlement label names the evaluation date only inside the current year and before
         // 31 December. On 31 December itself, or for any other year, the plain label is used.
-        var actuel = jour.Year == annee0 && jour < new DateTime(annee0, 12, 31);
-        var absences = Donnees.Absences.Where(a => a.SalarieId == s0.Id).ToList();
-        var solde = Conges.Solde(s0, absences, annee, jour);
+        var actuel = jour.Year == annee && jour < new DateTime(annee, 12, 31);
+        var absences = Donnees.Absences.Where(a => a.SalarieId == s.Id).ToList();
+        var solde = Conges.Solde(s, absences, annee, jour);
 
         // Keeps every absence that touches the year, whatever the evaluation date, ordered by
         // start date.
-        var recus = absences.Where(a => Conges.JoursDansAnnee(a, annee0) > 0)
+        var recus = absences.Where(a => Conges.JoursDansAnnee(a, annee) > 0)
                             .OrderBy(a => a.Du).ToList();
 
         // Les jours comptés jusqu'au jour d'évaluation, avec le signe de leur effet sur le solde.

@@ -18,7 +18,7 @@ public static class Courriel
     internal static string Html(string corps)
     {
         // hauteur de ligne en pixels, reprise par l'attribut height et par le CSS du logo
-        const int h = 20;
+        const int hauteurLigne = 20;
         // Line endings are unified first so the "\n\n" search and the line count also work on CRLF
         // text, and trailing blank lines are trimmed so the last paragraph is never empty.
         string t = corps.Replace("\r\n", "\n").TrimEnd();
@@ -29,7 +29,7 @@ public static class Courriel
         // empty.
         string pastille = sep < 0 ? t : t[(sep + 2)..];
         // ~20 px par ligne, logo plafonné à 4 lignes
-        int les = Math.Min(pastille.Count(c => c == '\n') + 1, 4) * h - 4;
+        int hauteurLogo = Math.Min(pastille.Count(c => c == '\n') + 1, 4) * hauteurLigne - 4;
         // The text is HTML-encoded before links are found, so a link ends at whitespace or at the
         // start of a tag, and an encoded & stays valid inside href.
         string Bloc(string t) => Regex.Replace(
@@ -38,10 +38,10 @@ public static class Courriel
             m => $"<a href=\"{m.Value}\">{m.Value}</a>").Replace("\n", "<br>");
         // The logo height follows the pastille's line count. Two lines give 2 * 20 - 4 = 36 px,
         // and five or more lines are capped at 4 * 20 - 4 = 76 px.
-        return $"<div style=\"font-family:-apple-system,Helvetica,Arial,sans-serif;font-size:14px;line-height:{h}px\">{resume}" +
+        return $"<div style=\"font-family:-apple-system,Helvetica,Arial,sans-serif;font-size:14px;line-height:{hauteurLigne}px\">{resume}" +
                $"<table cellpadding=\"0\" cellspacing=\"0\" border=\"0\"><tr>" +
-               $"<td valign=\"middle\" style=\"padding-right:12px\"><img src=\"cid:logo\" alt=\"\" height=\"{les}\" style=\"display:block;height:{les}px;width:auto\"></td>" +
-               $"<td valign=\"middle\" style=\"line-height:{h}px\">{Bloc(pastille)}</td></tr></table></div>";
+               $"<td valign=\"middle\" style=\"padding-right:12px\"><img src=\"cid:logo\" alt=\"\" height=\"{hauteurLogo}\" style=\"display:block;height:{hauteurLogo}px;width:auto\"></td>" +
+               $"<td valign=\"middle\" style=\"line-height:{hauteurLigne}px\">{Bloc(pastille)}</td></tr></table></div>";
     }
 
     /// PNG et JPEG seulement, reconnus à leur signature.

@@ -73,7 +73,7 @@ public static class Depenses
         // Negative lines can push a share past 1.
         return f.Lignes
             .GroupBy(l => l.CategorieId ?? duDocument)
-            .Select(g => ((int?)g.Key, g.Sum(l => l.TotalHT) / total)).ToList();
+            .Select(g => (g.Key, g.Sum(l => l.TotalHT) / total)).ToList();
     }
 
     /// <summary>Le budget d'un devis par catégorie, au HT de ses lignes ventilées. Une part sans
@@ -225,7 +225,7 @@ public static class Depenses
                                                     IEnumerable<Categorie> categories,
                                                     IEnumerable<HeuresChantier> heures)
     {
-        var le = commandes.ToList(); var ls = documents.ToList(); var regs = reglements.ToList();
+        var cmds = commandes.ToList(); var docs = documents.ToList(); var regs = reglements.ToList();
         var cats = categories.ToList();
         var noms = cats.ToDictionary(c => c.Id, c => c.Nom);
         var cumuls = new Dictionary<string, Cumul>();
@@ -240,11 +240,11 @@ public static class Depenses
         decimal Regle(Document f) => regs.Where(r => r.FactureId == f.Id).Sum(r => r.Montant);
         // Les factures fournisseurs portées directement par le chantier, sans passer par une de ses
         // commandes : elles engagent ce qu'elles coûtent.
-        var commandesDuChantier = le.Where(c => c.ChantierId == ch.Id).Select(c => c.Id).ToHashSet();
+        var commandesDuChantier = cmds.Where(c => c.ChantierId == ch.Id).Select(c => c.Id).ToHashSet();
         // An invoice is excluded once any of its orders belongs to this job site, because the
         // order loop below will carry its share. Counting it here as well would engage and spend
         // it twice.
-        foreach (var f in ls.Where(d => d.ChantierId == ch.Id && d.Type == TypeDocument.Facture && d.Sens == Sens.Fournisseur
+        foreach (var f in docs.Where(d => d.ChantierId == ch.Id && d.Type == TypeDocument.Facture && d.Sens == Sens.Fournisseur
                                         && !d.CommandeIds.Any(commandesDuChantier.Contains)))
             foreach (var (cat, part) in PartsParCategorie(f))
                 PorterFacture(f, part, cat, true);
@@ -267,7 +267,7 @@ public static class Depenses
             if (!r.Factures.Contains(f)) r.Factures.Add(f);
         }
 
-        foreach (var cmd in le.Where(c => c.ChantierId == ch.Id))
+        foreach (var cmd in cmds.Where(c => c.ChantierId == ch.Id))
         {
             var r = cum(cmd.CategorieId);
             r.Commandes.Add(cmd);
@@ -279,12 +279,12 @@ public static class Depenses
             // go negative.
             r.Regle += reg; r.Reste -= reg;
             // Chaque facture de la commande, pour sa part, dans la catégorie de ses lignes ou de la commande...
-            foreach (var f in ls.Where(d => d.CommandeIds.Contains(cmd.Id)))
+            foreach (var f in docs.Where(d => d.CommandeIds.Contains(cmd.Id)))
                 foreach (var (cat, part) in PartsParCategorie(f, cmd.CategorieId))
-                    PorterFacture(f, Donnees.PartFacture(cmd, f, le) * part, cat);
+                    PorterFacture(f, Donnees.PartFacture(cmd, f, cmds) * part, cat);
             // ... et ce qui n'en est pas encore facturé, dans la dépense et dans le reste.
-            decimal facture = Donnees.MontantFacture(cmd, le, ls);
-            decimal factureTTC = Donnees.MontantFacture(cmd, le, ls, d => d.TotalTTC);
+            decimal facture = Donnees.MontantFacture(cmd, cmds, docs);
+            decimal factureTTC = Donnees.MontantFacture(cmd, cmds, docs, d => d.TotalTTC);
             // Only the uninvoiced remainder of the order counts toward spending, since the
             // invoices already added their share through PorterFacture. Math.Max keeps an
             // over-invoiced order from lowering the spending: an order of 1000 with 1200 invoiced
@@ -299,7 +299,7 @@ public static class Depenses
         // Les documents client du chantier : ses devis font le budget, ses factures émises le
         // facturé au client.
         var mainOeuvreId = cats.FirstOrDefault(c => c.MainOeuvre)?.Id;
-        foreach (var f in ls.Where(d => d.ChantierId == ch.Id && d.Sens == Sens.Client))
+        foreach (var f in docs.Where(d => d.ChantierId == ch.Id && d.Sens == Sens.Client))
             foreach (var (cat, part) in f.Lignes.SelectMany(l => l.PartsParCategorie(mainOeuvreId)))
             {
                 // A client line without its own category takes the document's category. When

@@ -335,7 +335,7 @@ public static partial class Donnees
 
         // The count of third parties before the lookup is the only way to tell a creation from a
         // match, since the call below returns either one.
-        var tiersCreés = TousLesTiers.Count;
+        var nombreTiersAvant = TousLesTiers.Count;
         if (Tiers(d.TiersId) == null)
         {
             // tiers inconnu de la fiche : retrouvé ou créé d'après le PDF
@@ -354,7 +354,7 @@ public static partial class Donnees
 
         d.Notes = AvecNoteDevise(d.Notes, p);
 
-        return TousLesTiers.Count > tiersCreés;
+        return TousLesTiers.Count > nombreTiersAvant;
     }
 
     /// <summary>

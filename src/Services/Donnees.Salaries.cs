@@ -421,8 +421,7 @@ public static partial class Donnees
         }
         // Appends only the fiches changed here that the caller did not already pass, each once, so
         // the same object is never written twice in one save.
-        fiches = [..fiches, ..maj.Distinct().Except(fiches).ToArray()];
-        return fiches;
+        return [..fiches, ..maj.Distinct().Except(fiches)];
     }
 
     /// <summary>
@@ -545,7 +544,7 @@ public static partial class Donnees
         var s = NouveauSalarie();
         (s.Nom, s.NumeroFiscal, s.NumeroSecuriteSociale) = (d.Salarie, d.Nif, d.Nss);
         // The seniority date from the payslip replaces today as the entry date when present.
-        if (d.Anciennete is { } dep) s.DateEntree = dep;
+        if (d.Anciennete is { } anciennete) s.DateEntree = anciennete;
         return s;
     }
 
@@ -593,11 +592,11 @@ public static partial class Donnees
     {
         // AddMonths(-1) on 31 March gives 28 or 29 February; only the year and month are kept, so
         // the period is always the 1st.
-        var ref_ = DateTime.Today.AddMonths(-1);
+        var moisPrecedent = DateTime.Today.AddMonths(-1);
         var b = new BulletinSalaire
         {
             Id = Stockage.NouvelId("bulletin"), SalarieId = salarieId,
-            Periode = new DateTime(ref_.Year, ref_.Month, 1),
+            Periode = new DateTime(moisPrecedent.Year, moisPrecedent.Month, 1),
         };
         Bulletins.Add(b);
         Signaler();
@@ -615,7 +614,7 @@ public static partial class Donnees
         // payslip gives 0.
         r.Montant = bulletin == null ? 0 : Math.Max(0, bulletin.Reste);
         // A payment for a payslip is dated on the last working day of its period.
-        if (bulletin?.Periode is { } ref_) r.Date = DernierJourOuvre(ref_);
+        if (bulletin?.Periode is { } periode) r.Date = DernierJourOuvre(periode);
         return r;
     }
 }

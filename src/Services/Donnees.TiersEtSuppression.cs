@@ -302,12 +302,12 @@ public static partial class Donnees
         var impots = ImpotsSociauxAJour([mois], Bulletins.ToList(), false);
         // Entries computed to zero with nothing paid are the ones to drop; anything that carries a
         // payment is kept even at zero.
-        var effectifs = impots.OfType<Impot>()
+        var aRetirer = impots.OfType<Impot>()
             .Where(i => i.Calcule && i.Montant == 0 && i.Regle == 0).ToList();
         // Entries that were never saved have nothing to delete and are simply left out of the
         // save.
-        foreach (var i in effectifs.Where(d => !EstNeuve(d))) Supprimer(i);
-        var aCreer = impots.Except(effectifs).ToArray();
+        foreach (var i in aRetirer.Where(d => !EstNeuve(d))) Supprimer(i);
+        var aCreer = impots.Except(aRetirer).ToArray();
         // Nothing is saved when no entry remains, which avoids an empty save.
         if (aCreer.Length > 0) EnregistrerOuAnnuler(aCreer);
     }

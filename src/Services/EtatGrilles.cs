@@ -191,7 +191,7 @@ public static class EtatGrilles
                 g.SelectedItems.Add(choisie);
         }
 
-        foreach (var parent in e.Depliees.Select(o => liste.IndexOf(o) is >= 0 and var i ? (object)liste[i] : null).OfType<object>())
+        foreach (var parent in e.Depliees.Select(o => liste.IndexOf(o) is >= 0 and var i ? liste[i] : null).OfType<object>())
         {
             // A row must be realized before its DataGridRow exists, so each parent is scrolled to
             // and laid out first.

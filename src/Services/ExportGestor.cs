@@ -44,12 +44,12 @@ public static class ExportGestor
         bool DansLeMois(DateTime? d) => d is { } x && x >= debut && x < fin;
 
         var factures = Donnees.Documents.Where(d => d is { Type: TypeDocument.Facture, Provisoire: false } && DansLeMois(d.Date))
-            .OrderBy(d => (DateTime?)d.Date).ThenBy(d => d.Id).ToList();
+            .OrderBy(d => d.Date).ThenBy(d => d.Id).ToList();
         var bulletins = Donnees.Bulletins.Where(b => DansLeMois(b.Periode))
-            .OrderBy(b => (DateTime?)b.Periode).ThenBy(b => b.Id).ToList();
+            .OrderBy(b => b.Periode).ThenBy(b => b.Id).ToList();
         var comptes = Donnees.ComptesCourants.Where(l => !l.Report && DansLeMois(l.Date))
-            .OrderBy(l => (DateTime?)l.Date).ThenBy(l => l.Id).ToList();
-        var impots = Donnees.Impots.Where(i => DansLeMois(i.Date)).OrderBy(i => (DateTime?)i.Date).ThenBy(i => i.Id).ToList();
+            .OrderBy(l => l.Date).ThenBy(l => l.Id).ToList();
+        var impots = Donnees.Impots.Where(i => DansLeMois(i.Date)).OrderBy(i => i.Date).ThenBy(i => i.Id).ToList();
         return new Calcul(debut, factures, bulletins, comptes, impots,
             factures.Where(Rapprochee).ToList(), bulletins.Where(Rapproche).ToList(), comptes.Where(Rapprochee).ToList(), impots.Where(Rapproche).ToList());
     }
@@ -221,7 +221,7 @@ public static class ExportGestor
             .Select(g => g.Key).ToList();
         var total = lignes.Count + facturesOk.Count + bulletinsOk.Count + comptesOk.Count + impotsOk.Count + releves.Count;
         var fait = 0;
-        void La(string texte) { annulation.ThrowIfCancellationRequested(); progression?.Invoke(fait++, total, texte); }
+        void Avancer(string texte) { annulation.ThrowIfCancellationRequested(); progression?.Invoke(fait++, total, texte); }
         progression?.Invoke(0, total, T.Exp_Numerotation);
         await Task.Delay(1); // la fenêtre se redessine avant le premier travail synchrone
         annulation.ThrowIfCancellationRequested();
@@ -262,7 +262,7 @@ public static class ExportGestor
         // 2) Les mouvements des relevés qui règlent ces pièces reçoivent leur marque
         foreach (var m in lignes)
         {
-            La($"{m.Date:dd/MM/yyyy} {m.Libelle}");
+            Avancer($"{m.Date:dd/MM/yyyy} {m.Libelle}");
             await Task.Delay(1);
             var marque = RougeReleve.Proposer(m, out var librement);
             if (marque != "")
@@ -276,7 +276,7 @@ public static class ExportGestor
 
         async Task Copier(object piece, string sousDossier, string numero, string nom, PdfJoint? pdf)
         {
-            La(numero + " " + nom);
+            Avancer(numero + " " + nom);
             if (pdf is null) { bilan.SansPdf.Add(numero + " " + nom); return; }
             var avant = await Task.Run(() => Stockage.LirePiece(pdf.Nom));
             byte[] apres;
@@ -302,7 +302,7 @@ public static class ExportGestor
         foreach (var id in releves)
         {
             var nom = Path.GetFileNameWithoutExtension(Stockage.NomRelevePdf(id));
-            La(nom);
+            Avancer(nom);
             var pdf = await Task.Run(() => Stockage.LireRelevePdf(id));
             // Le nom du relevé ne dit pas toujours le compte : ses mouvements tranchent — relevé de carte
             // si l'un d'eux vient de la carte

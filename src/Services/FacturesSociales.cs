@@ -56,7 +56,7 @@ public static class FacturesSociales
     {
         // Going to the first of the next month and stepping back one day handles 28-, 29-, 30- and
         // 31-day months alike.
-        var d = Mois(mois); d = d.AddMonths(1); return d.AddDays(-1);
+        return Mois(mois).AddMonths(1).AddDays(-1);
     }
 
     /// <summary>
@@ -66,14 +66,14 @@ public static class FacturesSociales
     {
         // For the fourth quarter, 1 October plus 3 months is 1 January of the next year. Stepping
         // back one day gives 31 December.
-        var d = Trimestre(mois); d = d.AddMonths(3); return d.AddDays(-1);
+        return Trimestre(mois).AddMonths(3).AddDays(-1);
     }
 
     /// <summary>L'échéance légale de la SS d'un mois : la fin du mois suivant.</summary>
-    public static DateTime EcheanceSs(DateTime mois) { var d = Mois(mois); d = d.AddMonths(2); return d.AddDays(-1); }
+    public static DateTime EcheanceSs(DateTime mois) => Mois(mois).AddMonths(2).AddDays(-1);
 
     /// <summary>L'échéance légale de l'IRPF d'un trimestre : le 20 du mois qui suit le trimestre.</summary>
-    public static DateTime EcheanceIrpf(DateTime mois) { var d = Trimestre(mois); d = d.AddMonths(3); return d.AddDays(19); }
+    public static DateTime EcheanceIrpf(DateTime mois) => Trimestre(mois).AddMonths(3).AddDays(19);
 
     /// <summary>Le total des cotisations du mois — parts salariale et patronale, primes comprises.</summary>
     public static decimal MontantSs(IEnumerable<BulletinSalaire> bulletins, DateTime mois)

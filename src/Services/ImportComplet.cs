@@ -119,8 +119,8 @@ public static partial class ImportComplet
         bilan.Append("\n" + Langues.F(T.Tout_TitreDepenses, depenses.Count) + "\n");
         // Duplicates found by name during the import are added to those skipped before sorting,
         // giving one total.
-        var enBase2 = connus.Count + resultats.Count(x => x.Probleme == T.Pdf_DejaNom);
-        if (enBase2 > 0) bilan.Append(Langues.F(T.Pdf_DejaNomCompte, enBase2).TrimStart('\n') + "\n");
+        var dejaEnBase = connus.Count + resultats.Count(x => x.Probleme == T.Pdf_DejaNom);
+        if (dejaEnBase > 0) bilan.Append(Langues.F(T.Pdf_DejaNomCompte, dejaEnBase).TrimStart('\n') + "\n");
         // Results already known by content are left out of the per-section counts; the rest are
         // grouped by the kind of record they produced.
         foreach (var (section, n) in resultats.Where(x => x.Fiche != null && !x.Probleme.StartsWith(T.Pdf_DejaPref))

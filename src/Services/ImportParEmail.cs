@@ -23,10 +23,10 @@ public static partial class ImportParEmail
 
     private static string? AdresseUnique(MimeMessage m)
     {
-        var as_ = m.From.Mailboxes.ToList();
+        var expediteurs = m.From.Mailboxes.ToList();
         // A From with zero or several mailboxes, or an empty address, yields null, and the mail is
         // treated as having no sender.
-        return as_.Count == 1 ? as_[0].Address is { Length: > 0 } a ? a : null : null;
+        return expediteurs.Count == 1 ? expediteurs[0].Address is { Length: > 0 } a ? a : null : null;
     }
 
     /// <summary>Le serveur a authentifié ce mail: DMARC passé.</summary>

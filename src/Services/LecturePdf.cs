@@ -91,12 +91,12 @@ public static class LecturePdf
             var taux = doc.RootElement.GetProperty("rates").GetProperty(devise).GetDecimal();
             // The service may quote a previous business day. The date it returns is kept, so the
             // note shows the rate's real date rather than the invoice date.
-            var date2 = DateTime.ParseExact(
+            var jourCote = DateTime.ParseExact(
                 doc.RootElement.GetProperty("date").GetString()!, "yyyy-MM-dd",
                 CultureInfo.InvariantCulture);
             // A zero or negative rate is treated as not found, which keeps the division in
             // Convertir away from zero.
-            return taux > 0 ? (taux, date2) : null;
+            return taux > 0 ? (taux, jourCote) : null;
         }
         catch (Exception e) when (
             e is HttpRequestException or TaskCanceledException

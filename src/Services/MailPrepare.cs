@@ -46,20 +46,20 @@ public static class MailPrepare
     public static string EcrireEml(string a, string objet, string corps,
         IReadOnlyList<string> fichiers, string dossier)
     {
-        var oeuvre = new MimeMessage { Subject = objet };
+        var message = new MimeMessage { Subject = objet };
         // Parse throws on a malformed address, so an invalid recipient fails before anything is
         // written.
-        oeuvre.To.Add(MailboxAddress.Parse(a));
+        message.To.Add(MailboxAddress.Parse(a));
         // X-Unsent makes clients open the file as a draft to edit and send, not as a received
         // message.
-        oeuvre.Headers.Add("X-Unsent", "1");
-        var recit = new BodyBuilder { TextBody = corps };
+        message.Headers.Add("X-Unsent", "1");
+        var contenu = new BodyBuilder { TextBody = corps };
         foreach (var f in fichiers)
-            recit.Attachments.Add(f);
-        oeuvre.Body = recit.ToMessageBody();
+            contenu.Attachments.Add(f);
+        message.Body = contenu.ToMessageBody();
         Directory.CreateDirectory(dossier);
         var chemin = Path.Combine(dossier, "TelvavelERP.eml");
-        oeuvre.WriteTo(chemin);
+        message.WriteTo(chemin);
         return chemin;
     }
 

@@ -105,15 +105,15 @@ public static partial class MessagesSite
     {
         // Every language shares the same signature block, and the site link carries the visitor's
         // language.
-        string adresse = $"{Societe}\n{Destinataire}\n+34 600 000 000\nhttps://telvavel.example/?lang={m.Langue}";
+        string signature = $"{Societe}\n{Destinataire}\n+34 600 000 000\nhttps://telvavel.example/?lang={m.Langue}";
         return m.Langue switch
         {
             "es" => ("Su solicitud de contacto - Telvavel Invest SL",
-                $"Buenos días:\n\nGracias, hemos recibido su solicitud de contacto. Nuestro equipo se pondrá en contacto con usted lo antes posible.\n\nUn saludo,\n\n{adresse}"),
+                $"Buenos días:\n\nGracias, hemos recibido su solicitud de contacto. Nuestro equipo se pondrá en contacto con usted lo antes posible.\n\nUn saludo,\n\n{signature}"),
             "en" => ("Your contact request - Telvavel Invest SL",
-                $"Hello,\n\nThank you, we have received your contact request. Our team will get back to you as soon as possible.\n\nKind regards,\n\n{adresse}"),
+                $"Hello,\n\nThank you, we have received your contact request. Our team will get back to you as soon as possible.\n\nKind regards,\n\n{signature}"),
             _ => ("Votre demande de contact - Telvavel Invest SL",
-                $"Bonjour,\n\nMerci, nous avons bien reçu votre demande de contact. Nos équipes vous contacteront le plus rapidement possible.\n\nCordialement,\n\n{adresse}")
+                $"Bonjour,\n\nMerci, nous avons bien reçu votre demande de contact. Nos équipes vous contacteront le plus rapidement possible.\n\nCordialement,\n\n{signature}")
         };
     }
 
@@ -240,7 +240,7 @@ public static partial class MessagesSite
         Action<int, IReadOnlyList<string>, string, string, string, bool> envoyer, Action<string> journal)
     {
         // Collects anomalies. Normal results go to journal.
-        var passage = new List<string>();
+        var anomalies = new List<string>();
         int nb = 0;
         try
         {
@@ -261,7 +261,7 @@ public static partial class MessagesSite
                 {
                     var m = Lire(BaseGeo.Curl(o, BaseGeo.Sftp(o, dossier + "/" + nom)));
                     // The file is left in place and reported, but not counted.
-                    if (m == null) { passage.Add($"{nom} : message illisible, laissé chez OVH."); continue; }
+                    if (m == null) { anomalies.Add($"{nom} : message illisible, laissé chez OVH."); continue; }
                     var r = Enregistrer(c, societeId.Value, m);
                     // An AffaireId of 0 means the request was already on record. No emails are
                     // sent and the file is only deleted.
@@ -279,7 +279,7 @@ public static partial class MessagesSite
                         }
                         catch (Exception e)
                         {
-                            passage.Add($"{nom} : email à {string.Join(", ", destinataires)} non envoyé ({e.Message}).");
+                            anomalies.Add($"{nom} : email à {string.Join(", ", destinataires)} non envoyé ({e.Message}).");
                         }
                         var remerciement = false;
                         try
@@ -291,7 +291,7 @@ public static partial class MessagesSite
                         }
                         catch (Exception e)
                         {
-                            passage.Add($"{nom} : remerciement à {m.Email} non envoyé ({e.Message}).");
+                            anomalies.Add($"{nom} : remerciement à {m.Email} non envoyé ({e.Message}).");
                         }
                         // The trace note is written only when sending didn't throw.
                         if (remerciement)
@@ -313,15 +313,15 @@ public static partial class MessagesSite
                 {
                     // Only I/O, database and invalid-operation errors are caught, and the file
                     // stays on the server to be retried. Any other exception leaves Passer.
-                    passage.Add(nom + " : " + e.Message);
+                    anomalies.Add(nom + " : " + e.Message);
                 }
             }
         }
         catch (Exception e) when (e is IOException or Npgsql.NpgsqlException or InvalidOperationException)
         {
             // A listing or lookup failure ends the run. Files already handled stay counted in nb.
-            passage.Add(e.Message);
+            anomalies.Add(e.Message);
         }
-        return new(nb, passage);
+        return new(nb, anomalies);
     }
 }

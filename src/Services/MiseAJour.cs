@@ -156,7 +156,7 @@ public static class MiseAJour
         try
         {
             using var delai = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-            return await Http.GetStringAsync("https://updates.example/DalsaLix/nouveautes.json", delai.Token);
+            return await Http.GetStringAsync(Site + "nouveautes.json", delai.Token);
         }
         catch (Exception exception) when (exception is HttpRequestException or OperationCanceledException)
         {

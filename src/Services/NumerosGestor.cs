@@ -20,7 +20,7 @@ namespace DalsaLix.Services;
 public static class NumerosGestor
 {
     /// <summary>La série d'une pièce.</summary>
-    public static char Serie(Document d) => d.Sens == (Sens?)Sens.Client
+    public static char Serie(Document d) => d.Sens == Sens.Client
         ? 'F' : 'A';
 
     /// <summary>La série d'une échéance d'impôt.</summary>

@@ -87,7 +87,7 @@ public static class OrbitesCiel
     {
         var etapes = new List<string>();
 
-        void D(string texte)
+        void Noter(string texte)
         {
             var ligne = horloge().ToString("HH:mm:ss", CultureInfo.InvariantCulture) + "  " + texte;
             etapes.Add(ligne);
@@ -121,7 +121,7 @@ public static class OrbitesCiel
                 // full interval too, so a failing source is not hit on every run.
                 if (File.Exists(marqueur) && DateTime.UtcNow - File.GetLastWriteTimeUtc(marqueur) < t.Ecart)
                 {
-                    D($"{t.Nom} : dernier essai il y a moins de {t.Ecart.TotalHours:0} h, rien à faire.");
+                    Noter($"{t.Nom} : dernier essai il y a moins de {t.Ecart.TotalHours:0} h, rien à faire.");
                     continue;
                 }
                 // The marker is touched before the download, so even an attempt that throws counts
@@ -140,14 +140,14 @@ public static class OrbitesCiel
                     File.WriteAllText(local, texte, new UTF8Encoding(false));
 
                     Envoyer(acces(), local, t.Nom);
-                    D($"{t.Nom} : mis à jour ({texte.Split('\n').Count(l => l.Trim().Length > 0)} lignes).");
+                    Noter($"{t.Nom} : mis à jour ({texte.Split('\n').Count(l => l.Trim().Length > 0)} lignes).");
                 }
                 catch (Exception e)
                 {
                     // Any failure turns the whole run into a failure, and the e-mail is built from
                     // that outcome.
                     ok = false;
-                    D($"{t.Nom} : ÉCHEC : {e.Message}");
+                    Noter($"{t.Nom} : ÉCHEC : {e.Message}");
                 }
             }
         }

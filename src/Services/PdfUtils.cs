@@ -54,11 +54,11 @@ public static class FichePdf
         return (pdf, surLogo);
     }
 
-    private static void Section(QuestPDF.Fluent.ColumnDescriptor page, SectionPdf s, string vide)
+    private static void Section(QuestPDF.Fluent.ColumnDescriptor colonne, SectionPdf s, string vide)
     {
         // EnsureSpace(80) moves the section to the next page when less than 80 points remain, so a
         // title never sits alone at the foot of a page.
-        page.Item().EnsureSpace(80).Column(col =>
+        colonne.Item().EnsureSpace(80).Column(col =>
         {
             col.Spacing(10);
             if (s.Titre != "")

@@ -74,8 +74,8 @@ public static class PositionsFenetres
             .Select(c => new Colonne(c.DisplayIndex, c.Width.IsAbsolute ? c.Width.Value : null)).ToList());
         if (grilles.Count == 0) return;
         // Les grilles absentes cette fois (un onglet jamais ouvert) gardent ce qu'elles avaient.
-        var vues = Lues.Vues.TryGetValue(cle, out var avant) ? avant : Lues.Vues[cle] = [];
-        foreach (var (nom, colonnes) in grilles) vues[nom] = colonnes;
+        var retenues = Lues.Vues.TryGetValue(cle, out var avant) ? avant : Lues.Vues[cle] = [];
+        foreach (var (nom, colonnes) in grilles) retenues[nom] = colonnes;
         Ecrire();
     }
 

@@ -100,7 +100,7 @@ public static class RechercheGlobale
             .Select( c => Res( c.Nom, c.NomClient, c.DateOuverture, c.PrixVentePrevu, c ) ) );
 
         // Devis, puis factures clients et fournisseurs — chacun un groupe.
-        foreach( var( type, sens, groupe, ordre, ouvert ) in new[]
+        foreach( var( type, sens, groupe, ordre, module ) in new[]
         {
             ( TypeDocument.Devis,   null,            T.Rch_Devis,             4, Module.Clients ),
             ( TypeDocument.Facture, (Sens?)Sens.Client,      T.Rch_FacturesClients,   5, Module.Clients ),
@@ -108,7 +108,7 @@ public static class RechercheGlobale
         } )
         {
             // A null direction, used for quotes, keeps documents of either direction.
-            Groupe( groupe, ordre, Modules.Ouvert( ouvert ), Donnees.Documents
+            Groupe( groupe, ordre, Modules.Ouvert( module ), Donnees.Documents
                 .Where( d => d.Type == type && ( sens is not { } s || d.Sens == s )
                     && Correspond( d.Date, [d.TotalTTC], d.Numero, d.NumerosGestorTexte, NomTiers( d.TiersId ),
                         d.Objet, d.Notes, Noms( d.PiecesJointes ),

@@ -33,9 +33,9 @@ public static partial class ReleveCartePdf
                 && ReMontant().IsMatch(c[0].Texte)
                 && ReMontant().IsMatch(c[1].Texte)
                 && Date(c[2].Texte) is not null);
-        var cumulGeneral = fin is null ? (DateTime?)null : Date(fin[2].Texte);
+        var dateValeurDefaut = fin is null ? (DateTime?)null : Date(fin[2].Texte);
         List<MouvementBancaire> mouvements = [];
-        int annules = 0;
+        int avances = 0;
         decimal totalMois = 0, total = 0;
         string? carte = null;
         MouvementBancaire? dernier = null;
@@ -117,8 +117,8 @@ public static partial class ReleveCartePdf
             {
                 continue;
             }
-            var facture = Date(cellules[0].Texte);
-            if (facture is null || !ReMontant().IsMatch(cellules[^1].Texte))
+            var dateOperation = Date(cellules[0].Texte);
+            if (dateOperation is null || !ReMontant().IsMatch(cellules[^1].Texte))
             {
                 continue;
             }
@@ -131,27 +131,27 @@ public static partial class ReleveCartePdf
             {
                 // Une avance de paiement compte dans les totaux mais n'est
                 // pas reprise comme opération.
-                annules++;
+                avances++;
                 dernier = null;
                 continue;
             }
             // Cells between the label and the amount, such as a foreign currency, go in
             // parentheses in the label.
-            string divise = string.Join(" ", cellules.Skip(2).SkipLast(1).Select(x => Nettoyer(x.Texte)));
+            string devise = string.Join(" ", cellules.Skip(2).SkipLast(1).Select(x => Nettoyer(x.Texte)));
             // A debit on the card becomes a negative movement. "45,99-" is a credit and gives
             // +45.99.
-            decimal signe = -montantOp;
+            decimal montantSigne = -montantOp;
             // For example "CB|1234|20210918|-45.99"; the counter then appends "|1", "|2" and so on
             // for identical purchases.
-            string cle = $"CB|{carte}|{facture.Value:yyyyMMdd}|{signe.ToString(CultureInfo.InvariantCulture)}";
+            string cle = $"CB|{carte}|{dateOperation.Value:yyyyMMdd}|{montantSigne.ToString(CultureInfo.InvariantCulture)}";
             compteurs[cle] = compteurs.GetValueOrDefault(cle) + 1;
             dernier = new MouvementBancaire
             {
                 Compte = "Carte bancaire",
-                Date = facture,
-                DateValeur = cumulGeneral,
-                Montant = signe,
-                Libelle = libelle + (divise == "" ? "" : $" ({divise})") + $" ••{carte}",
+                Date = dateOperation,
+                DateValeur = dateValeurDefaut,
+                Montant = montantSigne,
+                Libelle = libelle + (devise == "" ? "" : $" ({devise})") + $" ••{carte}",
                 Reference = "",
                 Cle = $"{cle}|{compteurs[cle]}",
             };
@@ -166,11 +166,11 @@ public static partial class ReleveCartePdf
         }
         // Rien d'exploitable est une anomalie, sauf si toutes les
         // opérations du relevé étaient des avances de paiement.
-        if (mouvements.Count == 0 && annules == 0)
+        if (mouvements.Count == 0 && avances == 0)
         {
             throw new FormatException(T.Ban_AucunCompte);
         }
-        return new ReleveCarte.Lecture(mouvements, annules);
+        return new ReleveCarte.Lecture(mouvements, avances);
     }
 
     /// <summary>

@@ -76,18 +76,18 @@ public static class RendezVous
         var heure = r.Debut.ToString("HH:mm", CultureInfo.InvariantCulture);
         // Any type other than cancellation or reminder falls back to the confirmation texts.
         var clef = type is TypeEnvoiRdv.Annulation ? "annulation" : type is TypeEnvoiRdv.Rappel ? "rappel" : "confirmation";
-        string olt(string cle, params object[] args) => AvertissementsTextes.T(langue, cle, args);
+        string Traduit(string cle, params object[] args) => AvertissementsTextes.T(langue, cle, args);
         var c = new System.Text.StringBuilder()
-            .AppendLine(olt("rdv.intro." + clef)).AppendLine()
+            .AppendLine(Traduit("rdv.intro." + clef)).AppendLine()
             .AppendLine(r.Motif)
-            .AppendLine(olt("rdv.quand", date, heure, Duree(r.Duree)));
+            .AppendLine(Traduit("rdv.quand", date, heure, Duree(r.Duree)));
         // An empty place or signatory leaves its line out of the body.
-        if (r.Lieu != "") c.AppendLine(olt("rdv.lieu", r.Lieu));
-        c.AppendLine().AppendLine(olt("rdv.salut")).AppendLine();
+        if (r.Lieu != "") c.AppendLine(Traduit("rdv.lieu", r.Lieu));
+        c.AppendLine().AppendLine(Traduit("rdv.salut")).AppendLine();
         if (r.Signataire != "") c.AppendLine(r.Signataire);
         // The link language is restricted to es or en; any other language code sends French.
         c.AppendLine(r.NomSociete).AppendLine($"https://telvavel.example/?lang={(langue is "es" or "en" ? langue : "fr")}");
-        return (olt("rdv.objet." + clef, date, heure, r.NomSociete), c.ToString());
+        return (Traduit("rdv.objet." + clef, date, heure, r.NomSociete), c.ToString());
     }
 
     /// <summary>Durée en heures lisible : 0,5 → "0 h 30", 2 → "2 h", 1,5 → "1 h 30"</summary>

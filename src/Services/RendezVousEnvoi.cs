@@ -18,15 +18,15 @@ public static class RendezVousEnvoi
         // The old state counts as a live appointment only if it had a time and was not closed; a
         // null snapshot (unsaved note) is never active.
         bool active = avant is { Heure: not null } && !avant.Cloturee;
-        bool dns = apres is { EstRendezVous: true, Cloturee: false };
+        bool activeApres = apres is { EstRendezVous: true, Cloturee: false };
         var respAprès = apres.ResponsableIds.Distinct().ToList();
         var salAprès = apres.SalarieIds.Distinct().ToList();
         var rien = Array.Empty<int>();
 
-        if (!active) return dns ? new(TypeEnvoiRdv.Confirmation, respAprès, rien, salAprès, rien) : EnvoiRdv.Rien;
+        if (!active) return activeApres ? new(TypeEnvoiRdv.Confirmation, respAprès, rien, salAprès, rien) : EnvoiRdv.Rien;
         // Removing the time from an appointment that was today or earlier sends nothing; otherwise
         // everyone on the old guest list gets a cancellation.
-        if (!dns) return apres.HeureRdv != null && (avant.Date == null || avant.Date.Value.Date <= aujourdhui.Date) ? EnvoiRdv.Rien
+        if (!activeApres) return apres.HeureRdv != null && (avant.Date == null || avant.Date.Value.Date <= aujourdhui.Date) ? EnvoiRdv.Rien
             : new(TypeEnvoiRdv.Annulation, rien, avant.Responsables, rien, avant.Salaries);
 
         var respPerdus = avant.Responsables.Except(respAprès).ToList();

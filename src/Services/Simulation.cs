@@ -193,7 +193,7 @@ public static class Simulation
             for (int i = 0; i < payes; i++)
                 yield return nouveau(FacturesSociales.FinSs(mois), Rubrique.Salaires, -net);
             yield return nouveau(FacturesSociales.EcheanceSs(mois), Rubrique.SecuriteSociale,
-                -Calculs.Arrondi(brut * (decimal)14 / 12 * (patronal + salarial)));
+                -Calculs.Arrondi(brut * 14 / 12 * (patronal + salarial)));
             var trimestre = FacturesSociales.Trimestre(mois);
             // Withheld tax is added up per quarter and paid once per quarter. June and December
             // count twice because two pays fall in those months.
@@ -248,10 +248,10 @@ public static class Simulation
         };
         List<MouvementPrevu> Mis(List<MouvementPrevu> m, Sources s, Scenario[] sc) => Appliquer(m, sc, s, depart, fin);
         string Qui(IEnumerable<MouvementPrevu> l) => string.Join(" / ", l.Select(m => $"{m.Date:dd/MM/yy} {m.Rubrique} {m.Montant} « {m.Remarque} »"));
-        Hypothese Embauche(DateTime? depart_ = null, decimal brut = 2000) => new()
+        Hypothese Embauche(DateTime? sortie = null, decimal brut = 2000) => new()
         {
             Type = TypeHypothese.Embauche, Libelle = "Pedro", Montant = brut, Date = new DateTime(2027, 5, 10),
-            DateFin = depart_, TauxPatronal = 31.5m, TauxSalarial = 6.5m, TauxIrpf = 12,
+            DateFin = sortie, TauxPatronal = 31.5m, TauxSalarial = 6.5m, TauxIrpf = 12,
         };
         Hypothese Decaler(int jours, int id = 7) => new() { Type = TypeHypothese.Decaler, Jours = jours, DocumentId = id };
 
@@ -332,13 +332,13 @@ public static class Simulation
             new Hypothese { Type = TypeHypothese.Embauche, Montant = 2000, Date = new DateTime(2027, 1, 10) })]);
 
         // The starting cash is a single bank balance of 1000 on the start date.
-        var ptre = new Tresorerie.Sources([], [], [], [], [], [], [], [new SoldeBancaire("A", depart, 1000)], [], null, null, null);
-        Tresorerie.Calculer(ptre, depart, null, false);
-        var reparti = Tresorerie.Calculer(ptre, depart, [Une("Camion",
+        var sources = new Tresorerie.Sources([], [], [], [], [], [], [], [new SoldeBancaire("A", depart, 1000)], [], null, null, null);
+        Tresorerie.Calculer(sources, depart, null, false);
+        var reparti = Tresorerie.Calculer(sources, depart, [Une("Camion",
             new Hypothese { Type = TypeHypothese.Ponctuelle, Montant = -50000, Date = depart.AddDays(14) })], false);
-        var sim = reparti.Lignes.Single(l => l.Nom == T.Tre_SoldeFinSansSimulation).Montants;
+        var soldeSansSimulation = reparti.Lignes.Single(l => l.Nom == T.Tre_SoldeFinSansSimulation).Montants;
         var trouve = reparti.Lignes.Single(l => l.Nom == T.Tre_SoldeFin).Montants;
-        _ = Tresorerie.Calculer(ptre, depart, [Une("Arras",
+        _ = Tresorerie.Calculer(sources, depart, [Une("Arras",
             new Hypothese { Type = TypeHypothese.Ponctuelle, Montant = 170000, Date = depart.AddDays(14) })], false)
             .Lignes.FindIndex(l => l.Scenario == "Arras");
     }

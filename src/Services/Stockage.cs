@@ -220,7 +220,7 @@ public static class Stockage
         var effacees = aSupprimer?.ToList() ?? [];
         // Proprio is the index of the owning fiche in fichesAEnvoyer, not its Id. A new fiche can
         // still share an Id with a fiche from another table, so the index is what identifies it.
-        var pièces = fichesAEnvoyer
+        var piecesAEnvoyer = fichesAEnvoyer
             .SelectMany((f, i) => (pieces?.Invoke(f) ?? [])
                 .Select(p => new { Proprio = i, p.Nom, p.Designation, p.Contenu }))
             .ToList();
@@ -231,7 +231,7 @@ public static class Stockage
             societeId,
             fiches = Enveloppes(liste),
             parentsNeufs = Enveloppes(neufs),
-            pieces = pièces,
+            pieces = piecesAEnvoyer,
             aSupprimer = Enveloppes(effacees),
         }, Parmi(fichesAEnvoyer.Concat(effacees)))!;
         // If "versions" or "numeros" is missing from the reply, this throws. Both arrays must have

@@ -14,7 +14,7 @@ public static partial class Tresorerie
     {
         // Amounts the scenario reuses; net is the deposit invoiced against quote 10, and the
         // reglement of 3000 matches it.
-        var net = 3000; var ecrit = 12000; var nouvellesFct = 18000; var salaires = 5000;
+        var net = 3000; var ecrit = 12000; var prixDevisRemplacant = 18000; var montantEstime = 5000;
         var hta = 50m; var ttc = 500m; var fonc = 2000m;
 
         // The test's shared context: its dates, the affaires list the helpers add to, and the
@@ -52,7 +52,7 @@ public static partial class Tresorerie
         Recettes(Source(b.affaires, [pr]), b.depart, b.fin).Single();
 
         var rd = new Document { Id = 21, AffaireId = 20, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Envoyé",
-            Date = new DateTime(2026, 10, 15), Lignes = [new Ligne { Quantite = 1, PrixUnitaire = nouvellesFct, TauxTva = 0 }] };
+            Date = new DateTime(2026, 10, 15), Lignes = [new Ligne { Quantite = 1, PrixUnitaire = prixDevisRemplacant, TauxTva = 0 }] };
         // A replaced quote alongside its replacement rd, restored to Envoyé afterwards so later
         // checks see it.
         pr.Statut = "Remplacé";
@@ -60,7 +60,7 @@ public static partial class Tresorerie
         pr.Statut = "Envoyé";
 
         AffaireDe(pr, b.affaires).ClientExistant = true;
-        b.affaires.Add(new Affaire { Id = 25, Etape = EtapeAffaire.Nouvelle, MontantEstime = salaires, PourcentageReussite = 20,
+        b.affaires.Add(new Affaire { Id = 25, Etape = EtapeAffaire.Nouvelle, MontantEstime = montantEstime, PourcentageReussite = 20,
             DateDebutPrevue = new DateTime(2027, 3, 1) });
         // The Id 25 affaire is removed at once, so the next receipt count again covers only quote
         // 20.

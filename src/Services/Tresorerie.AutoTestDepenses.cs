@@ -27,8 +27,8 @@ public static partial class Tresorerie
         DepensesPrevues(Jeu([Recurrente(1, 50, new DateTime(2026, 8, 5), 80m, 1, 5)], [fournisseur], null, null, null, null), depart, fin)
             .Where(m => m.Rubrique == Rubrique.ChargesRecurrentes && m.Element is Tiers).ToList();
 
-        BulletinSalaire BAvec(int id, DateTime mois, bool extra, decimal nif, decimal nom, decimal non, decimal irpf) => new()
-        { Id = id, SalarieId = 1, Periode = mois, PagaExtra = extra, NetAPayer = nif, CotisationsSalariales = nom, CotisationsPatronales = non, RetenueIrpf = irpf };
+        BulletinSalaire BAvec(int id, DateTime mois, bool extra, decimal net, decimal cotisationsSalariales, decimal cotisationsPatronales, decimal irpf) => new()
+        { Id = id, SalarieId = 1, Periode = mois, PagaExtra = extra, NetAPayer = net, CotisationsSalariales = cotisationsSalariales, CotisationsPatronales = cotisationsPatronales, RetenueIrpf = irpf };
         // The exit date falls inside the forecast window, so salaries after it should not be
         // projected.
         Salarie sal = new() { Id = 1, DateEntree = new DateTime(2020, 1, 1), DateSortie = new DateTime(2027, 2, 15) };
@@ -40,13 +40,13 @@ public static partial class Tresorerie
 
         // Employee 2 joins on the last day of June and employee 3 mid-September, so their first
         // months are partial.
-        var sal3n = new Salarie { Id = 2, DateEntree = new DateTime(2026, 6, 30) };
-        var sal3in = new Salarie { Id = 3, DateEntree = new DateTime(2026, 9, 16) };
+        var salarie2 = new Salarie { Id = 2, DateEntree = new DateTime(2026, 6, 30) };
+        var salarie3 = new Salarie { Id = 3, DateEntree = new DateTime(2026, 9, 16) };
         var bss3 = new List<BulletinSalaire> { new() { Id = 10, SalarieId = 2, Periode = new DateTime(2026, 6, 1), PagaExtra = true, NetAPayer = 10m },
             new() { Id = 11, SalarieId = 2, Periode = new DateTime(2026, 10, 1), NetAPayer = 1800m },
             new() { Id = 12, SalarieId = 3, Periode = new DateTime(2026, 10, 1), NetAPayer = 1800m } };
         var payes3 = new List<Reglement> { new() { BulletinId = 11, Montant = 1800m }, new() { BulletinId = 12, Montant = 1800m } };
-        DepensesPrevues(Jeu(null, null, null, bss3, [sal3n, sal3in], payes3), depart, fin)
+        DepensesPrevues(Jeu(null, null, null, bss3, [salarie2, salarie3], payes3), depart, fin)
             .Where(m => m.Rubrique == Rubrique.Salaires && m.Date == new DateTime(2026, 12, 31) && m.Montant != -1800m)
             .Select(m => (m.Tiers, m.Montant)).ToList();
 
@@ -77,7 +77,7 @@ public static partial class Tresorerie
         // still being sent with a 40 percent chance.
         affaires.Add(new Affaire { Id = 60, Etape = EtapeAffaire.Signee, ChantierId = 7, DevisValideId = 60, DateDebutPrevue = depart.AddDays(7), DateFinPrevue = depart.AddDays(27) });
         affaires.Add(new Affaire { Id = 61, Etape = EtapeAffaire.DevisEnvoye, PourcentageReussite = 40 });
-        var chantier = new Document { Id = 60, AffaireId = 60, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Accepté", ChantierId = 7,
+        var devisAccepte = new Document { Id = 60, AffaireId = 60, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Accepté", ChantierId = 7,
             Lignes =
             [
                 new Ligne { Quantite = 1, PrixUnitaire = matA, TauxTva = 0 },
@@ -90,7 +90,7 @@ public static partial class Tresorerie
         achat.ChantierId = 7;
         var devisEnCours = new Document { Id = 61, AffaireId = 61, Type = TypeDocument.Devis, Sens = Sens.Client, Statut = "Envoyé",
             Lignes = [new Ligne { Quantite = 1, PrixUnitaire = matA, TauxTva = 0 }] };
-        DepensesPrevues(Jeu([chantier, achat, devisEnCours], null, null, null, null, null), depart, fin)
+        DepensesPrevues(Jeu([devisAccepte, achat, devisEnCours], null, null, null, null, null), depart, fin)
             .Where(m => m.Rubrique == Rubrique.AchatsChantiers).ToList().Where(BonPourAchat).ToList();
 
         // A data set with the affaires above; the lists not given are empty.

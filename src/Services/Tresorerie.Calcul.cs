@@ -79,7 +79,7 @@ public static partial class Tresorerie
                     // estimate, or when there is no estimate. Example: 1,480 against an estimate
                     // of 1,550 keeps 1,480. 1,300 would switch to 1,550.
                     var extra = ancien != null && (semestre is null
-                        || Math.Abs(ancien.NetAPayer - semestre.NetAPayer) <= 100m)
+                        || Math.Abs(ancien.NetAPayer - semestre.NetAPayer) <= EcartExtraMax)
                         ? ancien : semestre;
                     if (extra != null) reelsDuMois.Add(extra);
                 }
@@ -231,7 +231,7 @@ public static partial class Tresorerie
 
         // Index of the first column holding the lowest closing balance, with and without
         // simulation.
-        var (pif, p) = (Array.IndexOf(soldesFin, soldesFin.Min()),
+        var (indexPointBas, indexPointBasReel) = (Array.IndexOf(soldesFin, soldesFin.Min()),
             Array.IndexOf(soldeSansSimulation, soldeSansSimulation.Min()));
 
         var lignesTrésorerie = new List<LigneTresorerie>
@@ -248,13 +248,12 @@ public static partial class Tresorerie
         lignesTrésorerie.AddRange(Hypotheses(false));
         lignesTrésorerie.Add(new(T.Tre_TotalDepenses, null, depenses, true, m => !EstRecette(m)));
         lignesTrésorerie.Add(new(T.Tre_SoldeFin, null, soldesFin, true));
-        var lignes_soldes = lignesTrésorerie;
         if (simule)
-            lignes_soldes.Add(new(T.Tre_SoldeFinSansSimulation, null, soldeSansSimulation,
+            lignesTrésorerie.Add(new(T.Tre_SoldeFinSansSimulation, null, soldeSansSimulation,
                 true));
 
-        return new(periodes, lignes_soldes, lignes, solde, dateSolde,
-            soldesFin[pif], periodes[pif], soldeSansSimulation, soldeSansSimulation[p], periodes[p]);
+        return new(periodes, lignesTrésorerie, lignes, solde, dateSolde,
+            soldesFin[indexPointBas], periodes[indexPointBas], soldeSansSimulation, soldeSansSimulation[indexPointBasReel], periodes[indexPointBasReel]);
 
         // Montants par colonne : un mouvement compte dans la première colonne
         // dont la fin n'est pas dépassée.

@@ -25,10 +25,9 @@ public static partial class Tresorerie
                 // fall through to the order branch.
                 if (doc.Sens != sens) continue;
                 var rubrique = sens == Sens.Client ? Rubrique.FacturesClients : RubriqueFournisseur(s, doc);
-                var f = doc;
                 yield return new(r.Date!.Value, rubrique, Joindre(doc.Numero, doc.Objet),
                                  NomDuTiers(doc.TiersId),
-                                 sens == Sens.Client ? r.Montant : -r.Montant, "", f, null,
+                                 sens == Sens.Client ? r.Montant : -r.Montant, "", doc, null,
                                  PayeNonRapproche: r.Montant);
             }
             else if (sens == Sens.Fournisseur && r.FactureId is null)
@@ -68,11 +67,11 @@ public static partial class Tresorerie
                 // only on what remains instead of reading the full reserve again.
                 reserveParIntervention[chantier] = reserve - part;
             }
-            var frais = a.Gagnee && devis.TotalTTC > 0
+            var dejaFacture = a.Gagnee && devis.TotalTTC > 0
                 ? Relations.Factures(a, s.Documents).Sum(f => f.TotalTTC) : 0;
             // Purchases are capped at the share of the quote not yet invoiced. For example, a
             // 10000 total with 40% invoiced leaves at most 6000.
-            if (frais > 0) montant = Math.Min(montant, Calculs.Arrondi(total * Math.Max(0, 1 - frais / devis.TotalTTC)));
+            if (dejaFacture > 0) montant = Math.Min(montant, Calculs.Arrondi(total * Math.Max(0, 1 - dejaFacture / devis.TotalTTC)));
             // A deal not yet won only counts its success percentage, for example 5000 at 30% gives
             // 1500.
             if (!a.Gagnee) montant = Calculs.Arrondi(montant * a.PourcentageReussite / 100);

@@ -57,7 +57,7 @@ public static partial class Tresorerie
     {
         foreach (var document in s.Documents.Where(f => f.Sens == sens && f.TotalTTC != 0))
         {
-            foreach (var (date, montant) in DalsaLix.Models.Calculs.ReglementsPrevusMj(document, depart, s.Reglements.Where(r => r.Sens == sens)))
+            foreach (var (date, montant) in DalsaLix.Models.Calculs.ReglementsPrevus(document, depart, s.Reglements.Where(r => r.Sens == sens)))
                 yield return new(date, document.Sens == Sens.Client ? Rubrique.FacturesClients
                     : RubriqueFournisseur(s, document), Joindre(document.Numero, document.Objet),
                     s.NomTiers(document.TiersId), sens == Sens.Client ? montant : -montant, "", document);

@@ -14,10 +14,10 @@ public static class TresoreriePdf
         string[] totaux = ["Tre_SoldeDebut", "Tre_TotalRecettes", "Tre_TotalDepenses", "Tre_SoldeFin", "Tre_SoldeFinSansSimulation"];
         string Periode(Tresorerie.Periode p) => p.Du.ToString("MMM yyyy", es);
         var societe = Donnees.Societe;
-        var journees = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(1, t.Periodes.Count));
+        var colonnesChiffrees = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(1, t.Periodes.Count));
         // Indexes of the total rows, passed to the section so that those rows can be set apart in
         // the table.
-        var lignes = t.Lignes.Select((l, i) => (l, i)).Where(x => x.l.EstTotal).Select(x => x.i).ToList();
+        var lignesTotaux = t.Lignes.Select((l, i) => (l, i)).Where(x => x.l.EstTotal).Select(x => x.i).ToList();
         var resume = new List<string>
         {
             TexteLangue("Con_EditeLe", langue) + " " + Impression.Date(DateTime.Today),
@@ -38,8 +38,8 @@ public static class TresoreriePdf
         string[] Ligne(Tresorerie.LigneTresorerie l)
             => [Libelle(l, langue), .. l.Montants.Select(m => m == 0 && !l.EstTotal ? "" : m.ToString("N0", es))];
         // The label column is 3.2 times as wide as each period column, which are all equal.
-        sections.Add(new SectionPdf("", ["€", .. t.Periodes.Select(Periode)], [3.2f, ..journees.Select(_ => 1f)], journees,
-            t.Lignes.Select(Ligne).ToArray(), [], [], null, lignes));
+        sections.Add(new SectionPdf("", ["€", .. t.Periodes.Select(Periode)], [3.2f, ..colonnesChiffrees.Select(_ => 1f)], colonnesChiffrees,
+            t.Lignes.Select(Ligne).ToArray(), [], [], null, lignesTotaux));
         return new ContenuFiche(TexteLangue("Tre_TitrePdf", langue), resume, societe.Nom,
             Impression.LignesCoordonnees(societe, langue), "", "", [], sections, societe.Logo,
             TexteLangue("Imp_Page", langue), "—", Paysage: true);

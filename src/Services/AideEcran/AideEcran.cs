@@ -179,8 +179,7 @@ public static class AideEcran
                 return (hote, p, hote is not ("localhost" or "127.0.0.1"));
             }
         }
-        string b = Base.Serveur;
-        return b is "localhost" or "127.0.0.1"
+        return Base.Serveur is "localhost" or "127.0.0.1"
             ? ("127.0.0.1", 5443, false)
             : (Base.Serveur, 443, true);
     }

@@ -45,8 +45,8 @@ public sealed class RfbSession
         {
             int l, h;
             (l, h) = await Poignee(fin.Token);
-            void E(string texte) => Silencieux(EnvoyerTexte(texte, fin.Token));
-            _entrees.TexteCopie += E;
+            void EnvoyerCopie(string texte) => Silencieux(EnvoyerTexte(texte, fin.Token));
+            _entrees.TexteCopie += EnvoyerCopie;
             try
             {
                 VisualiseurConnecte?.Invoke();
@@ -56,7 +56,7 @@ public sealed class RfbSession
                 fin.Cancel();
                 await Task.WhenAll(Silencieux(lecture), Silencieux(ecriture));
             }
-            finally { _entrees.TexteCopie -= E; }
+            finally { _entrees.TexteCopie -= EnvoyerCopie; }
         }
         // Un visualiseur qui coupe n'est pas une erreur.
         catch (Exception e) when (e is IOException or OperationCanceledException or ObjectDisposedException) { }
