@@ -72,7 +72,7 @@ public partial class BanqueViewModel : ViewModelBase
         int Nb(string etat) => Donnees.Mouvements.Count(m => m.Etat == etat);
         Selection = garde != null && Mouvements.Contains(garde) ? garde : null;
         Resume = Langues.F(T.BVM_Resume, Donnees.Mouvements.Count,
-                                               Nb("À rapprocher"), Nb("Partiellement rapproché"), Nb("Facture à réclamer"),
+                                               Nb("À rapprocher"), Nb("Partiellement rapproché"), Nb(MouvementBancaire.AReclamer),
                                                Nb("Sans facture"), Nb("Paiement de la carte"), Nb("Rapproché"));
         OnPropertyChanged(nameof(PeutReclamer)); // ligne déjà rapprochée : le fournisseur choisi ne permet pas de réclamer
         base.Rafraichir();
@@ -116,7 +116,7 @@ public partial class BanqueViewModel : ViewModelBase
     [
         (T.Banque_CreerReglement, () => CreerReglementDe(m)),
         ..fournisseur is { } f && m.Montant < 0
-            ? new[] { ((string Libelle, Action Faire))(Langues.F(T.Mod_AReclamerA, f), () => Classer([m], "Facture à réclamer", f.Id)) }
+            ? new[] { ((string Libelle, Action Faire))(Langues.F(T.Mod_AReclamerA, f), () => Classer([m], MouvementBancaire.AReclamer, f.Id)) }
             : Array.Empty<(string, Action)>(),
         (T.Banque_Frais, () => ImpotsBanque.DepuisReleve(m, "Banque")),
         (T.Banque_Impot, () => ImpotsBanque.DepuisReleve(m)),
@@ -193,7 +193,7 @@ public partial class BanqueViewModel : ViewModelBase
             await Fenetres.Informer(T.BVM_ChoisirFournisseur);
             return;
         }
-        Classer("Facture à réclamer", f.Id);
+        Classer(MouvementBancaire.AReclamer, f.Id);
     }
 
     /// <summary>Classe les mouvements choisis, avec le tiers donné (aucun par défaut), puis se place sur le suivant.</summary>

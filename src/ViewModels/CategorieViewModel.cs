@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using DalsaLix.Models;
 using DalsaLix.Services;
 namespace DalsaLix.ViewModels;
-using _ = Langues;
 /// <summary>Vue d'une catégorie : ses dépenses par année (commandes + factures),
 /// ses fournisseurs et ses documents.</summary>
 public partial class CategorieViewModel : ViewModelBase
@@ -32,8 +31,8 @@ public partial class CategorieViewModel : ViewModelBase
         OnPropertyChanged(nameof(Categorie));
         return Task.FromResult(true);
     }
-    public override string Titre => _.F(T.Tit_Categorie, Categorie);
-    public string TitreDepenses => _.F(T.Grille_DepensesAnnee, Annee);
+    public override string Titre => Langues.F(T.Tit_Categorie, Categorie);
+    public string TitreDepenses => Langues.F(T.Grille_DepensesAnnee, Annee);
     public override void Rafraichir()
     {
         var annees = Services.Depenses.Annees(Donnees.Commandes, Donnees.Documents);
@@ -68,8 +67,8 @@ public partial class CategorieViewModel : ViewModelBase
     /// the rows already computed by Rafraichir, so it reflects the year on screen.
     /// </summary>
     protected override string HtmlImpression() => $"""
-        <h1>{Impression.E(Categorie.ToString())}</h1><p class=discret>{_.F(T.Imp_FicheCategorie, Impression.Date(DateTime.Today))}</p>
-        <h2>{_.F(T.Imp_DepensesAnnee, Annee)}</h2>{Impression.Tableau(["", T.Tab_HT, T.Tab_TTC],
+        <h1>{Impression.E(Categorie.ToString())}</h1><p class=discret>{Langues.F(T.Imp_FicheCategorie, Impression.Date(DateTime.Today))}</p>
+        <h2>{Langues.F(T.Imp_DepensesAnnee, Annee)}</h2>{Impression.Tableau(["", T.Tab_HT, T.Tab_TTC],
             Depenses.Select(l => new[] { Impression.E(l.Libelle), Impression.Euro(l.HT), Impression.Euro(l.TTC) }))}
         """;
 }

@@ -315,15 +315,15 @@ public partial class ChantierViewModel : ViewModelBase
             // the lines stay as they are.
             var parNom = Donnees.Budgets.Any(b => b.ChantierId == Chantier.Id)
                 ? Postes.Where(p => !p.EstTotal).ToDictionary(p => p.Categorie) : new Dictionary<string, PosteCalcule>();
-            List<LigneCategorie> arg = [.. lignes.Select(l => parNom.TryGetValue(l.Categorie, out var p)
+            List<LigneCategorie> avecBudget = [.. lignes.Select(l => parNom.TryGetValue(l.Categorie, out var p)
                 ? l with { BudgetTTC = p.Actuel, ResteADepenser = p.ResteADepenser } : l)];
             // Categories that have a budget but no spending still get a line with zero amounts, so
             // each budgeted category appears in the table.
-            arg.AddRange(Postes.Where(p => !p.EstTotal && parNom.ContainsKey(p.Categorie)
+            avecBudget.AddRange(Postes.Where(p => !p.EstTotal && parNom.ContainsKey(p.Categorie)
                 && !lignes.Any(l => l.Categorie == p.Categorie))
                 .Select(p => new LigneCategorie(p.Categorie, 0, 0, 0, 0, 0, 0)
                     { BudgetTTC = p.Actuel, ResteADepenser = p.ResteADepenser }));
-            lignes = arg;
+            lignes = avecBudget;
             if (parNom.Count > 0)
             {
                 // The last entry in Postes is taken as the overall total; this relies on Postes
@@ -346,10 +346,8 @@ public partial class ChantierViewModel : ViewModelBase
         Factures = Donnees.Documents.Where(d => d.ChantierId == Chantier.Id && d.Type == TypeDocument.Facture).OrderByDescending(d => d.Date).ToList();
         // Invoices are split by direction only after the list is sorted by date, so both lists
         // keep newest first.
-        var facturesFournisseurs = Factures.Where(d => d.Sens == Sens.Fournisseur).ToList();
-        var facturesClients = Factures.Where(d => d.Sens == Sens.Client).ToList();
-        FacturesFournisseurs = facturesFournisseurs;
-        FacturesClients = facturesClients;
+        FacturesFournisseurs = Factures.Where(d => d.Sens == Sens.Fournisseur).ToList();
+        FacturesClients = Factures.Where(d => d.Sens == Sens.Client).ToList();
         Notes = Donnees.NotesDuChantier(Chantier.Id);
         Affaires = Chantier.Affaires;
         OnPropertyChanged(nameof(TitreAffaires));

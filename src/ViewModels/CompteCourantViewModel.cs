@@ -20,7 +20,7 @@ public partial class CompteCourantViewModel : ViewModelBase
 
     [ObservableProperty]
     // générés par CommunityToolkit : l'année choisie et ses valeurs possibles
-    string annee = "Toutes";
+    string annee = Toutes;
     bool calcul;
 
     [ObservableProperty] List<string> annees = new() { Toutes };

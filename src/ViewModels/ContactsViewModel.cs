@@ -267,7 +267,7 @@ public partial class ContactsViewModel : ViewModelBase
     [RelayCommand]
     private void Nouveau()
     {
-        var statut = Donnees.NouveauTiers();
+        var nouveau = Donnees.NouveauTiers();
         // The search is cleared and the list set to all first, then the table is rebuilt even when
         // neither changed, so the new blank account is in the table when it gets selected.
         Recherche = "";
@@ -277,8 +277,8 @@ public partial class ContactsViewModel : ViewModelBase
         // old row once laid out: the account is opened after that, or that row would ask to save it.
         Dispatcher.UIThread.Post(() =>
         {
-            TiersFiltre = statut;
-            Selection = statut;
+            TiersFiltre = nouveau;
+            Selection = nouveau;
         }, DispatcherPriority.Background);
     }
 

@@ -103,8 +103,8 @@ public partial class DemandePrixViewModel : ViewModelBase, IAccepteLesPdf
       {
          // The title uses the supplier name, falls back to the job name, and uses the generic
          // label when both are empty.
-         string? quand = Demande.NomFournisseur is { Length: > 0 } f ? f : Demande.NomAffaire;
-         return quand is { Length: > 0 } ? Langues.F(T.Tit_DemandePrix, quand) : T.Dp_Singulier;
+         string? nom = Demande.NomFournisseur is { Length: > 0 } f ? f : Demande.NomAffaire;
+         return nom is { Length: > 0 } ? Langues.F(T.Tit_DemandePrix, nom) : T.Dp_Singulier;
       }
    }
 

@@ -30,7 +30,7 @@ public partial class DepenseReleve : LigneFiche
         ?? (r.BulletinId is { } b ? (object?)Donnees.Bulletin(b) : null)
         ?? (r.CompteCourantId is { } cc ? (object?)Donnees.ComptesCourants.FirstOrDefault(x => x.Id == cc) : null)
         ?? (r.ImpotId is { } tx ? (object?)Donnees.Impots.FirstOrDefault(x => x.Id == tx) : null)
-        ?? (object)r;
+        ?? r;
 
     /// <summary>Les dépenses d’un mouvement bancaire : les fiches distinctes de ses règlements
     /// (les règlements sans fiche exclus).</summary>

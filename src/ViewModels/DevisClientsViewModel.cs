@@ -156,7 +156,7 @@ public partial class DevisClientsViewModel : ViewModelBase
     {
         // Sums invoice TotalHT per originating quote; invoices without DevisOrigineId count toward
         // no quote.
-        var payesFacture = Donnees.Documents.Where(d => d is
+        var factureParDevis = Donnees.Documents.Where(d => d is
         {
             Type: TypeDocument.Facture, DevisOrigineId: not null,
         })
@@ -165,12 +165,12 @@ public partial class DevisClientsViewModel : ViewModelBase
         foreach (var dv in devis)
         {
             // A quote with no invoice gets 0, so it is never seen as invoiced.
-            var maFacture = payesFacture.GetValueOrDefault(dv.Id);
+            var montantFacture = factureParDevis.GetValueOrDefault(dv.Id);
             // The quote's own work site wins; otherwise the one of its affaire, if any.
             var ch = Donnees.Chantier(dv.ChantierId ?? dv.Affaire?.ChantierId);
             (dv.EtatDevis, dv.EtatDevisCode) = dv.Statut switch
             {
-                "Accepté" when dv.TotalHT > 0 && maFacture >= dv.TotalHT - 0.01m
+                "Accepté" when dv.TotalHT > 0 && montantFacture >= dv.TotalHT - 0.01m
                     => (T.Devis_Facture, "signee"),
                 "Accepté" when ch is not null and not
                     { DateFinReelle: null, DateReception: null } => (T.Devis_ListeAFacturer, "attente"),
@@ -188,14 +188,14 @@ public partial class DevisClientsViewModel : ViewModelBase
     {
         // One pass feeds both the counters and the visible list, so a counter always matches its
         // tab before the search is applied.
-        var societe = Donnees.Documents.Where(d =>
+        var devisClients = Donnees.Documents.Where(d =>
             d is { Type: TypeDocument.Devis, Sens: Sens.Client, TiersId: not 0 }).ToList(); // devis ORPHELINS (TiersId = 0) hors liste
-        PoserEtats(societe);
+        PoserEtats(devisClients);
         // Compteurs fidèles à `Dans`.
         foreach (var choix in Listes)
-            choix.Nombre = societe.Count(d => Dans(d, choix.Valeur));
+            choix.Nombre = devisClients.Count(d => Dans(d, choix.Valeur));
         // The search narrows only the visible list, never the counters.
-        Devis = societe.Where(d => Dans(d, Liste) && ListesViewModel.Correspond(
+        Devis = devisClients.Where(d => Dans(d, Liste) && ListesViewModel.Correspond(
                 Recherche, d.Numero, d.Objet, d.Statut, d.Statut.Affichage(), d.NomTiers,
                 d.LibelleAffaire, d.NomChantier, ListesViewModel.NomsPdf(d)))
             .OrderByDescending(d => d.Numero).ToList();

@@ -23,7 +23,7 @@ public partial class DocumentViewModel
     [RelayCommand(CanExecute = nameof(PeutEcrire))]
     private async Task NouveauReglement()
     {
-        if (!EstFacture || !await EnregistreeAvantPdf(Refus(T.DocVM_EnregistrezFacture))) return;
+        if (!EstFacture || !await EnregistreeAvantAction(Refus(T.DocVM_EnregistrezFacture))) return;
         Fenetres.Ouvrir(Donnees.NouveauReglement(Document.Sens, Document.TiersId, Document), Portee, singleton: false);
     }
 

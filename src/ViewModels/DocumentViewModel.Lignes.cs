@@ -141,7 +141,7 @@ public partial class DocumentViewModel
     [RelayCommand(CanExecute = nameof(TransformableEnFacture))]
     private async Task TransformerEnFacture()
     {
-        if (!await EnregistreeAvantPdf(Refus(T.DocVM_EnregistrezDevis))) return;
+        if (!await EnregistreeAvantAction(Refus(T.DocVM_EnregistrezDevis))) return;
         Fenetres.Ouvrir(Donnees.FactureDuDevis(Document), Portee, singleton: false);
     }
 

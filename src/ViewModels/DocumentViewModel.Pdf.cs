@@ -96,7 +96,7 @@ public partial class DocumentViewModel
     /// part chez le client. Nul si rien n'a été produit.</summary>
     private async Task<PdfJoint?> Generer()
     {
-        if (!await EnregistreeAvantPdf(RefusPdfFiche)) return null;
+        if (!await EnregistreeAvantAction(RefusPdfFiche)) return null;
         if (Document.Provisoire && !Donnees.ValiderFacture(Document)) return null;
         try
         {
@@ -166,7 +166,7 @@ public partial class DocumentViewModel
     [RelayCommand]
     private async Task EnvoyerEmail()
     {
-        if (!await EnregistreeAvantPdf(RefusPdfFiche) || !await EnvoiPdf.SmtpPret()) return;
+        if (!await EnregistreeAvantAction(RefusPdfFiche) || !await EnvoiPdf.SmtpPret()) return;
         if (EnvoiPdf.Moi is not { } moi)
         {
             await Fenetres.Informer(T.Env_SansMoi);
@@ -183,7 +183,7 @@ public partial class DocumentViewModel
     [RelayCommand]
     private async Task OuvrirWhatsapp()
     {
-        if (!await EnregistreeAvantPdf(RefusPdfFiche)) return;
+        if (!await EnregistreeAvantAction(RefusPdfFiche)) return;
         // L'absence de numéro s'annonce avant le PDF : pas la peine de le produire pour rien.
         if (Whatsapp.NumeroInternational(Tiers?.Telephone ?? "") is not { } numero)
         {

@@ -45,8 +45,8 @@ public async Task MettreAJour(Commande c)
     {
         // The invoiced total is worked out before asking, so the question can show it next to the
         // order's total.
-        var paye = Donnees.MontantFacture(c, Donnees.Commandes, Donnees.Documents, d => d.TotalTTC);
-        if (!await Fenetres.Confirmer(Langues.F(T.Rec_MettreAJourConfirmer, c.Numero, Impression.Euro(c.TotalTTC), Impression.Euro(paye)), T.Rec_MettreAJour)) return;
+        var montantFacture = Donnees.MontantFacture(c, Donnees.Commandes, Donnees.Documents, d => d.TotalTTC);
+        if (!await Fenetres.Confirmer(Langues.F(T.Rec_MettreAJourConfirmer, c.Numero, Impression.Euro(c.TotalTTC), Impression.Euro(montantFacture)), T.Rec_MettreAJour)) return;
         // Saving runs only when the alignment returns true, and the list reloads only when both
         // the alignment and the save return true.
         if (Donnees.AlignerSurFactures(c) && Donnees.EnregistrerOuAnnuler(c)) Rafraichir();

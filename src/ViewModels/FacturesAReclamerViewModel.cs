@@ -23,7 +23,7 @@ public partial class FacturesAReclamerViewModel : ViewModelBase
         // Only payments still classed as awaiting an invoice with nothing assigned are kept
         // (Affecte equal to zero), sorted by supplier and then by date.
         Paiements = Donnees.Mouvements
-            .Where(m => m.TiersId != null && m.Classement == "Facture à réclamer" && m.Affecte == 0)
+            .Where(m => m.TiersId != null && m.Classement == MouvementBancaire.AReclamer && m.Affecte == 0)
             .OrderBy(m => m.NomTiers).ThenBy(m => m.Date).ToList();
         Commandes = Donnees.ControleCommandes(Donnees.Commandes, Donnees.Documents)
             .OrderBy(x => x.Commande.NomTiers).ThenBy(x => x.Commande.Date).ToList();

@@ -26,7 +26,7 @@ public partial class FacturesFournisseursViewModel : ViewModelBase
 	private Document gardee;     // la dernière facture choisie, reprise au rafraîchissement
 	private bool rafraichissement;  // le tableau rafraîchit la sélection, pas l'inverse
 
-	public FacturesFournisseursViewModel(string etat = "Toutes")
+	public FacturesFournisseursViewModel(string etat = Toutes)
 	{
 		etatInitial = etat;
 		// The order of Etats is the order of the menu: the unfiltered view, the two reconciliation

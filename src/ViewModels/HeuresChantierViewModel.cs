@@ -60,10 +60,10 @@ public partial class HeuresChantierViewModel(Chantier chantier) : ObservableObje
 
         // In day view, a line with no date never matches the chosen day and is not shown.
         Lignes = ToutAfficher ? DuChantier.OrderBy(H => H.Date).ThenBy(H => H.NomSalarie).ToList() : [.. DuChantier.Where(H => H.Date?.Date == JourChoisi).OrderBy(H => H.Id)];
-        var absents = Conges.SalariesDisponibles(Donnees.Salaries, Donnees.Absences, JourChoisi);
+        var disponibles = Conges.SalariesDisponibles(Donnees.Salaries, Donnees.Absences, JourChoisi);
         // The employee of an existing line is added even if no longer available that day, so the
         // line can still show them. Except keeps anyone from appearing twice.
-        Salaries = [.. absents.Concat(Lignes.Select(H => Donnees.Salarie(H.SalarieId)).OfType<Salarie>().Except(absents)).OrderBy(S => S.Nom)];
+        Salaries = [.. disponibles.Concat(Lignes.Select(H => Donnees.Salarie(H.SalarieId)).OfType<Salarie>().Except(disponibles)).OrderBy(S => S.Nom)];
         RafraichirTotaux();
     }
 

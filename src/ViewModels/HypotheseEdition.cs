@@ -50,9 +50,9 @@ public partial class HypotheseEdition : ObservableObject
         {
             // The ?? operators fill only null rates, so rates the user already entered are kept.
             // Switching away from hire leaves the rates set.
-            h.TauxPatronal = h.TauxPatronal ?? 31.5m;
-            h.TauxSalarial = h.TauxSalarial ?? 6.5m;
-            h.TauxIrpf = h.TauxIrpf ?? 12m;
+            h.TauxPatronal = h.TauxPatronal ?? Simulation.TauxPatronalDefaut;
+            h.TauxSalarial = h.TauxSalarial ?? Simulation.TauxSalarialDefaut;
+            h.TauxIrpf = h.TauxIrpf ?? Simulation.TauxIrpfDefaut;
         }
         Revoir();
     }

@@ -115,7 +115,7 @@ public sealed partial class ImportMailViewModel : ViewModelBase, IRecoitDesFichi
                 var taille = new FileInfo(chemin).Length;
                 // au-delà du plafond, un fichier ne passerait jamais : on le
                 // signale au lieu de l'écarter en silence
-                if (taille > 20_000_000)
+                if (taille > ImportParEmail.TailleMax)
                     refuses.Add(Langues.F(T.Imail_TropGros, Path.GetFileName(chemin)));
                 else Fichiers.Add(new Fichier(chemin, taille));
             }

@@ -73,9 +73,9 @@ public partial class ImportsEmailViewModel : ViewModelBase
             };
             // The file name is shown only when no record detail could be built.
             string quoi = detail == "" ? l.Fichier : detail;
-            string comment = Resultat(l);
+            string resultat = Resultat(l);
             string remarque = l.Resultat == "illisible" ? T.Iem_Illisible : "";
-            return new Ligne(recu, "", quoi, comment, remarque, fiche,
+            return new Ligne(recu, "", quoi, resultat, remarque, fiche,
                              l.Resultat is "illisible" or "refuse" or "erreur");
         });
     }

@@ -67,9 +67,9 @@ public partial class NoteSuiviViewModel : ViewModelBase {
   }
 
   async Task Envoyer(EnvoiRdv? envoi, PhotoRdv avant) {
-    var ok = await RendezVousEnvoi.Envoyer(Note, envoi, avant);
+    var echec = await RendezVousEnvoi.Envoyer(Note, envoi, avant);
     // A non-null result is a message to show the user.
-    if (ok != null) await Informer(ok);
+    if (echec != null) await Informer(echec);
   }
 
   public override object Element => Note;

@@ -196,7 +196,7 @@ public partial class PlanningBarreViewModel : ViewModelBase
     {
         // The cut only goes ahead once pending edits are saved; if nothing is modified the
         // question returns null.
-        if (!await EnregistreeAvantPdf(() => { VerifierModifie(); return Modifie ? T.Plan_EnregistrerAvantCoupe : null; })) return;
+        if (!await EnregistreeAvantAction(() => { VerifierModifie(); return Modifie ? T.Plan_EnregistrerAvantCoupe : null; })) return;
         if (DateCoupe is not DateTime du || !Donnees.CouperPlanning(Barre, du)) return;
         // Photographier takes a new snapshot after the cut, so the trimmed bar does not count as
         // modified.

@@ -102,16 +102,16 @@ public partial class PourquoiReleveViewModel : ObservableObject
     private void EffacerNomBanque(string libelle)
     {
         if (tiers == null) return;
-        var a = tiers.LibellesBanqueOublies;
+        var avant = tiers.LibellesBanqueOublies;
         // The forgotten labels are kept one per line; empty entries are dropped and duplicates
         // removed, so forgetting twice stores the label once.
         tiers.LibellesBanqueOublies = string.Join("\n",
-            a.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Append(libelle).Distinct());
+            avant.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Append(libelle).Distinct());
         // If saving fails, the previous value is restored so the in-memory supplier matches what
         // is stored.
         if (!Donnees.EnregistrerOuAnnuler(tiers))
         {
-            tiers.LibellesBanqueOublies = a;
+            tiers.LibellesBanqueOublies = avant;
             return;
         }
         // Set only after a successful save, so the caller is warned only of changes that are
@@ -123,17 +123,17 @@ public partial class PourquoiReleveViewModel : ObservableObject
     [RelayCommand(CanExecute = nameof(PeutEcrire))]
     private void RetirerNote()
     {
-        var tiers = releve.TiersId;
+        var tiersIdAvant = releve.TiersId;
         var classement = releve.Classement;
         releve.TiersId = null;
         // Only the "Facture à réclamer" classification is cleared with the note; any other
         // classification is kept.
-        if (releve.Classement == "Facture à réclamer")
+        if (releve.Classement == MouvementBancaire.AReclamer)
             releve.Classement = "";
         // If saving fails, both the supplier and the classification are restored together.
         if (!Donnees.EnregistrerOuAnnuler(releve))
         {
-            releve.TiersId = tiers;
+            releve.TiersId = tiersIdAvant;
             releve.Classement = classement;
             return;
         }

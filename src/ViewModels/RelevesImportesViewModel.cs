@@ -117,7 +117,7 @@ public partial class RepartitionViewModel : CommunityToolkit.Mvvm.ComponentModel
     /// ToDictionary throws if the same Fiche appears on two lines.
     /// </summary>
     public IReadOnlyDictionary<object, decimal> Montants =>
-        Lignes.ToDictionary(l => (object)l.Fiche, l => l.Montant);
+        Lignes.ToDictionary(l => l.Fiche, l => l.Montant);
 
     public RepartitionViewModel(IEnumerable<LigneRepartition> lignes, decimal disponible)
     {

@@ -166,10 +166,10 @@ public partial class ResponsablesViewModel : ViewModelBase
         })) return;
 
         // Le ResponsableViewModel du volet naît, est changé ou tombe — voir Integrer.
-        var plus = Fiche;
+        var ancienne = Fiche;
         Fiche = Integrer(Fiche, newValue, () => new ResponsableViewModel(newValue!));
         // Le volet se fermant, on arrête son planning.
-        if (!ReferenceEquals(plus, Fiche)) plus?.Planning.Detacher();
+        if (!ReferenceEquals(ancienne, Fiche)) ancienne?.Planning.Detacher();
         Fiche?.Rafraichir();
         // Clearing the selection when the panel closes keeps the grid from showing a highlighted
         // guardian that has no panel.

@@ -192,10 +192,10 @@ public partial class SalarieViewModel : ViewModelBase, IAccepteLesPdf
     {
         // A non-null result is the refusal message; the new absence opens only when none is
         // returned.
-        var trop = Conges.RefusNouvelleAbsence(Salarie, DateTime.Today);
-        if (trop is not null)
+        var refus = Conges.RefusNouvelleAbsence(Salarie, DateTime.Today);
+        if (refus is not null)
         {
-            await Fenetres.Informer(trop);
+            await Fenetres.Informer(refus);
             return;
         }
         Fenetres.Ouvrir(Donnees.NouvelleAbsence(Salarie.Id), Portee);
@@ -213,14 +213,14 @@ public partial class SalarieViewModel : ViewModelBase, IAccepteLesPdf
     [RelayCommand]
     private async Task PdfConges()
     {
-        if (await EnregistreeAvantPdf(RefusPdfFiche))
+        if (await EnregistreeAvantAction(RefusPdfFiche))
             await OuvrirPdf(FichePdf.Generer(CongesPdf.De(Salarie, AnneeConges)), Langues.F(T.Con_Section, AnneeConges));
     }
 
     [RelayCommand]
     private async Task PdfFiche()
     {
-        if (await EnregistreeAvantPdf(RefusPdfFiche))
+        if (await EnregistreeAvantAction(RefusPdfFiche))
             await OuvrirPdf(FichePdf.Generer(SalariePdf.De(Salarie, AnneeConges)),
                 Langues.F(T.Sal_PdfFiche, Impression.Date(DateTime.Today)));
     }
@@ -299,7 +299,7 @@ public partial class SalarieViewModel : ViewModelBase, IAccepteLesPdf
     {
         // The sheet must be saved and SMTP ready before anything else; the PDF is only generated
         // once a sending manager is known.
-        if (!await EnregistreeAvantPdf(RefusPdfFiche) || !await EnvoiPdf.SmtpPret()) return;
+        if (!await EnregistreeAvantAction(RefusPdfFiche) || !await EnvoiPdf.SmtpPret()) return;
         if (EnvoiPdf.Moi is not { } moi)
         {
             await Fenetres.Informer(T.Env_SansMoi);
@@ -311,7 +311,7 @@ public partial class SalarieViewModel : ViewModelBase, IAccepteLesPdf
 
     private async Task EnvoyerWhatsapp(bool fiche)
     {
-        if (!await EnregistreeAvantPdf(RefusPdfFiche)) return;
+        if (!await EnregistreeAvantAction(RefusPdfFiche)) return;
         // L'absence de numéro s'annonce AVANT le PDF : pas la peine de le faire pour rien.
         if (Whatsapp.NumeroInternational(Salarie.Telephone) is not { } numero)
         {

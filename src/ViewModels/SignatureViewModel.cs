@@ -5,7 +5,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 namespace DalsaLix.ViewModels;
 
 /// <summary>
-/// La décision de signer (démarche G8) : la version du devis à retenir — dont
+/// La décision de signer : la version du devis à retenir — dont
 /// « aucune » (travaux hors devis) —, le montant accepté à saisir à l'écran,
 /// et le chantier : existant, nouveau, ou aucun.
 /// </summary>

@@ -97,8 +97,8 @@ public partial class SocieteViewModel : ViewModelBase
     /// <summary>Relit les indicateurs d’état. Jamais le secret lui-même.</summary>
     private void LireMotDePasse()
     {
-        MotDePasseAffiche = Masque("smtp_mot_de_passe");
-        CleDeepLAffiche = Masque("deepl_cle");
+        MotDePasseAffiche = Masque(Stockage.CleSmtp);
+        CleDeepLAffiche = Masque(Traduction.CleDeepL);
     }
 
     /// <summary>Ce que l’écran montre d’un secret : son emplacement seulement, jamais sa valeur.</summary>
@@ -153,7 +153,7 @@ public partial class SocieteViewModel : ViewModelBase
         {
             // The key is checked before any request, so a missing key gives an explanation instead
             // of a server error for each language.
-            if (!Stockage.SecretDefini(Societe.Id, "deepl_cle")) { await Fenetres.Informer(T.Trad_SansCle); return; }
+            if (!Stockage.SecretDefini(Societe.Id, Traduction.CleDeepL)) { await Fenetres.Informer(T.Trad_SansCle); return; }
             var traduites = new List<(string Langue, string Texte)>();
             foreach (var cible in LanguesATraduire(Societe, source))
             {
@@ -188,7 +188,7 @@ public partial class SocieteViewModel : ViewModelBase
     {
         // The key is trimmed both for the CanExecute test and for storage, so a pasted key with
         // surrounding spaces is stored without them.
-        try { Stockage.EcrireSecret(Societe.Id, "deepl_cle", NouvelleCleDeepL.Trim()); }
+        try { Stockage.EcrireSecret(Societe.Id, Traduction.CleDeepL, NouvelleCleDeepL.Trim()); }
         catch (Exception ex) when (ex is Npgsql.NpgsqlException or TimeoutException) { await Fenetres.Informer(Base.Message(ex)); return; }
         // The field is cleared only on success, so a failed write leaves the typed key in place.
         // Clearing also disables the command through the generated notification.
@@ -206,7 +206,7 @@ public partial class SocieteViewModel : ViewModelBase
     {
         // The password is stored exactly as typed, spaces included. Only an empty string disables
         // the command.
-        try { Stockage.EcrireSecret(Societe.Id, "smtp_mot_de_passe", NouveauMotDePasse); }
+        try { Stockage.EcrireSecret(Societe.Id, Stockage.CleSmtp, NouveauMotDePasse); }
         catch (Exception ex) when (ex is Npgsql.NpgsqlException or TimeoutException) { await Fenetres.Informer(Base.Message(ex)); return; }
         // The password is cleared only after a successful write; on a database error the typed
         // password stays in the field.
@@ -227,7 +227,7 @@ public partial class SocieteViewModel : ViewModelBase
         try { octets = await File.ReadAllBytesAsync(path); }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { await Fenetres.Informer(ex.Message); return; }
         // The limit is 2 MiB, or 2,097,152 bytes. A file of 3,250,585 bytes is reported as "3.1".
-        if (octets.Length > 2 * 1024 * 1024)
+        if (octets.Length > Donnees.TailleMaxLogo)
         { await Fenetres.Informer(Langues.F(T.Inc_LogoTropLourd, ((decimal)octets.Length / (1024 * 1024)).ToString("0.0"))); return; }
         // Only the in-memory record changes; the logo is persisted with the next save of the
         // record.
@@ -250,7 +250,7 @@ public partial class SocieteViewModel : ViewModelBase
     {
         // The send stops unless the record is saved and unmodified. The server reads the SMTP
         // settings itself, so unsaved values on screen would not be the ones tested.
-        if (!await EnregistreeAvantPdf(RefusEmailTest)) return;
+        if (!await EnregistreeAvantAction(RefusEmailTest)) return;
         var s = Societe;
         if (string.IsNullOrWhiteSpace(s.SmtpServeur) || string.IsNullOrWhiteSpace(s.SmtpExpediteur))
         { await Fenetres.Informer(T.Soc_SmtpManque); return; }

@@ -96,7 +96,7 @@ public partial class TableauDeBordViewModel : ViewModelBase {
         // deux tuiles aux mêmes chiffres seraient égales, et
         // la sélection désignerait la première des deux.
         // Les titres sont uniques : ce sont des clés de langue.
-        var anciennes = Choisie?.Titre;
+        var titreChoisi = Choisie?.Titre;
 
         string Nb(List<Ligne> l, string modele) => Langues.F(modele, l.Count);
 
@@ -134,7 +134,7 @@ public partial class TableauDeBordViewModel : ViewModelBase {
         // Reselects the previously chosen tile by title after the list is rebuilt; if that tile is
         // now hidden by a closed module, or there was none, the selection falls back to null and
         // the job margins show again.
-        Choisie = Tuiles.FirstOrDefault(t => t.Titre == anciennes);
+        Choisie = Tuiles.FirstOrDefault(t => t.Titre == titreChoisi);
 
         // With the jobs module closed, the margin list stays empty, which also suppresses the
         // total row below.

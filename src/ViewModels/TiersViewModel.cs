@@ -294,7 +294,7 @@ public partial class TiersViewModel : ViewModelBase, IAvecDemandesPrix
         // A complaint is a movement on this account classed as "Facture à réclamer" with nothing
         // allocated to it yet.
         Reclamations = Donnees.Mouvements.Where(m =>
-            m.TiersId == Tiers.Id && m.Classement == "Facture à réclamer" && m.Affecte == 0)
+            m.TiersId == Tiers.Id && m.Classement == MouvementBancaire.AReclamer && m.Affecte == 0)
             .OrderBy(m => m.Date).ToList();
 
         CommandesAVoir = Donnees.ControleCommandes(Donnees.Commandes, Donnees.Documents)

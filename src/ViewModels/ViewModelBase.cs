@@ -259,7 +259,7 @@ public abstract partial class ViewModelBase : ObservableObject
 
     /// <summary>Refus avant une action qui demande une fiche enregistrée : le message s'affiche, et si
     /// l'enregistrement est possible, on propose d'enregistrer d'abord.</summary>
-    protected async Task<bool> EnregistreeAvantPdf(Func<string?> refus)
+    protected async Task<bool> EnregistreeAvantAction(Func<string?> refus)
     {
         if (refus() is not { } message)
             return true;
@@ -339,10 +339,10 @@ public abstract partial class ViewModelBase : ObservableObject
             return true;
         // Demander gives null for Cancel, true for Save and false for Discard; Cancel keeps the
         // tab open and Save closes only if saving succeeds.
-        var depart = await Fenetres.Demander(Langues.F(T.VM_Modifiee, Titre), T.Commun_Enregistrer, T.Commun_Abandonner);
-        if (depart is null)
+        var reponse = await Fenetres.Demander(Langues.F(T.VM_Modifiee, Titre), T.Commun_Enregistrer, T.Commun_Abandonner);
+        if (reponse is null)
             return false;
-        if (depart == true)
+        if (reponse == true)
             return await EnregistrerSansQuestion();
         AbandonnerModifications();
         return true;
