@@ -63,7 +63,7 @@ public partial class BulletinVue : FicheVue
         champ.Bind(NumericUpDown.ValueProperty, new Binding(chemin)
         {
             UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
-            Converter = (IValueConverter)VideEnZero.Instance,
+            Converter = VideEnZero.Instance,
         });
         return champ;
     }

@@ -21,15 +21,15 @@ public class ChampRecherche : TextBox
         Width = 260;
         Classes.Add("recherche");
 
-        PathIcon lupe = new();
-        lupe.Data = Avalonia.Application.Current?.FindResource("IconeRecherche") as Geometry;
-        lupe.Width = 14;
-        lupe.Height = 14;
-        lupe.Margin = new Thickness(12, 0, 0, 0);
-        lupe.Classes.Add("rechercheIcone");
+        PathIcon loupe = new();
+        loupe.Data = Avalonia.Application.Current?.FindResource("IconeRecherche") as Geometry;
+        loupe.Width = 14;
+        loupe.Height = 14;
+        loupe.Margin = new Thickness(12, 0, 0, 0);
+        loupe.Classes.Add("rechercheIcone");
         // Placing the icon in InnerLeftContent keeps it inside the box's border, to the left of
         // the typed text, without changing the text.
-        this.InnerLeftContent = lupe;
+        this.InnerLeftContent = loupe;
 
         PlaceholderText = T.Commun_RechercherPoints;
         // The binding uses the TextBox's default mode for Text, so typing writes back to

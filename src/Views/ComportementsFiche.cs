@@ -28,7 +28,7 @@ public sealed class ComportementsFiche(ContentControl hote, IHoteFiche porteur)
 	private readonly IHoteFiche porteur = porteur;
 
 	/// <summary>Décalage du bouton de pli quand le menu des onglets est déployé.</summary>
-	private const double LargeurMenuPlie = 164;
+	private const double LargeurMenuDeplie = 164;
 
 	/// <summary>Comportements déjà posés.</summary>
 	private bool installe;
@@ -69,9 +69,9 @@ public sealed class ComportementsFiche(ContentControl hote, IHoteFiche porteur)
 		hote.AddHandler(DragDrop.DropEvent, async (_, e) =>
 		{
 			// les fichiers vont tels quels à la fiche qui les reçoit
-			if (hote.DataContext is IRecoitDesFichiers banque && FichiersDeposes(e) is { Count: > 0 } fichiers)
+			if (hote.DataContext is IRecoitDesFichiers receveur && FichiersDeposes(e) is { Count: > 0 } fichiers)
 			{
-				banque.Ajouter(fichiers);
+				receveur.Ajouter(fichiers);
 				return;
 			}
 			// les listes reçoivent ce qui y est déposé
@@ -181,7 +181,7 @@ public sealed class ComportementsFiche(ContentControl hote, IHoteFiche porteur)
 			fleche.Data = (Avalonia.Media.Geometry)Avalonia.Application.Current!.FindResource(replie ? "IconeSuivant" : "IconePrecedent")!;
 			// The button sits 164 from the left while the menu is deployed and 4 once it is
 			// folded.
-			bouton.Margin = new Thickness(replie ? 4 : LargeurMenuPlie, 8, 0, 0);
+			bouton.Margin = new Thickness(replie ? 4 : LargeurMenuDeplie, 8, 0, 0);
 			ToolTip.SetTip(bouton, etiquette);
 			Avalonia.Automation.AutomationProperties.SetName(bouton, etiquette);
 		}

@@ -94,7 +94,7 @@ public static class Depliables
         if (liste.DataContext is not { } ligne) return;
         // The same item as last time means the user may have opened the list by hand, so it is not
         // folded again.
-        if (jugees.TryGetValue(liste, out var dehors) && ReferenceEquals(dehors, ligne)) return;
+        if (jugees.TryGetValue(liste, out var dejaJugee) && ReferenceEquals(dejaJugee, ligne)) return;
         var n = Nombre(liste);
         // Zero is treated as not rendered yet, so an empty list is never marked as judged and is
         // checked again on the next event.
@@ -134,7 +134,7 @@ public static class Depliables
     private static void Paginer(Control liste)
     {
         var source = (System.Collections.IEnumerable?)liste.GetValue(Source(liste));
-        var etat = paginations.TryGetValue(liste, out var dehors) ? dehors : null;
+        var etat = paginations.TryGetValue(liste, out var existante) ? existante : null;
         // La page qu'on vient de poser revient par le changement de source : rien à refaire.
         if (etat is not null && ReferenceEquals(source, etat.Page)) return;
         if (!EstSection(liste, out var p, out var t)) return;               // pas encore entourée du titre

@@ -120,9 +120,9 @@ public static class EnForme
         // Ctrl/⌘+B, Ctrl/⌘+I, Ctrl/⌘+U — comme dans un traitement de texte.
         string? repere = e.Key switch
         {
-            Key.B => "**",
-            Key.I => "//",
-            Key.U => "__",
+            Key.B => MiseEnForme.Gras,
+            Key.I => MiseEnForme.Italique,
+            Key.U => MiseEnForme.Souligne,
             _ => null,
         };
         if (repere == null) return;

@@ -114,10 +114,8 @@ public abstract class MenuContextuel
     /// <summary>Les boutons utiles d'une barre, les invisibles et les sans nom retires.</summary>
     public static IReadOnlyList<Button> Boutons(StackPanel barre)
     {
-        var l = new List<Button>();
-        l.AddRange(barre.Children.Where(c =>
-            c.GetType() == typeof(Button) && c.IsVisible && !string.IsNullOrEmpty(Nom((Button)c))).Cast<Button>());
-        return l;
+        return barre.Children.Where(c =>
+            c.GetType() == typeof(Button) && c.IsVisible && !string.IsNullOrEmpty(Nom((Button)c))).Cast<Button>().ToList();
     }
 
     /// <summary>Le nom d'un bouton : celui qu'il se donne, sinon son texte pour
@@ -168,8 +166,8 @@ public abstract class MenuContextuel
                         () => banque.SansFactureCommand.Execute(null), ViewModelBase.PeutEcrire));
                     items.Add(Entree(T.Banque_PaiementCarte, null,
                         () => banque.PaiementCarteCommand.Execute(null), ViewModelBase.PeutEcrire));
-                    if (banque.PeutReclamer && banque.FournisseurChoisi is { } f2)
-                        items.Add(Entree(Langues.F(T.Mod_AReclamerA, f2),
+                    if (banque.PeutReclamer && banque.FournisseurChoisi is { } fournisseur)
+                        items.Add(Entree(Langues.F(T.Mod_AReclamerA, fournisseur),
                             null, () => banque.AReclamerCommand.ExecuteAsync(null),
                             ViewModelBase.PeutEcrire));
                 }
@@ -211,8 +209,8 @@ public abstract class MenuContextuel
                 items.Add(Entree(T.Ban_VoirSurReleve, Icone("IconeOuvrir"),
                     () => surPdf.ForEach(m => Fenetres.VoirSurReleve(m))));
             if (f.DataContext is RapprochementViewModel rapprochement && !surLigneDepliee
-                && ligne is LigneFiche ligne2)
-                items.AddRange(rapprochement.Rattachements(ligne2).Select(x =>
+                && ligne is LigneFiche ligneFiche)
+                items.AddRange(rapprochement.Rattachements(ligneFiche).Select(x =>
                     Entree(x.Libelle, null, x.Action, ViewModelBase.PeutEcrire)));
             if (f.DataContext is RapprochementViewModel rm && !surLigneDepliee
                 && ligne is LigneReleve releve)

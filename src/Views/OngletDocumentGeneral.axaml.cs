@@ -18,8 +18,7 @@ public partial class OngletDocumentGeneral : OngletFiche
     private void TtcQuitte(object? sender, RoutedEventArgs e)
     {
         if (sender is not TextBox champ) return;
-        var valeur = champ.Text;
-        if (!string.IsNullOrWhiteSpace(valeur)) return;
+        if (!string.IsNullOrWhiteSpace(champ.Text)) return;
         if (DataContext is not DocumentViewModel vm) return;
 
         // Posted to the UI thread so the refill runs after the focus change finishes.

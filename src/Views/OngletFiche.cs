@@ -29,7 +29,7 @@ public class OngletFiche : UserControl
     {
         // Prefers an enclosing FicheVue, otherwise falls back to the top-level window if it
         // implements IHoteFiche.
-        var fenetre = (this as Visual)?.FindAncestorOfType<FicheVue>()
+        var fenetre = this.FindAncestorOfType<FicheVue>()
                       ?? TopLevel.GetTopLevel(this) as IHoteFiche;
         // When neither host is found, the double-click is silently ignored.
         fenetre?.OuvrirLigne(sender, e);

@@ -456,8 +456,8 @@ public partial class ShellWindow : Window
         // controls, so clicking a tab does not start a window drag.
         if (e.Source is Visual v
             && (v.FindAncestorOfType<Button>(true) is not null
-                || v.FindAncestorOfType<Avalonia.Controls.Border>(true) is { } isole
-                && isole.Classes.Contains("onglet")))
+                || v.FindAncestorOfType<Avalonia.Controls.Border>(true) is { } cadreOnglet
+                && cadreOnglet.Classes.Contains("onglet")))
             return;
         // A second click toggles between maximized and normal. Any other click count starts a
         // drag.

@@ -67,7 +67,7 @@ public partial class ShellWindow : Window
     // tout juste bâti. Elles survivent à un rechargement du logiciel, qui
     // recrée cette fenêtre à l'identique.
     private TextBox? Recherche;
-    private Wrap? Onglets;
+    private WrapPanel? Onglets;
     private Panel? Ongle;
     private Border? Halo;
     private Border? Curseur;
@@ -95,7 +95,7 @@ public partial class ShellWindow : Window
     private void LierControles()
     {
         Recherche = this.FindControl<TextBox>("Recherche");
-        Onglets = this.FindControl<Wrap>("Onglets");
+        Onglets = this.FindControl<WrapPanel>("Onglets");
         Ongle = this.FindControl<Panel>("Ongle");
         Halo = this.FindControl<Border>("Halo");
         Curseur = this.FindControl<Border>("Curseur");
@@ -286,7 +286,7 @@ public partial class ShellWindow : Window
         titreSection.Flyout = new Flyout
         {
             FlyoutPresenterTheme = CouleurBordure,
-            Placement = PlacerA.Droite,
+            Placement = PlacementMode.Right,
             Content = new StackPanel
             {
                 Spacing = 2,
@@ -334,7 +334,7 @@ public partial class ShellWindow : Window
         {
             var flyout = new Flyout
             {
-                Placement = PlacerA.Droite,
+                Placement = PlacementMode.Right,
                 FlyoutPresenterTheme = CouleurBordure,
             };
             // The panel is rebuilt on every opening, so it reflects whatever company is active at

@@ -311,12 +311,12 @@ public partial class ShellWindow : Window
     {
         var item = new MenuItem { Header = n.Header, IsEnabled = n.IsEnabled, InputGesture = n.Gesture };
         // Le raccourci en texte dans le gabarit de l'entrée.
-        if (Raccourci(n.Gesture) is { } mac)
+        if (Raccourci(n.Gesture) is { } raccourci)
             item.TemplateApplied += (_, e) =>
             {
                 // Replaces the gesture text shown by the template with the formatted shortcut,
                 // once the template part exists.
-                if (e.NameScope.Find<TextBlock>("PART_InputGestureText") is { } t) t.Text = mac;
+                if (e.NameScope.Find<TextBlock>("PART_InputGestureText") is { } t) t.Text = raccourci;
             };
         // The Avalonia MenuItem is not linked to the NativeMenuItem, so the click is raised on the
         // native item through its exporter bridge.

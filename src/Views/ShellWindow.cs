@@ -20,15 +20,15 @@ public partial class ShellWindow : Window
     {
         var onglet = Onglet(sender);
         if (onglet == null) return;
-        var points = e.GetCurrentPoint(this).Properties;
-        if (points.IsMiddleButtonPressed)
+        var proprietes = e.GetCurrentPoint(this).Properties;
+        if (proprietes.IsMiddleButtonPressed)
         {
             _ = shell.Fermer(onglet);
             // Marking the middle press handled keeps it from also reaching the left-press
             // activation path or a parent handler.
             e.Handled = true;
         }
-        else if (points.IsLeftButtonPressed && (e.Source as Visual)?.FindAncestorOfType<Button>(true) == null)
+        else if (proprietes.IsLeftButtonPressed && (e.Source as Visual)?.FindAncestorOfType<Button>(true) == null)
         {
             shell.Actif = onglet;
         }
@@ -109,14 +109,14 @@ public partial class ShellWindow : Window
     {
         if (shell.Actif is not { } actif) return;
 
-        var visible = ItemsOnglets.ContainerFromItem(actif);
-        if (visible is null) return; // pas de conteneur pour l'onglet actif
+        var conteneur = ItemsOnglets.ContainerFromItem(actif);
+        if (conteneur is null) return; // pas de conteneur pour l'onglet actif
         // TranslatePoint yields null when the two visuals share no common ancestor, so nothing is
         // changed in that case.
-        if (visible.TranslatePoint(default, DefilementOnglets) is not { } gauche) return;   // X RELATIF AU DÉFILEMENT
+        if (conteneur.TranslatePoint(default, DefilementOnglets) is not { } gauche) return;   // X RELATIF AU DÉFILEMENT
         // The 0.5 tolerance absorbs sub-pixel rounding between the translated position and the
         // viewport width, so a tab that fits exactly is not treated as clipped.
-        if (gauche.X >= 0 && gauche.X + visible.Bounds.Width <= DefilementOnglets.Viewport.Width + 0.5)
+        if (gauche.X >= 0 && gauche.X + conteneur.Bounds.Width <= DefilementOnglets.Viewport.Width + 0.5)
             return;                                                        // DÉJÀ VISIBLE ENTIÈREMENT : RIEN À FAIRE
         var index = shell.Onglets.IndexOf(actif);
         // Moving the tab to the head rather than scrolling to it is what lets the offset reset
