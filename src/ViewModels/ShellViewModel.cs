@@ -202,7 +202,6 @@ public partial class ShellViewModel : ObservableObject
     {
         // A tab with an open sheet closes without the save check.
         if (onglet.Feuille is null && !await ControlerModifications([onglet])) return false;
-        onglet.Feuille?.Fin.TrySetResult(null);
         Retirer(onglet);
         Fermee(onglet.Vm);
         return true;
@@ -212,7 +211,6 @@ public partial class ShellViewModel : ObservableObject
     public async Task<bool> Detacher(OngletShell onglet, Action<ViewModelBase> ouvrirEnFenetre)
     {
         if (onglet.Feuille is null && !await ControlerModifications([onglet])) return false;
-        onglet.Feuille?.Fin.TrySetResult(null);
         Retirer(onglet);
         ouvrirEnFenetre(onglet.Vm);
         return true;
@@ -236,8 +234,6 @@ public partial class ShellViewModel : ObservableObject
     {
         foreach (var onglet in Onglets.Where(o => concerne(o.Vm)).ToList())
         {
-            // une feuille encore ouverte sur la fiche ne survivrait pas à sa source : son appelant en attend la fin
-            onglet.Feuille?.Fin.TrySetResult(null);
             Retirer(onglet);
             Fermee(onglet.Vm);
         }
@@ -292,6 +288,8 @@ public partial class ShellViewModel : ObservableObject
 
     private void Retirer(OngletShell onglet)
     {
+        // une feuille encore ouverte sur la fiche ne survivrait pas à sa source : son appelant en attend la fin
+        onglet.Feuille?.Fin.TrySetResult(null);
         Oublier(onglet);
         // The index is read before removal so the next tab to the right, or the last one, becomes
         // active.
