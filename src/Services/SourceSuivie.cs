@@ -35,6 +35,7 @@ public sealed class SourceSuivie : IDisposable
             if (_courante is null || c != _derniere || j != _dernierJeton)
             {
                 _courante?.Dispose();
+                // Cleared before Create: if Create throws, the disposed source is not kept for reuse.
                 _courante = null;
                 _courante = NpgsqlDataSource.Create(c);
                 _derniere = c;
