@@ -168,6 +168,8 @@ public partial class ShellViewModel : ObservableObject
     {
         var rang = Onglets.IndexOf(ancien);
         var nouveau = new OngletShell(vm) { Entree = EntreeEnCours ?? ancien.Entree };
+        // As in Retirer, a sheet still open on the old tab is given back to its caller.
+        ancien.Feuille?.Fin.TrySetResult(null);
         // Forgotten before the list changes and before Actif moves, so history never points at the
         // removed tab.
         Oublier(ancien);

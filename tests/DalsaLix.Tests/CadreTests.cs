@@ -82,6 +82,11 @@ public class OngletsTests
         var feuille = shell.MontrerFeuille(liste, "question");
         Assert.True(await shell.Fermer(liste));
         Assert.True(feuille.IsCompleted);
+
+        // Remplacé par le même écran recréé, l'onglet rend aussi sa feuille.
+        feuille = shell.MontrerFeuille(shell.Ouvrir(new DevisClientsViewModel()), "question");
+        shell.Ouvrir(new DevisClientsViewModel());
+        Assert.True(feuille.IsCompleted);
     }
 }
 
