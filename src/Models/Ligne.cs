@@ -145,23 +145,25 @@ public partial class Ligne : ObservableObject
 
     /// <summary>Montant HT de la ligne réparti par catégorie : la main-d'œuvre (vente) sous la catégorie fixée au champ
     /// dédié, chaque composant de détail sous la sienne. Clé <see langword="null"/> = « Non catégorisé ». Sans détail,
-    /// tout le montant va à la catégorie de la ligne.</summary>
+    /// tout le montant va à la catégorie de la ligne. Un prix forcé se répartit au prorata du détail, ou va à la catégorie
+    /// de la ligne si le détail vaut zéro.</summary>
     public IEnumerable<(int? Categorie, decimal Montant)> PartsParCategorie(int? categorieMainOeuvre)
     {
-        if (!AvecDetail)
+        if (!AvecDetail || PrixUnitaire is not null && PrixCalcule == 0)
         {
-            // Without detail the whole line total goes to the line's own category, possibly under
-            // a null key.
+            // Without detail, or with a forced price that nothing computed can split, the whole
+            // line total goes to the line's own category, possibly under a null key.
             return [(CategorieId, TotalHT)];
         }
 
         var parts = MainOeuvre.Select(m => (categorieMainOeuvre, m.Vente))
             .Concat(Detail.Select(d => (d.CategorieId, d.Total)));
-        // Each category is rounded once after multiplying its unit sum by the quantity, so the
-        // parts may differ from TotalHT by rounding; e.g. unit parts 0.333 and 0.667 at quantity 3
-        // give 1.00 and 2.00.
+        // Each category is rounded once after multiplying its unit sum by the quantity and by the
+        // forced price's ratio to the computed one (1 without a forced price), so the parts may
+        // differ from TotalHT by rounding; e.g. unit parts 0.333 and 0.667 at quantity 3 give 1.00
+        // and 2.00.
         return parts.GroupBy(p => p.Item1)
-            .Select(g => (g.Key, Calculs.Arrondi(g.Sum(p => p.Item2) * Quantite)));
+            .Select(g => (g.Key, Calculs.Arrondi(g.Sum(p => p.Item2) * Quantite * (PrixUnitaire is { } prix ? prix / PrixCalcule : 1))));
     }
 
     /// <summary>Copie profonde pour la duplication d'un document.</summary>

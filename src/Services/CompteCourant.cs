@@ -31,11 +31,11 @@ public static class CompteCourant
     /// </summary>
     public static List<Lien> Rapprochements(IReadOnlyList<MouvementBancaire> libres)
     {
-        var lignes = Donnees.ComptesCourants.Where(l => !l.Report).ToList();
+        // Lines and movements without a date are dropped here because Correspond reads both dates
+        // with no null check.
+        var lignes = Donnees.ComptesCourants.Where(l => !l.Report && l.Date is not null).ToList();
         var liens = new List<Lien>();
         var libresEncore = lignes.Where(l => !liens.Any(x => x.Ligne == l)).ToList();
-        // Movements without a date are dropped here because Correspond reads both dates with no
-        // null check.
         var mouvementsEncore = libres.Where(m => m.Date is not null && !liens.Any(x => x.Mouvement == m)).ToList();
         foreach (var l in libresEncore)
         {

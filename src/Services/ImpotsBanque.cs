@@ -60,8 +60,9 @@ public static class ImpotsBanque
     /// </summary>
     public static List<Lien> Rapprochements(IReadOnlyList<MouvementBancaire> libres)
     {
-        // Only taxes the business pays that are not yet settled can receive a debit.
-        List<Impot> aCouvrir = Donnees.Impots.Where(i => i.Sens == Sens.Fournisseur && i.Regle == 0).ToList();
+        // Only taxes the business pays that are not yet settled can receive a debit. A tax without a
+        // date is left out, as Correspond reads its date with no null check.
+        List<Impot> aCouvrir = Donnees.Impots.Where(i => i.Sens == Sens.Fournisseur && i.Regle == 0 && i.Date is not null).ToList();
         var liens = new List<Lien>();
 
         // Un seul mouvement par impôt, et un montant qui n'appartient qu'à lui :

@@ -17,6 +17,8 @@ public class DocumentsTests
         Assert.Equal((139.96m, 14m), (l.TotalHT, l.TotalTva));
         l.PrixUnitaire = 100m;
         Assert.Equal(200m, l.TotalHT);
+        // Le prix forcé se répartit sur les catégories au prorata du détail : les parts refont le total HT.
+        Assert.Equal(new (int?, decimal)[] { (2, 171.48m), (null, 28.52m) }, l.PartsParCategorie(2));
     }
 
     [Fact]

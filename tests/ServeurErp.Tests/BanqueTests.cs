@@ -44,7 +44,10 @@ public class BanqueTests(ServeurJetable serveur)
         var declare = new Impot { Id = Stockage.NouvelId("impot"), Date = new DateTime(2031, 4, 18), Organisme = "AEAT", Modele = "303", Montant = -1530.17m };
         var (mod303, tgss, mod111) = (Mouvement(new(2031, 4, 20), "IMPUESTOS MOD.303 AGENCIA TRIBUTARIA", -1530.17m),
             Mouvement(new(2031, 4, 28), "TGSS COTIZACION REGIMEN GENERAL", -850.33m), Mouvement(new(2031, 4, 21), "MODELO 111 RETENCIONES", -240.41m));
-        Assert.True(Donnees.Enregistrer(declare, mod303, tgss, mod111));
+        // Une ligne de compte courant et un impôt sans date, du montant de la TGSS et du 111, ne se rapprochent pas.
+        var sansDate = (new LigneCompteCourant { Id = Stockage.NouvelId("compte_courant"), Libelle = "Associé", Montant = -850.33m },
+            new Impot { Id = Stockage.NouvelId("impot"), Organisme = "AEAT", Modele = "111", Montant = -240.41m });
+        Assert.True(Donnees.Enregistrer(declare, mod303, tgss, mod111, sansDate.Item1, sansDate.Item2));
         Donnees.Charger(1);
 
         // Le MOD.303 prélevé paie l'impôt déclaré ; la TGSS et le 111, sans déclaration, restent libres.
