@@ -158,12 +158,13 @@ public partial class Ligne : ObservableObject
 
         var parts = MainOeuvre.Select(m => (categorieMainOeuvre, m.Vente))
             .Concat(Detail.Select(d => (d.CategorieId, d.Total)));
+        decimal rapport = PrixUnitaire is { } prix ? prix / PrixCalcule : 1;
         // Each category is rounded once after multiplying its unit sum by the quantity and by the
         // forced price's ratio to the computed one (1 without a forced price), so the parts may
         // differ from TotalHT by rounding; e.g. unit parts 0.333 and 0.667 at quantity 3 give 1.00
         // and 2.00.
         return parts.GroupBy(p => p.Item1)
-            .Select(g => (g.Key, Calculs.Arrondi(g.Sum(p => p.Item2) * Quantite * (PrixUnitaire is { } prix ? prix / PrixCalcule : 1))));
+            .Select(g => (g.Key, Calculs.Arrondi(g.Sum(p => p.Item2) * Quantite * rapport)));
     }
 
     /// <summary>Copie profonde pour la duplication d'un document.</summary>
